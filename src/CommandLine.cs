@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class CommandLine : MonoBehaviour
+{
+
+	// Use this for initialization
+	void Start()
+	{
+		string cmd = System.Environment.CommandLine;
+		string[] sString = System.Environment.GetCommandLineArgs();
+
+		// Element 0 is the executable. A first argument is taken as a map path and jumps straight
+		// to the game scene.
+		if( sString.Length > 1 )
+		{
+			ValvanixGlobal.MapFilePath = sString[ 1 ];
+			SceneManager.LoadScene( "4) GAME" );
+		}
+		else
+		{
+			GameSupport.LoadNextScene();
+		}
+	}
+}
