@@ -343,7 +343,7 @@ public class GridData
 
 	//-----------------------------------------------------
 	// 라인 통과를 막는 스터프가 있으면 true 반환
-	public bool RemoveStuff(RemoveForce force, bool triggerEffect)
+	public bool RemoveStuff(RemoveForce force, bool triggerEffect = true)
 	{
 		// Each cell is processed at most once per map frame. m_frame is stamped only when a stuff
 		// is actually removed, so a call that removes nothing leaves the cell open to a later call

@@ -2372,7 +2372,7 @@ public class GridMap : GameScene
 		}
 	}
 
-	public bool RemoveStuff (RemoveForce force, GridPosView pos, bool triggerEffect)
+	public bool RemoveStuff (RemoveForce force, GridPosView pos, bool triggerEffect = true)
 	{
 		if (IsGridPosValid (pos)) {
 			GridPosMap pos2 = GridPosViewToMap (pos);
@@ -2387,7 +2387,7 @@ public class GridMap : GameScene
 	/// Clears a vertical line from pos: up and down from the centre until each side hits something
 	/// removable. Grass spreads along while CanGrassPass holds.
 	/// </summary>
-	public void RemoveStuffLineX (RemoveForce force, GridPosView pos, bool triggerEffect)
+	public void RemoveStuffLineX (RemoveForce force, GridPosView pos, bool triggerEffect = true)
 	{
 		if (pos.x < 0 || pos.y >= m_boardRange) {
 			return;
@@ -2450,7 +2450,7 @@ public class GridMap : GameScene
 		}
 	}
 
-	public void RemoveStuffLineY (RemoveForce force, GridPosView pos, bool triggerEffect)
+	public void RemoveStuffLineY (RemoveForce force, GridPosView pos, bool triggerEffect = true)
 	{
 		if (pos.y < 0 || pos.y >= m_boardRange) {
 			return;
@@ -2515,7 +2515,7 @@ public class GridMap : GameScene
 	/// Clears a square of radius range without its four corners, e.g. range 2 covers a 5x5 square
 	/// minus 4 corners, 21 cells.
 	/// </summary>
-	public void RemoveStuffArea (RemoveForce force, GridPosView pos, int range, bool triggerEffect)
+	public void RemoveStuffArea (RemoveForce force, GridPosView pos, int range, bool triggerEffect = true)
 	{
 		GridData posData = GetPosData (pos);
 		if (posData == null) {

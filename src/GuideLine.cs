@@ -15,7 +15,7 @@ public class GuideLine : MonoBehaviour {
 	protected int m_w;
 	protected int m_h;
 
-	protected void InitChess(int w, int h, bool hasKey) {
+	protected void InitChess(int w, int h, bool hasKey = true) {
 		m_w = w;
 		m_h = h;
 		// The array is created as ChessBasic, so it can only store ChessBasic. Assigning a Stuff

@@ -83,8 +83,8 @@ public static class ValvanixPlayer
 		InitItems();
 		String head = Const.GetPlayerDir() + "ITEMS-";
 		String key;
-		// Counts are indexed by ItemType value, from BOMB to ARROW.
-		for (int i = ItemType.BOMB; i <= ItemType.ARROW; i++) {
+		// Counts are indexed by ItemType value, from addStep1 to max.
+		for (int i = ItemType.addStep1; i <= ItemType.max; i++) {
 			key = (head + ItemType.GetName(i));
 			if (PlayerPrefs.HasKey(key)) {
 				m_Items[i] = PlayerPrefs.GetInt(key);
@@ -101,7 +101,7 @@ public static class ValvanixPlayer
 	private static void SaveItems()
 	{
 		String head = Const.GetPlayerDir() + "ITEMS-";
-		for (int i = ItemType.BOMB; i <= ItemType.ARROW; i++) {
+		for (int i = ItemType.addStep1; i <= ItemType.max; i++) {
 			PlayerPrefs.SetInt(head + ItemType.GetName(i), m_Items[i]);
 		}
 		for (int i = 0; i < Const.ITEM_MAX; i++) {
@@ -113,15 +113,15 @@ public static class ValvanixPlayer
 	{
 		// The arrays are created once. A later load overwrites only entries whose key exists.
 		if (m_Items == null) {
-			m_Items = new int[ItemType.ARROW + 1];
-			for (int i = ItemType.BOMB; i <= ItemType.ARROW; i++) {
+			m_Items = new int[ItemType.max + 1];
+			for (int i = ItemType.addStep1; i <= ItemType.max; i++) {
 				m_Items[i] = 0;
 			}
 		}
 		if (m_ItemChoosed == null) {
 			m_ItemChoosed = new int[Const.ITEM_MAX];
 			for (int i = 0; i < Const.ITEM_MAX; i++) {
-				m_ItemChoosed[i] = ItemType.INVALID;
+				m_ItemChoosed[i] = ItemType.unknown;
 			}
 		}
 	}

@@ -1,0 +1,5 @@
+public enum ActionType
+{
+    unknown,
+    view,
+}

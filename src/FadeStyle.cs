@@ -1,0 +1,5 @@
+public enum FadeStyle
+{
+    fade_in,
+    fade_out,
+}

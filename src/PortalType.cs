@@ -1,0 +1,7 @@
+public enum PortalType
+{
+    unknown,
+    FLOOR,
+    WALL,
+    TRANS,
+}

@@ -1,0 +1,12 @@
+public enum RemoveForce
+{
+    normal,
+    nearby,
+    sunglasses,
+    windglasses,
+    laser,
+    move,
+    ghost,
+    destroy,
+    penguin,
+}

@@ -1,0 +1,5 @@
+public enum SpawnType
+{
+    unknown,
+    list,
+}

@@ -1,0 +1,8 @@
+public enum SweetType
+{
+    none,
+    sweet,
+    sweet4,
+    sweet5,
+    sweetX,
+}

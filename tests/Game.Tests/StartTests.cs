@@ -1,0 +1,28 @@
+using System;
+using System.IO;
+using PlayerHost;
+using UnityEngine;
+using Xunit;
+
+public class StartTests
+{
+    [Fact]
+    public void TheStartReachesTheLogo()
+    {
+        string save = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        string output = Play.RunPlayer("frames 20\nshow\n", save);
+        Assert.Contains("TalkingDataGA.OnStart", output);
+        Assert.Contains("scene 1 1) LOGO", output);
+        Assert.Contains("/Fade(Clone)", output);
+    }
+
+    [Fact]
+    public void TheLogoAdvancesOnATapBeforeItsTimeRunsOut()
+    {
+        Play.Start(1);
+        Scenes.Frames(10);
+        Assert.Equal(1, Play.Scene);
+        Scenes.Tap(540, 960);
+        Assert.True(Play.Until(() => Play.Scene == 2, 60));
+    }
+}
