@@ -745,7 +745,7 @@ public class GridMap : GameScene
 	}
 
 	/// <summary>
-	/// Picks a random colour (0..5) still on the board, scanning cyclically from a random start;
+	/// Picks a random colour (1..6) still on the board, scanning cyclically from a random start;
 	/// returns -1 when no plain chess is left.
 	/// </summary>
 	public int FindRandomChessSubType ()
@@ -762,8 +762,8 @@ public class GridMap : GameScene
 				Chess posChess = GetPosChess (pos);
 				if ((bool)posChess && posChess.m_type == StuffType.chess) {
 					int subType = posChess.GetSubType ();
-					if (subType >= 0 && subType < 6) {
-						array [subType] = true;
+					if (subType >= 1 && subType <= 6) {
+						array [subType - 1] = true;
 					}
 				}
 			}
@@ -774,7 +774,7 @@ public class GridMap : GameScene
 				num2 = 0;
 			}
 			if (array [num2]) {
-				return num2;
+				return num2 + 1;
 			}
 			num2++;
 		}

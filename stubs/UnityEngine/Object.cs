@@ -28,8 +28,6 @@ namespace UnityEngine
 
         public override int GetHashCode() { return base.GetHashCode(); }
 
-        public override string ToString() { return name; }
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             return Instantiate(original, parent, false);
@@ -261,7 +259,7 @@ namespace UnityEngine
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
 
-        public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
+        public Transform parent { get { return m_parent; } }
 
         public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
 

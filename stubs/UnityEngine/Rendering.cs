@@ -76,9 +76,8 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; } = true;
-
-        public void Stop() { isPlaying = false; }
+        /// <summary>Nothing is drawn, so nothing stops.</summary>
+        public void Stop() { }
     }
 
     public enum TextureFormat
@@ -214,7 +213,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
 
         /// <summary>The viewport, in fractions of the screen.</summary>
