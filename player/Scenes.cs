@@ -141,13 +141,22 @@ namespace PlayerHost
             Renderer r = go.GetComponent<Renderer>();
             if (r != null)
             {
-                if (r is SpriteRenderer sr && sr.sprite != null) sb.Append(" sprite=" + sr.sprite.name);
+                if (r is SpriteRenderer sr && sr.sprite != null) sb.Append(" sprite=" + sr.sprite.name + Glyph(sr.sprite));
                 sb.Append(string.Format(CultureInfo.InvariantCulture, " alpha={0:F2}", r.sharedMaterial.color.a));
             }
             UnityEngine.UI.Text text = go.GetComponent<UnityEngine.UI.Text>();
             if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append(" text=\"" + text.text + "\"");
             sb.AppendLine();
             for (int i = 0; i < go.transform.childCount; i++) Show(go.transform.GetChild(i).gameObject, path, sb);
+        }
+
+        /// <summary>The character a font-sheet sprite shows (8 columns of 10 cells from '!', rows from the top).</summary>
+        static string Glyph(Sprite sprite)
+        {
+            if (sprite.texture == null || sprite.texture.name != "Font") return "";
+            int cell = sprite.texture.height / 10;
+            Rect r = sprite.textureRect;
+            return "'" + (char)('!' + (int)(r.x / cell) * 10 + 9 - (int)(r.y / cell)) + "'";
         }
 
         static Camera CameraOf(GameObject go)
