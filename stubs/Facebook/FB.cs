@@ -81,7 +81,7 @@ namespace Facebook.Unity
                 }
                 else if (query == "/me/picture")
                 {
-                    result = new Result("{\"width\":64,\"height\":64}", null, false, BlankTexture());
+                    result = new Result("{\"width\":64,\"height\":64}", null, false, new Texture2D(64, 64));
                 }
                 else if (query == "/me/friends")
                 {
@@ -106,20 +106,6 @@ namespace Facebook.Unity
         private static string Quote(string text)
         {
             return JsonSerializer.Serialize(text, s_jsonOptions);
-        }
-
-        private static Texture2D BlankTexture()
-        {
-            Texture2D texture = new Texture2D(64, 64);
-            for (int y = 0; y < texture.height; y++)
-            {
-                for (int x = 0; x < texture.width; x++)
-                {
-                    texture.SetPixel(x, y, Color.white);
-                }
-            }
-            texture.Apply();
-            return texture;
         }
     }
 }

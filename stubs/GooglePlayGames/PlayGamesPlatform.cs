@@ -57,7 +57,7 @@ namespace GooglePlayGames
                     int colon = account.IndexOf(':');
                     m_id = colon < 0 ? account : account.Substring(0, colon);
                     m_userName = colon < 0 ? account : account.Substring(colon + 1);
-                    m_image = BlankTexture();
+                    m_image = new Texture2D(64, 64);
                     m_authenticated = true;
                 }
                 if (callback != null)
@@ -73,20 +73,6 @@ namespace GooglePlayGames
             m_id = "";
             m_userName = "";
             m_image = null;
-        }
-
-        private static Texture2D BlankTexture()
-        {
-            Texture2D texture = new Texture2D(64, 64);
-            for (int y = 0; y < texture.height; y++)
-            {
-                for (int x = 0; x < texture.width; x++)
-                {
-                    texture.SetPixel(x, y, Color.white);
-                }
-            }
-            texture.Apply();
-            return texture;
         }
     }
 }
