@@ -12,7 +12,7 @@ namespace PlayerHost
         static readonly string[] s_atlasNames =
         {
             "CS01", "CS02", "CS03", "CS04", "CS05", "CS06", "BOX2", "CAGE", "DRT1", "GOR1", "ICE1", "JLY2",
-            "GRASS", "GRAS", "BUBBLE", "HEADBAND", "PENGUIN", "SOCR", "CSGT", "RPGN", "ROCK", "IRON",
+            "GRASS", "GRAS", "KITTY", "BUBBLE", "HEADBAND", "PENGUIN", "SOCR", "CSGT", "RPGN", "ROCK", "IRON",
             "OCT1", "OCT2", "OCT3", "OCT4", "OCT5", "OCT6", "OIL1", "OIL2", "OIL3", "OIL4", "OIL5", "OIL6",
         };
 

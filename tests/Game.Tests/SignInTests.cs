@@ -12,14 +12,14 @@ public class SignInTests
     public void FacebookSignInIsSavedWithItsIconAndKeepsProgressUnderItsKey()
     {
         // A run of its own: the title asks FB.Init once per run. Screen points through the title camera: empty
-        // (0, 8) at 540 1710, start (0, -6) at 540 398, Facebook (0, 0) at 540 960; level 1 of level select at 540 708.
+        // (0, 8) at 540 1710, start (0, -6) at 540 398, Facebook (0, 0) at 540 960; level 1 of level select (camera at y 6) at 540 398.
         string save = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("FACEBOOK_USER", "4242:Ann Lee");
         string output;
         try
         {
             output = Play.RunPlayer("frames 200\ntap 540 1710\ntap 540 398\ntap 540 960\n"
-                + "frames 1\nshow\nframes 1\nshow\nframes 1\nshow\nframes 1\nshow\nframes 300\nshow\nframes 20\ntap 540 708\n", save);
+                + "frames 1\nshow\nframes 1\nshow\nframes 1\nshow\nframes 1\nshow\nframes 300\nshow\nframes 20\ntap 540 398\n", save);
         }
         finally
         {
