@@ -53,15 +53,6 @@ namespace PlayerHost
             map.m_prefabUFO = SpritePrefab("UFO");
             map.m_prefabUFO.AddComponent<ItemUFO>();
             SpriteObj("UFOLight", SpriteObj("UFOTrail", map.m_prefabUFO));
-
-            // The parts' arrays, as long as the map names reach (BOX1-5, CAG1-3, ...); BuildPartPrefabs fills them.
-            map.m_prefabTreasureBox = new GameObject[6];
-            map.m_prefabBox = new GameObject[5];
-            map.m_prefabCage = new GameObject[3];
-            map.m_prefabDirt = new GameObject[3];
-            map.m_prefabGoldOre = new GameObject[2];
-            map.m_prefabIce = new GameObject[2];
-            map.m_prefabJelly = new GameObject[4];
         }
 
         /// <summary>A prefab with a SpriteRenderer showing a blank placeholder named after it.</summary>

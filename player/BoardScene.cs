@@ -16,9 +16,6 @@ namespace PlayerHost
             "OCT1", "OCT2", "OCT3", "OCT4", "OCT5", "OCT6", "OIL1", "OIL2", "OIL3", "OIL4", "OIL5", "OIL6",
         };
 
-        /// <summary>The parts helper's prefabs (boxes, cages, ice, penguins, portals...), set on the map.</summary>
-        static partial void BuildPartPrefabs(GridMap map, GameObject holder);
-
         static void BuildGame()
         {
             // The board comes first: its Awake builds the font sprites the item slots of GameUI use.
@@ -51,7 +48,7 @@ namespace PlayerHost
             }
 
             BuildBoardPrefabs(map);
-            BuildPartPrefabs(map, null);
+            BuildPartPrefabs(map);
 
             SpriteAtlas atlas = new SpriteAtlas { name = "Game" };
             foreach (string name in s_atlasNames) atlas.Add(Blank(name));
@@ -95,7 +92,7 @@ namespace PlayerHost
             SpriteObj("MenuIcon", panelR);
             Obj("Spare", root);
             GameObject items = Obj("Items", root);
-            for (int i = 0; i < 4; i++) ItemSlot(items, i * 2 - 3);
+            for (int i = 0; i < 4; i++) ItemSlot<ItemPanel>("ItemSlot", items, i * 2 - 3, 0);
 
             ui.m_spriteStepNum = new Sprite[10];
             for (int i = 0; i < 10; i++) ui.m_spriteStepNum[i] = Blank("Step" + i);
@@ -132,27 +129,6 @@ namespace PlayerHost
 
             foreach (GameObject go in new[] { root, ui.m_shade, win, lose, ui.m_info, ui.m_menu, ui.m_sunglasses }) Seen(go, cam);
             return ui;
-        }
-
-        /// <summary>An item slot: icon (with the count and its sign), extra number and its two digits, shadow.</summary>
-        static void ItemSlot(GameObject items, float x)
-        {
-            GameObject slot = SpriteObj("ItemSlot", items, x, 0);
-            ItemPanel panel = slot.AddComponent<ItemPanel>();
-            panel.m_addStep1 = Blank("ItemAddStep1");
-            panel.m_addStep3 = Blank("ItemAddStep3");
-            panel.m_addStep5 = Blank("ItemAddStep5");
-            panel.m_sunGlasses = Blank("ItemSunglasses");
-            panel.m_windGlasses = Blank("ItemWindglasses");
-            panel.m_ghost = Blank("ItemGhost");
-            panel.m_ufo = Blank("ItemUFO");
-            GameObject icon = SpriteObj("ItemIcon", slot);
-            SpriteObj("ItemNum", icon, 0.4f, -0.4f);
-            SpriteObj("ItemSign", icon, 0.6f, -0.4f);
-            SpriteObj("ExtraNum", slot, 0, 0.6f);
-            SpriteObj("ExtraDigit0", slot, -0.15f, 0.6f);
-            SpriteObj("ExtraDigit1", slot, 0.15f, 0.6f);
-            SpriteObj("ItemShadow", slot);
         }
 
         /// <summary>The help box: a nine-slice frame and the four tutorial boards.</summary>

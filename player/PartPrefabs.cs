@@ -6,7 +6,7 @@ namespace PlayerHost
 {
     public static partial class Scenes
     {
-        static partial void BuildPartPrefabs(GridMap map, GameObject holder)
+        static void BuildPartPrefabs(GridMap map)
         {
             // Arrays as long as the map names go (CreateStuffHP takes hp up to the length, GridMap.cs:4188).
             map.m_prefabTreasureBox = PartRow<TreasureBox>("TBX", 6);
@@ -75,8 +75,7 @@ namespace PlayerHost
             l.m_prefabLight = new GameObject[4];
             for (int i = 0; i < 4; i++)
             {
-                l.m_prefabLight[i] = Engine.Prefab("LaserLight" + (i + 1));
-                l.m_prefabLight[i].AddComponent<SpriteRenderer>().sprite = Blank("LaserLight" + (i + 1));
+                l.m_prefabLight[i] = SpritePrefab("LaserLight" + (i + 1));
             }
             map.m_prefabLaser = laser;
 
@@ -90,8 +89,7 @@ namespace PlayerHost
         /// <summary>A part prefab: a blank sprite on the root (Goal.cs:41, Kitty.cs:25 need one) and its component.</summary>
         static GameObject PartOf<T>(string name) where T : Component
         {
-            GameObject go = Engine.Prefab(name);
-            go.AddComponent<SpriteRenderer>().sprite = Blank(name);
+            GameObject go = SpritePrefab(name);
             go.AddComponent<T>();
             return go;
         }
