@@ -35,6 +35,14 @@ public class GameTests
 
     static void TapUI(GridMap map, Transform t) { Play.TapAt(map.m_ui.m_cameraUI, t.position); }
 
+    static Chess At(GridMap map, int x, int y) { return map.GetPosChess(new GridPosView { x = x, y = y }); }
+
+    static void DragCell(GridMap map, int x, int y, int x2, int y2)
+    {
+        Vector3 a = map.m_cameraGame.WorldToScreenPoint(Cell(x, y)), b = map.m_cameraGame.WorldToScreenPoint(Cell(x2, y2));
+        Scenes.Drag(a.x, a.y, b.x, b.y);
+    }
+
     static int Pieces(GridMap map)
     {
         int n = 0;
@@ -181,5 +189,75 @@ public class GameTests
     {
         GridMap map = StartBoard("[MAP]\nCS06,,CS06\n");
         Assert.Equal(6, map.FindRandomChessSubType());
+    }
+
+    /// <summary>Colours 3-6 laid so no swap lines up three (no move left); the other boards put colours 1 and 2 on it.</summary>
+    const string NoMove = "[MAP]\n"
+        + "CS03,CS04,CS05,CS06,CS03,CS04,CS05,CS06,CS03\nCS05,CS06,CS03,CS04,CS05,CS06,CS03,CS04,CS05\n"
+        + "CS03,CS04,CS05,CS06,CS03,CS04,CS05,CS06,CS03\nCS05,CS06,CS03,CS04,CS05,CS06,CS03,CS04,CS05\n"
+        + "CS03,CS04,CS05,CS06,CS03,CS04,CS05,CS06,CS03\nCS05,CS06,CS03,CS04,CS05,CS06,CS03,CS04,CS05\n"
+        + "CS03,CS04,CS05,CS06,CS03,CS04,CS05,CS06,CS03\nCS05,CS06,CS03,CS04,CS05,CS06,CS03,CS04,CS05\n"
+        + "CS03,CS04,CS05,CS06,CS03,CS04,CS05,CS06,CS03\n";
+
+    [Fact]
+    public void FourInARowMakesSunglassesAnLWindglassesAndFiredTheyClearALineAndAnArea()
+    {
+        // Swapping (4,2)-(4,3) lines up four of colour 2 in row 2 and an L of colour 1 at (4,3); (6,5)-(6,4) then
+        // lines the sunglasses up with two of colour 2.
+        GridMap map = StartBoard("[GAME]\nSTEP=9\n[MAP]\n"
+            + "CS03,CS04,CS05,CS06,CS03,CS04,CS05,CS06,CS03\nCS05,CS06,CS03,CS04,CS05,CS06,CS03,CS04,CS05\n"
+            + "CS03,CS04,CS05,CS02,CS01,CS02,CS02,CS06,CS03\nCS05,CS06,CS03,CS04,CS02,CS01,CS01,CS04,CS05\n"
+            + "CS03,CS04,CS05,CS06,CS01,CS02,CS05,CS06,CS03\nCS05,CS06,CS03,CS04,CS01,CS06,CS02,CS04,CS05\n"
+            + "CS03,CS04,CS05,CS06,CS03,CS04,CS05,CS06,CS03\nCS05,CS06,CS03,CS04,CS05,CS06,CS03,CS04,CS05\n"
+            + "CS03,CS04,CS05,CS06,CS03,CS04,CS05,CS06,CS03\n[GOAL]\nTYPE=REMOVE\nTARGET=CSX3,99\nMAIN\n");
+        DragCell(map, 4, 2, 4, 3);
+        Assert.True(Play.Until(() => At(map, 4, 4) is ChessBasic s && s.IsSunGlasses(), 120));
+        Assert.True(((ChessBasic)At(map, 4, 5)).IsWindGlasses());
+        Scenes.Frames(30);
+
+        // The sunglasses clear column 4 and set off the windglasses there, which clear the cells two steps round (4,5).
+        DragCell(map, 6, 5, 6, 4);
+        Assert.True(Play.Until(() => At(map, 4, 8) == null, 60));
+        for (int x = 0; x < 9; x++)
+        {
+            for (int y = 2; y < 9; y++)
+            {
+                int dx = Math.Abs(x - 4), dy = Math.Abs(y - 5);
+                Assert.Equal(x == 4 || (dx + dy < 4 && dx < 3 && dy < 3), At(map, x, y) == null);
+            }
+        }
+        Assert.True(Play.Logged("ChessBasic (CS12) +1000") && Play.Logged("ChessBasic (CS31) +2000"));
+    }
+
+    [Fact]
+    public void FiveInARowMakesAGhostThatClearsThePartnersColour()
+    {
+        // Swapping (4,7)-(4,8) lines up five of colour 1; the colour 2 piece falls beside the ghost.
+        GridMap map = StartBoard("[GAME]\nSTEP=9\n[MAP]\n"
+            + "CS03,CS04,CS05,CS06,CS03,CS04,CS05,CS06,CS03\nCS05,CS02,CS03,CS04,CS05,CS06,CS03,CS04,CS05\n"
+            + "CS03,CS04,CS05,CS06,CS03,CS04,CS05,CS02,CS03\nCS05,CS06,CS03,CS04,CS05,CS06,CS03,CS04,CS05\n"
+            + "CS03,CS04,CS05,CS06,CS03,CS04,CS05,CS06,CS03\nCS05,CS06,CS03,CS04,CS05,CS02,CS03,CS04,CS05\n"
+            + "CS03,CS04,CS05,CS06,CS03,CS04,CS05,CS06,CS03\nCS05,CS06,CS03,CS02,CS01,CS06,CS03,CS04,CS05\n"
+            + "CS03,CS04,CS01,CS01,CS03,CS01,CS01,CS06,CS03\n[GOAL]\nTYPE=REMOVE\nTARGET=CSX3,99\nMAIN\n");
+        DragCell(map, 4, 7, 4, 8);
+        Assert.True(Play.Until(() => At(map, 4, 8) is ChessGhost && At(map, 3, 8)?.GetSubType() == 2, 120));
+        Assert.True(Play.Until(() => Pieces(map) == 77, 30));
+        Scenes.Frames(30);
+
+        // The four pieces of colour 2 go, then the ghost, and nothing else.
+        DragCell(map, 4, 8, 3, 8);
+        Assert.True(Play.Until(() => Pieces(map) == 72, 300));
+        Assert.Equal(4, Engine.log.FindAll(l => l.Contains("ChessBasic (CS02) +100")).Count);
+    }
+
+    [Fact]
+    public void ABoardWithNoMoveLeftShufflesAndKeepsEveryPiece()
+    {
+        GridMap map = StartBoard(NoMove);
+        Assert.True(Play.Until(() => Play.Logged("SHUFFLE - SWAP"), 120));
+        Assert.True(Play.Until(() => !map.m_shuffle.activeSelf, 120));
+        Scenes.Frames(20);
+        Assert.False(Play.Logged("[EXCEPTION]"));
+        Assert.Equal(81, Pieces(map));
     }
 }
