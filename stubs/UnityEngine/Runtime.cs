@@ -61,8 +61,6 @@ namespace UnityEngine
     public enum TouchPhase
     {
         Began,
-        Moved,
-        Stationary,
         Ended,
         Canceled,
     }
