@@ -22,7 +22,7 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
-        public bool isPlaying { get; set; }
+        public bool isPlaying { get; private set; }
 
         public void Play()
         {
