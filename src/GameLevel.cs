@@ -259,6 +259,7 @@ public class GameLevel : GameScene
 		{
 			// HeartAD
 			ValvanixPlayer.m_Heart += 3;
+			ValvanixPlayer.Save();
 			if(MyGameDataAnalysis._Instance != null){
 				MyGameDataAnalysis._Instance.ReportRefillHeart(3, "AdMob RewardVideo");
 			}

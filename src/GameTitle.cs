@@ -316,9 +316,10 @@ public class GameTitle : GameScene
 	private void InitFacebook()
 	{
 		// The flag is static and set before FB.Init, so init is requested at most once per app
-		// run.
+		// run; a later attempt goes straight on to the login.
 		if ( m_fackbookInitReady )
 		{
+			OnInitCompleteFB();
 			return;
 		}
 		m_fackbookInitReady = true;

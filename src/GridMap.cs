@@ -1471,12 +1471,12 @@ public class GridMap : GameScene
 	}
 
 	/// <summary>
-	/// Tapping during a scroll skips it. Otherwise a tap either swaps with the focused chess when
-	/// adjacent, or focuses the tapped chess for a drag.
+	/// Tapping during a scroll skips it, unless a popup takes the tap. Otherwise a tap either swaps
+	/// with the focused chess when adjacent, or focuses the tapped chess for a drag.
 	/// </summary>
 	private void ChessTouchDown (float x, float y, int fingerID)
 	{
-		if (IsScrolling ()) {
+		if (IsScrolling () && !m_ui.HasPopup ()) {
 			SkipScrolling ();
 		}
 		else if (!m_ui.UpdateInput (x, y) && m_shuffleState <= 0 && m_gameStep > 0 && m_holdInput <= 0 && m_UpDownDelay <= 0 && m_sweetDelay <= 0) {

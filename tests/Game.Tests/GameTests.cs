@@ -4,7 +4,7 @@ using PlayerHost;
 using UnityEngine;
 using Xunit;
 
-public class GameTests
+public class GameTests : PlayTest
 {
     /// <summary>A 9x9 board with one step and no line: (2,7)-(2,8) lines up colour 1 (the goal), (6,1)-(6,0) colour 2.</summary>
     const string Board = "[GAME]\nSTEP=1\nSTAR=100,400,900\n[MAP]\n"
@@ -173,7 +173,7 @@ public class GameTests
     [Fact]
     public void TheCommandLineOpensTheGameOnAFileAndSavesNoStars()
     {
-        string save = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        string save = Play.NewSave();
         Directory.CreateDirectory(save);
         string file = Path.Combine(save, "board.txt");
         File.WriteAllText(file, Board);

@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Level select (scene 3): the list, scrolling, starting a level, hearts, the shop and items.</summary>
-public class LevelTests
+public class LevelTests : PlayTest
 {
     /// <summary>Level select on a fresh save, faded in: the game's statics as on a first run, then the given
     /// saved values. The analytics object normally comes from scene 0, which can't run in-process (it reads the
@@ -144,6 +144,7 @@ public class LevelTests
         Tap(level.m_cameraGame, Child(level.gameObject, 0));
         Tap(level.m_cameraUI, Child(level.m_popupHeart, 1));
         Assert.Equal(3, ValvanixPlayer.m_Heart);
+        Assert.Equal("3", Saved("PLAYER-HEART"));
         Assert.True(Play.Logged("TalkingDataGA.OnEvent(REFILL HEART, {number=3, reason=AdMob RewardVideo})"));
     }
 

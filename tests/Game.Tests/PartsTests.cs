@@ -3,14 +3,14 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The feature levels (Resources/Maps/parts_*.txt): each loaded through scene 4, one move that makes its parts act.</summary>
-public class PartsTests
+public class PartsTests : PlayTest
 {
-    static GridMap Load(string level)
+    static GridMap Load(string level, bool help = false)
     {
         Random.InitState(7);
         ValvanixGlobal.MapFilePath = null;
         ValvanixGlobal.MapLevelFile = level;
-        ValvanixGlobal.FirstHelp = false;
+        ValvanixGlobal.FirstHelp = help;
         Play.Start(4);
         Scenes.Frames(240);
         return Play.Find<GridMap>();
@@ -113,7 +113,12 @@ public class PartsTests
     [Fact]
     public void TheBallScoresInItsGoalAndTheGoalsActionScrollsTheView()
     {
-        GridMap map = Load("parts_soccer");
+        // As the first game of a run: the help opens while the start view scrolls, a tap closes it and the scroll goes on.
+        GridMap map = Load("parts_soccer", true);
+        Assert.True(map.m_ui.m_info.activeSelf);
+        Scenes.Tap(540, 30);
+        Assert.False(map.m_ui.m_info.activeSelf);
+        Scenes.Frames(240);
         float y = map.m_cameraGame.transform.position.y;
         Swap(map, 2, 7, 2, 8);
         Scenes.Frames(60);

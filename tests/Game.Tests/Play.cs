@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using PlayerHost;
@@ -8,14 +9,39 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
+/// <summary>A test class whose save folders are removed when each of its tests ends.</summary>
+public abstract class PlayTest : IDisposable
+{
+    public void Dispose() { Play.Clean(); }
+}
+
 /// <summary>Runs the game through the player's own scene building, on a fresh save folder.</summary>
 static class Play
 {
     public static string Save;
 
+    static readonly List<string> s_saves = new List<string>();
+
+    /// <summary>A new save folder path under the temp folder, removed by Clean when the test ends.</summary>
+    public static string NewSave()
+    {
+        string save = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        s_saves.Add(save);
+        return save;
+    }
+
+    public static void Clean()
+    {
+        foreach (string save in s_saves)
+        {
+            if (Directory.Exists(save)) Directory.Delete(save, true);
+        }
+        s_saves.Clear();
+    }
+
     public static void Start(int scene)
     {
-        Save = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        Save = NewSave();
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Save);
         Engine.Reset();
         Scenes.Register();

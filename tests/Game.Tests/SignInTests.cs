@@ -6,14 +6,14 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Signing in with Facebook and Google Play from the title, the next start, and logging out.</summary>
-public class SignInTests
+public class SignInTests : PlayTest
 {
     [Fact]
     public void FacebookSignInIsSavedWithItsIconAndKeepsProgressUnderItsKey()
     {
         // A run of its own: the title asks FB.Init once per run. Screen points through the title camera: empty
         // (0, 8) at 540 1710, start (0, -6) at 540 398, Facebook (0, 0) at 540 960; level 1 of level select (camera at y 6) at 540 398.
-        string save = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        string save = Play.NewSave();
         Environment.SetEnvironmentVariable("FACEBOOK_USER", "4242:Ann Lee");
         string output;
         try
@@ -86,6 +86,15 @@ public class SignInTests
         Assert.False(title.m_logFail.activeSelf);
         Assert.False(Login.IsAlreadyLogin());
         Assert.Equal(2, Play.Scene);
+
+        // Facebook refused (FACEBOOK_USER unset), twice in one run: the second attempt asks for the login again.
+        for (int attempt = 0; attempt < 2; attempt++)
+        {
+            Title.Tap(title, title.m_start);
+            Title.Tap(title, title.m_logIn.transform.GetChild(1).gameObject);
+            Assert.True(Play.Until(() => title.m_logFail.activeSelf, 5));
+            Title.Tap(title, title.m_logFail.transform.GetChild(0).gameObject);
+        }
     }
 
     [Fact]

@@ -4,12 +4,12 @@ using PlayerHost;
 using UnityEngine;
 using Xunit;
 
-public class StartTests
+public class StartTests : PlayTest
 {
     [Fact]
     public void TheStartReachesTheLogo()
     {
-        string save = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        string save = Play.NewSave();
         string output = Play.RunPlayer("frames 20\nshow\n", save);
         Assert.Contains("TalkingDataGA.OnStart", output);
         Assert.Contains("scene 1 1) LOGO", output);

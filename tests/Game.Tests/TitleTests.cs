@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The title (scene 2) built by the player: intro, start, the login popup, the guest login, the music's end.</summary>
-public class TitleTests
+public class TitleTests : PlayTest
 {
     [Fact]
     public void TheIntroFadesInAndATapJumpsToReady()
