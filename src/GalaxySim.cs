@@ -146,8 +146,9 @@ public class GalaxySim : MonoBehaviour {
 
 		MeshRenderer mr = gameObject.GetComponent<MeshRenderer>();
 		mr.material.mainTexture = m_tex;
-		// Repeat and bilinear filtering blend the 32x32 cells into a smooth gradient.
-		mr.material.mainTexture.wrapMode = TextureWrapMode.Repeat;
+		// Clamp and bilinear filtering blend the 32x32 cells into a smooth gradient without the
+		// edges wrapping into each other.
+		mr.material.mainTexture.wrapMode = TextureWrapMode.Clamp;
 		mr.material.mainTexture.filterMode = FilterMode.Bilinear;
 	}
 }

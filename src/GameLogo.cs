@@ -18,14 +18,14 @@ public class GameLogo : GameScene
 	{
 		++m_count;
 
-		// Advances on its own after 90 frames. The count is then pushed far negative so the
-		// fade-out is not started again on later frames.
+		// Advances on its own after 90 frames. The count is then pushed far negative, as it is by a
+		// tap, so the fade-out is not started again on later frames.
 		if ( m_count > 90 )
 		{
 			OnClick();
 			m_count = -10000;
 		}
-		else
+		else if ( m_count > 0 )
 		{
 			UpdateInput();
 		}
@@ -52,6 +52,7 @@ public class GameLogo : GameScene
 	private void OnClick()
 	{
 		GameSupport.Fade( FadeStyle.fade_out, 50, Color.black, this, "END" );
+		m_count = -10000;
 	}
 
 	// FADE

@@ -1288,8 +1288,9 @@ public class GridMap : GameScene
 	private void ParseGAME_WATER (string param)
 	{
 		m_waterLevel = 37;
-		// TryParse writes 0 on failure, not the default of 37.
+		// TryParse writes 0 on failure, so the default of 37 is set again.
 		if (!int.TryParse (param, out m_waterLevel)) {
+			m_waterLevel = 37;
 			UnityEngine.Debug.Log (ValvanixGlobal.debug_line + "[GAME] WATER DATA ERROR");
 		}
 	}
@@ -2461,6 +2462,7 @@ public class GridMap : GameScene
 			bool flag = inGrass;
 			GridPosView pos2 = default(GridPosView);
 			pos2.y = pos.y;
+			RemoveStuff (force, pos, triggerEffect);
 			int num = 1;
 			while (num < m_boardRange) {
 				pos2 = default(GridPosView);

@@ -18,9 +18,8 @@ public class GuideLine : MonoBehaviour {
 	protected void InitChess(int w, int h, bool hasKey = true) {
 		m_w = w;
 		m_h = h;
-		// The array is created as ChessBasic, so it can only store ChessBasic. Assigning a Stuff
-		// that is not a ChessBasic throws.
-		m_chess = new ChessBasic[w, h];
+		// The array is created as Stuff, so any piece, such as an ice tile, can be stored.
+		m_chess = new Stuff[w, h];
 		m_pos = new Vector3[w, h];
 		for (int j = 0; j < h; ++j) {
 			for (int i = 0; i < w; ++i) {

@@ -95,9 +95,9 @@ public class ItemUFO : MonoBehaviour {
                     break;
                 }
             case 4: {
-                    // The cry plays only while the swing is larger than 6 and the choose sound is
-                    // silent.
-                    if (!m_map.m_audioChoose.isPlaying &&
+                    // The cry starts only while the swing is larger than 6 and neither it nor the
+                    // choose sound is playing.
+                    if (!m_map.m_audioChoose.isPlaying && !m_map.m_audioItemUFO_AHH.isPlaying &&
                         Mathf.Abs(m_count) > 6) {
                         m_map.m_audioItemUFO_AHH.pitch = UnityEngine.Random.Range(1.0f, 1.5f);
                         m_map.m_audioItemUFO_AHH.Play();

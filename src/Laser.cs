@@ -15,7 +15,7 @@ public class Laser : Stuff
 		m_turret = transform.GetChild(0).gameObject;
     	// On the first call m_degreeL is still 0. On a repeat call this undoes the turn applied
     	// before.
-    	m_turret.transform.Rotate(0,0,-m_degreeL);
+    	m_turret.transform.Rotate(0,0,m_degreeL);
 
     	// Masking with left keeps the direction in 0 to 7, assuming left's value covers those
     	// bits.
@@ -27,10 +27,12 @@ public class Laser : Stuff
     	
     	m_degreeL = ((int)dir) * 45;
 
-    	if (null == m_light)
+    	// Lights from an earlier call are removed before the new set is made.
+    	for (int i = 0; null != m_light && i < m_light.Length; i++)
     	{
-    		m_light = new GameObject[m_maxEP];
+    		Destroy(m_light[i]);
     	}
+    	m_light = new GameObject[m_maxEP];
     	for (int i = 0; i < m_maxEP; i++)
     	{
     		m_light[i] = Instantiate(m_prefabLight[m_maxEP-1], m_turret.transform, true);
@@ -39,7 +41,7 @@ public class Laser : Stuff
     		m_light[i].transform.Rotate(0,0,-360/m_maxEP*i);
     	}
 
-    	m_turret.transform.Rotate(0,0,-m_degreeL);
+    	m_turret.transform.Rotate(0,0,m_degreeL);
     	UpdateColor();
     }
 
@@ -252,11 +254,11 @@ public class Laser : Stuff
     	}
     }
     /// <summary>
-    /// A negative m_rotateCnt, from a counter-clockwise turn, does not count as moving here.
+    /// A turn either way, m_rotateCnt above or below zero, counts as moving.
     /// </summary>
     public override bool IsMoving()
     {
-    	return (m_rotateCnt > 0) || (m_laserCnt > 0);
+    	return (m_rotateCnt != 0) || (m_laserCnt > 0);
     }
 
 

@@ -17,11 +17,12 @@ public class PortalParse
 
     /// <summary>
     /// Each portal type normalises the parsed direction before it is copied. If TYPE was never set,
-    /// the result is null.
+    /// or the two positions were not both given, the result is null.
     /// </summary>
     public Portal CreatePortal(GridMap map)
     {
         Portal portal = null;
+        if (m_aposNum < 2) { return null; }
         switch (m_type)
         {
             case PortalType.FLOOR:

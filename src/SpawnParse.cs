@@ -161,6 +161,7 @@ public class SpawnParse
                 m_time = -1;
             return;
         }
+        m_time = -1;
         Debug.Log(ValvanixGlobal.debug_line + "[SPAWN] TIME DATA ERROR");
         return;
     }

@@ -367,7 +367,7 @@ public abstract class Stuff : MonoBehaviour
 				}
 			}
 		}
-		else if (m_sortLayer > 0)
+		else if (m_sortLayer >= 0)
 		{
 			Renderer r = GetComponent<Renderer>();
 			if (r)

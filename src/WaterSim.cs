@@ -59,7 +59,7 @@ public class WaterSim : MonoBehaviour
 			if (m_now < m_exp) {
 				s = -s;
 			}
-			transform.position = new Vector3(0, transform.position.y + s, 0);
+			transform.position = new Vector3(transform.position.x, transform.position.y + s, transform.position.z);
 			AddEnergy(Random.Range(0, n), 3 + Random.Range(0, 8), Random.Range(-0.1f, 0.1f));
 			delayStep = 1.0f;
 			if (m_cnt == 0) {

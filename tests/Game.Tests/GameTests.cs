@@ -65,6 +65,8 @@ public class GameTests : PlayTest
         Scenes.Frames(30);
         Assert.Equal("CS01", map.GetPosChess(new GridPosView { x = 0, y = 0 }).GetName());
         Assert.Equal(1, map.m_gameStep);
+        // The dragged piece was lifted above the others while selected and is put back at its order 0.
+        Assert.Equal(0, At(map, 0, 0).GetComponent<Renderer>().sortingOrder);
 
         TapCell(map, 2, 7);
         Scenes.Frames(3);

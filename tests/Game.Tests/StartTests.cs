@@ -20,9 +20,13 @@ public class StartTests : PlayTest
     public void TheLogoAdvancesOnATapBeforeItsTimeRunsOut()
     {
         Play.Start(1);
-        Scenes.Frames(10);
+        Scenes.Frames(50);
         Assert.Equal(1, Play.Scene);
         Scenes.Tap(540, 960);
+        // A second tap and the automatic advance at frame 90 start no second fade-out.
+        Scenes.Tap(540, 960);
+        Scenes.Frames(40);
+        Assert.Single(Engine.roots, r => r.name == "Fade(Clone)");
         Assert.True(Play.Until(() => Play.Scene == 2, 60));
     }
 }
