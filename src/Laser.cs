@@ -41,7 +41,7 @@ public class Laser : Stuff
     		m_light[i].transform.Rotate(0,0,-360/m_maxEP*i);
     	}
 
-    	m_turret.transform.Rotate(0,0,m_degreeL);
+    	m_turret.transform.Rotate(0,0,-m_degreeL);
     	UpdateColor();
     }
 
