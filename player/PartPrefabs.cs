@@ -79,7 +79,7 @@ namespace PlayerHost
             }
             map.m_prefabLaser = laser;
 
-            // PortalFloorIN.cs:17,47, PortalFloorOUt.cs:17,47: two animated rings with renderers.
+            // PortalFloorIN.cs:17,47, PortalFloorOUT.cs:17,47: two animated rings with renderers.
             map.m_prefabPortalIN = PartPortal<PortalFloorIN>("PortalIN");
             map.m_prefabPortalOUT = PartPortal<PortalFloorOUT>("PortalOUT");
             map.m_prefabRingIN = PartPortal<PortalFloorIN>("RingIN");
