@@ -391,14 +391,14 @@ public class GridMap : GameScene
 		// An explicit file path wins over the built-in level; with no level name either, level
 		// "1200" from Resources/Maps is used.
 		if (string.IsNullOrEmpty (ValvanixGlobal.MapFilePath)) {
-			string text = ValvanixGlobal.MapLevelFile;
-			if (string.IsNullOrEmpty (text)) {
-				text = "1200";
+			string levelFile = ValvanixGlobal.MapLevelFile;
+			if (string.IsNullOrEmpty (levelFile)) {
+				levelFile = "1200";
 			}
 			if (MyGameDataAnalysis._Instance != null) {
 				MyGameDataAnalysis._Instance.ReportMissionBegin (ValvanixGlobal.MapLevelFile);
 			}
-			LoadResourceFile ("Maps/" + text);
+			LoadResourceFile ("Maps/" + levelFile);
 		}
 		else {
 			LoadPathFile (ValvanixGlobal.MapFilePath);
@@ -501,8 +501,8 @@ public class GridMap : GameScene
 					pos.x = j;
 					pos.y = i;
 					// Layer 2 holds the chess-like piece of a cell; only those get DoSingleStep.
-					Stuff posStuff = GetPosStuff (2, pos);
-					if ((bool)posStuff) {
+					Stuff posStuff = GetPosStuff (Const.LAYER_CHESS, pos);
+					if (posStuff) {
 						posStuff.DoSingleStep ();
 					}
 				}
@@ -517,9 +517,9 @@ public class GridMap : GameScene
 	{
 		// Slow background sway and zoom driven by a frame counter, e.g. at m_offset 785 the sine
 		// input is about 1.57 and the x offset is near its 1.5 peak.
-		m_bg.transform.position = new Vector3 (Mathf.Sin ((float)m_offset * 0.001f) * 1.5f, 0f, 0f);
-		float num = 1.1f - Mathf.Sin ((float)m_offset * 0.002f) * 0.1f;
-		m_bg.transform.localScale = new Vector3 (num, num, 1f);
+		m_bg.transform.position = new Vector3 (Mathf.Sin (m_offset * 0.001f) * 1.5f, 0f, 0f);
+		float scale = 1.1f - Mathf.Sin (m_offset * 0.002f) * 0.1f;
+		m_bg.transform.localScale = new Vector3 (scale, scale, 1f);
 		m_offset++;
 		m_scale++;
 	}
