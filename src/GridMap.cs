@@ -550,58 +550,58 @@ public class GridMap : GameScene
 	/// </summary>
 	private void InitCamera ()
 	{
-		if (m_boardRange < 7) {
-			m_boardRange = 7;
+		if (m_boardRange < Const.MIN_GRID_VIEW_NUM) {
+			m_boardRange = Const.MIN_GRID_VIEW_NUM;
 		}
-		else if (m_boardRange > 9) {
-			m_boardRange = 9;
+		else if (m_boardRange > Const.MAX_GRID_VIEW_NUM) {
+			m_boardRange = Const.MAX_GRID_VIEW_NUM;
 		}
 		float width = Screen.width;
 		float height = Screen.height;
 		// 0.5625 is 9/16; wider screens are treated as 9:16 and the viewport is centred and
 		// narrowed.
-		float num = 0.5625f;
-		float num2 = width / height;
-		if (num2 > num) {
-			width = height * num;
+		float maxAspect = 0.5625f;
+		float aspect = width / height;
+		if (aspect > maxAspect) {
+			width = height * maxAspect;
 		}
 		float boardRange = GetBoardRange ();
 		// Viewport share of width, e.g. a 9-cell board gives 9 / 9.4, about 0.957.
-		float num3 = (float)m_boardRange / boardRange;
-		float num4 = num3 * width / height;
-		float num5 = num3 * width / (float)m_boardRange;
+		float viewWidth = m_boardRange / boardRange;
+		float viewHeight = viewWidth * width / height;
+		float cellPixels = viewWidth * width / m_boardRange;
 		// Bottom viewport edge sits 3.6 cell widths above the screen bottom, leaving room for UI
 		// below.
-		float y = num5 * 3.6f / height;
-		if (num2 > num) {
-			num3 *= num / num2;
+		float y = cellPixels * Const.SCREEN_SPAN_B / height;
+		if (aspect > maxAspect) {
+			viewWidth *= maxAspect / aspect;
 		}
 		// Size starts at 1 so the world extent can be measured and scaled to fit the board
 		// exactly.
 		m_cameraGame.orthographicSize = 1f;
-		m_cameraGame.rect = new Rect ((1f - num3) / 2f, y, num3, num4);
+		m_cameraGame.rect = new Rect ((1f - viewWidth) / 2f, y, viewWidth, viewHeight);
 		GetGameWorldScreenSize ();
-		float num6 = m_max.x - m_min.x;
-		float num7 = m_max.y - m_min.y;
-		if (num6 > num7) {
-			num6 = num7;
+		float worldSpan = m_max.x - m_min.x;
+		float worldHeight = m_max.y - m_min.y;
+		if (worldSpan > worldHeight) {
+			worldSpan = worldHeight;
 		}
-		if (num2 > num) {
-			num6 = num7 * num;
+		if (aspect > maxAspect) {
+			worldSpan = worldHeight * maxAspect;
 		}
 		// 1.28 is the world size of one cell; the board plus margin must span the smaller world
 		// dimension.
-		float num8 = boardRange * 1.28f / num6;
-		m_cameraGame.orthographicSize *= num8;
+		float sizeScale = boardRange * Const.GRID_SIZE / worldSpan;
+		m_cameraGame.orthographicSize *= sizeScale;
 		// Re-measure after rescaling; the VFX camera and its offset below depend on the new
 		// extents.
 		GetGameWorldScreenSize ();
-		m_cameraVFX.orthographicSize = 1.28f * boardRange * num7 / num6 / 2f;
-		num3 = (m_max.y - m_min.y) / 1.28f;
-		num5 = (float)m_boardRange * 0.5f;
+		m_cameraVFX.orthographicSize = Const.GRID_SIZE * boardRange * worldHeight / worldSpan / 2f;
+		float screenCells = (m_max.y - m_min.y) / Const.GRID_SIZE;
+		float halfBoard = m_boardRange * 0.5f;
 		// Vertical shift of the VFX camera so its full-screen view lines up with the board
 		// viewport.
-		m_offsetVFX = (num3 * 0.5f - num5 - 3.6f) * 1.28f;
+		m_offsetVFX = (screenCells * 0.5f - halfBoard - Const.SCREEN_SPAN_B) * Const.GRID_SIZE;
 		m_cameraVFX.transform.position = new Vector3 (0f, m_offsetVFX, m_cameraVFX.transform.position.z);
 		m_shadow = 0.1f;
 		SetCameraShadow (m_shadow);
@@ -636,16 +636,15 @@ public class GridMap : GameScene
 	public void SetCameraShadow (float shadow)
 	{
 		Rect rect = m_cameraGame.rect;
-		float num = shadow;
 		// Vertical margin is scaled by the screen aspect so the border looks equally thick in
 		// pixels on both axes.
-		float num2 = num * (float)Screen.width / (float)Screen.height;
-		float num3 = (rect.width + num * 2f) / rect.width;
-		rect.x -= num;
-		rect.y -= num2;
-		rect.width += num * 2f;
-		rect.height += num2 * 2f;
-		m_cameraShadow.orthographicSize = m_cameraGame.orthographicSize * num3;
+		float shadowY = shadow * Screen.width / Screen.height;
+		float sizeScale = (rect.width + shadow * 2f) / rect.width;
+		rect.x -= shadow;
+		rect.y -= shadowY;
+		rect.width += shadow * 2f;
+		rect.height += shadowY * 2f;
+		m_cameraShadow.orthographicSize = m_cameraGame.orthographicSize * sizeScale;
 		m_cameraShadow.rect = rect;
 	}
 
@@ -655,21 +654,21 @@ public class GridMap : GameScene
 	/// </summary>
 	public void FixeCameraPosition ()
 	{
-		float num = ((float)m_offsetPos.x + (float)m_boardRange * 0.5f) * 1.28f;
-		float num2 = 0f - ((float)m_offsetPos.y + (float)m_boardRange * 0.5f) * 1.28f;
+		float x = (m_offsetPos.x + m_boardRange * 0.5f) * Const.GRID_SIZE;
+		float y = 0f - (m_offsetPos.y + m_boardRange * 0.5f) * Const.GRID_SIZE;
 		// Cell objects are centred on their origin, so half a cell (0.64) shifts to the board
 		// corner.
-		num -= 0.64f;
-		num2 += 0.64f;
-		num += m_scrollX;
-		num2 += m_scrollY;
-		m_cameraGame.transform.position = new Vector3 (num, num2, m_cameraGame.transform.position.z);
+		x -= 0.64f;
+		y += 0.64f;
+		x += m_scrollX;
+		y += m_scrollY;
+		m_cameraGame.transform.position = new Vector3 (x, y, m_cameraGame.transform.position.z);
 		m_cameraShadow.transform.position = m_cameraGame.transform.position;
-		m_cameraVFX.transform.position = new Vector3 (num, num2 + m_offsetVFX, m_cameraGame.transform.position.z);
+		m_cameraVFX.transform.position = new Vector3 (x, y + m_offsetVFX, m_cameraGame.transform.position.z);
 		m_cameraWater.transform.position = m_cameraGame.transform.position;
 		// Walks all 36x36 map cells, not only the view, so cells leaving the view are hidden too.
-		for (int i = 0; i < 36; i++) {
-			for (int j = 0; j < 36; j++) {
+		for (int i = 0; i < Const.MAX_GRID_NUM; i++) {
+			for (int j = 0; j < Const.MAX_GRID_NUM; j++) {
 				GridPosMap pos;
 				pos.x = j;
 				pos.y = i;
@@ -677,10 +676,10 @@ public class GridMap : GameScene
 				if (posData == null) {
 					continue;
 				}
-				GameObject gameObject = posData.m_grid;
-				if (!(gameObject == null)) {
-					GridPosView pos2 = GridPosMapToView (pos);
-					gameObject.transform.GetChild (0).gameObject.SetActive (IsGridPosValid (pos2));
+				GameObject grid = posData.m_grid;
+				if (!(grid == null)) {
+					GridPosView viewPos = GridPosMapToView (pos);
+					grid.transform.GetChild (0).gameObject.SetActive (IsGridPosValid (viewPos));
 				}
 			}
 		}
@@ -697,12 +696,12 @@ public class GridMap : GameScene
 		x += 0.64f;
 		y -= 0.64f;
 		y = (0f - y);
-		GridPosMap pos2 = default(GridPosMap);
+		GridPosMap mapPos = default(GridPosMap);
 		// Casting truncates toward zero, so points just left of or above the board can still land
 		// in column or row 0.
-		pos2.x = (int)(x / 1.28f);
-		pos2.y = (int)(y / 1.28f);
-		pos = GridPosMapToView (pos2);
+		mapPos.x = (int)(x / Const.GRID_SIZE);
+		mapPos.y = (int)(y / Const.GRID_SIZE);
+		pos = GridPosMapToView (mapPos);
 		return IsGridPosValid (pos);
 	}
 
@@ -713,15 +712,15 @@ public class GridMap : GameScene
 
 	public bool ScreenToGridView (float x, float y, out GridPosView pos)
 	{
-		Vector3 vector = m_cameraGame.ScreenToWorldPoint (new Vector3 (x, y));
-		return GameWorldToGridView (vector.x, vector.y, out pos);
+		Vector3 worldPos = m_cameraGame.ScreenToWorldPoint (new Vector3 (x, y));
+		return GameWorldToGridView (worldPos.x, worldPos.y, out pos);
 	}
 
 	public void GridToScreen (GridPosMap pos, out float x, out float y)
 	{
-		Vector3 vector = m_cameraGame.WorldToScreenPoint (new Vector3 ((float)pos.x * 1.28f, (float)(-pos.y) * 1.28f));
-		x = vector.x;
-		y = vector.y;
+		Vector3 screenPos = m_cameraGame.WorldToScreenPoint (new Vector3 (pos.x * Const.GRID_SIZE, -pos.y * Const.GRID_SIZE));
+		x = screenPos.x;
+		y = screenPos.y;
 	}
 
 	private void GetGameWorldScreenSize ()
@@ -732,7 +731,7 @@ public class GridMap : GameScene
 
 	private float GetBoardRange ()
 	{
-		return 0.4f + (float)m_boardRange;
+		return Const.SCREEN_SPAN + m_boardRange;
 	}
 
 	private bool DetectSweetChance ()
