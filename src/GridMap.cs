@@ -749,9 +749,9 @@ public class GridMap : GameScene
 	/// </summary>
 	public int FindRandomChessSubType ()
 	{
-		bool[] array = new bool[6];
-		for (int num = 0; num < 6; num++) {
-			array [num] = false;
+		bool[] onBoard = new bool[Const.BASIC_CHESS_NUM];
+		for (int c = 0; c < Const.BASIC_CHESS_NUM; c++) {
+			onBoard [c] = false;
 		}
 		for (int i = 0; i < m_boardRange; i++) {
 			for (int j = 0; j < m_boardRange; j++) {
@@ -759,23 +759,23 @@ public class GridMap : GameScene
 				pos.x = j;
 				pos.y = i;
 				Chess posChess = GetPosChess (pos);
-				if ((bool)posChess && posChess.m_type == StuffType.chess) {
+				if (posChess && posChess.m_type == StuffType.chess) {
 					int subType = posChess.GetSubType ();
-					if (subType >= 1 && subType <= 6) {
-						array [subType - 1] = true;
+					if (subType >= 1 && subType <= Const.BASIC_CHESS_NUM) {
+						onBoard [subType - 1] = true;
 					}
 				}
 			}
 		}
-		int num2 = UnityEngine.Random.Range (0, 6);
-		for (int num3 = 0; num3 < 6; num3++) {
-			if (num2 >= 6) {
-				num2 = 0;
+		int index = UnityEngine.Random.Range (0, Const.BASIC_CHESS_NUM);
+		for (int tried = 0; tried < Const.BASIC_CHESS_NUM; tried++) {
+			if (index >= Const.BASIC_CHESS_NUM) {
+				index = 0;
 			}
-			if (array [num2]) {
-				return num2 + 1;
+			if (onBoard [index]) {
+				return index + 1;
 			}
-			num2++;
+			index++;
 		}
 		return -1;
 	}
@@ -794,7 +794,7 @@ public class GridMap : GameScene
 				pos.x = j;
 				pos.y = i;
 				Chess posChess = GetPosChess (pos);
-				if ((bool)posChess && posChess.m_type == StuffType.chess && posChess.GetSubType () == subType) {
+				if (posChess && posChess.m_type == StuffType.chess && posChess.GetSubType () == subType) {
 					pos_array [result].x = pos.x;
 					pos_array [result].y = pos.y;
 					result++;
@@ -817,13 +817,13 @@ public class GridMap : GameScene
 				pos.x = j;
 				pos.y = i;
 				GridData posData = GetPosData (pos);
-				if (posData != null && posData.m_enable && posData.GetStuff (2) == null) {
+				if (posData != null && posData.m_enable && posData.GetStuff (Const.LAYER_CHESS) == null) {
 					pos_array [result].x = pos.x;
 					pos_array [result].y = pos.y;
 					result++;
 				} else {
 					Chess posChess = GetPosChess (pos);
-					if ((bool)posChess && posChess.m_type == StuffType.chess && !posChess.IsSweetChess () && posChess.CanDrag ()) {
+					if (posChess && posChess.m_type == StuffType.chess && !posChess.IsSweetChess () && posChess.CanDrag ()) {
 						pos_array [result].x = pos.x;
 						pos_array [result].y = pos.y;
 						result++;
