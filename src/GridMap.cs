@@ -868,76 +868,75 @@ public class GridMap : GameScene
 	{
 		GridPosView nextPos = GetNextPos (pos, dir);
 		Chess posChess = GetPosChess (pos);
-		Chess posChess2 = GetPosChess (nextPos);
-		if (!posChess || !posChess2) {
+		Chess nextChess = GetPosChess (nextPos);
+		if (!posChess || !nextChess) {
 			return;
 		}
 		m_exchangeGhost = false;
 		// Both pieces must be idle; a swipe during animation is ignored.
-		if (!posChess.IsReadyToDrag () || !posChess2.IsReadyToDrag ()) {
+		if (!posChess.IsReadyToDrag () || !nextChess.IsReadyToDrag ()) {
 			return;
 		}
-		bool flag = false;
+		bool inGrass = false;
 		// Ghost combos spread grass when either side stands on grass.
-		if (posChess.IsGhostChess () || posChess2.IsGhostChess ()) {
-			flag = (posChess.InGRASS () || posChess2.InGRASS ());
+		if (posChess.IsGhostChess () || nextChess.IsGhostChess ()) {
+			inGrass = (posChess.InGRASS () || nextChess.InGRASS ());
 			backUp = false;
 			m_exchangeGhost = true;
 			CostStep ();
 			// Two ghosts pair up; a ghost with a normal piece takes that piece's colour and fires.
-			if (posChess.IsGhostChess () && posChess2.IsGhostChess ()) {
+			if (posChess.IsGhostChess () && nextChess.IsGhostChess ()) {
 				posChess.TriggerEffectAfterMove ();
-				((ChessGhost)posChess).SetCompany ((ChessGhost)posChess2);
+				((ChessGhost)posChess).SetCompany ((ChessGhost)nextChess);
 			}
 			else {
 				// Freeze falling and matching while the ghost effect plays, so the board does not
 				// refill underneath it.
 				HoldUpDown (3);
 				HoldSweet ();
-				Chess chess;
-				Chess chess2;
-				if (posChess2.IsGhostChess ()) {
-					chess = posChess2;
-					chess2 = posChess;
+				Chess ghost;
+				Chess other;
+				if (nextChess.IsGhostChess ()) {
+					ghost = nextChess;
+					other = posChess;
 				}
 				else {
-					chess = posChess;
-					chess2 = posChess2;
+					ghost = posChess;
+					other = nextChess;
 				}
-				chess.SetSubType (chess2.GetSubType ());
-				chess.TriggerEffectAfterMove ();
-				if (chess2.IsSweetChess ()) {
-					ChessGhost obj = (ChessGhost)chess;
-					obj.EffectWithGlasses (((ChessBasic)chess2).GetGlasses ());
+				ghost.SetSubType (other.GetSubType ());
+				ghost.TriggerEffectAfterMove ();
+				if (other.IsSweetChess ()) {
+					((ChessGhost)ghost).EffectWithGlasses (((ChessBasic)other).GetGlasses ());
 				}
 			}
 		}
-		else if (posChess.IsSweetChess () && posChess2.IsSweetChess ()) {
-			flag = (posChess.InGRASS () || posChess2.InGRASS ());
+		else if (posChess.IsSweetChess () && nextChess.IsSweetChess ()) {
+			inGrass = (posChess.InGRASS () || nextChess.InGRASS ());
 			CostStep ();
 			backUp = false;
 			posChess.TriggerEffectAfterMove ();
-			posChess.SetSweetCompany (posChess2);
+			posChess.SetSweetCompany (nextChess);
 		}
-		if (flag) {
+		if (inGrass) {
 			posChess.BringGrass ();
-			posChess2.BringGrass ();
+			nextChess.BringGrass ();
 		}
 		if (backUp) {
 			// Undoable swaps animate over 5 frames, committed ones over 8.
-			posChess.SetMove (dir, 5, 1f);
-			posChess2.SetMove (GetMirrorDir (dir), 5, 1f);
+			posChess.SetMove (dir, Const.CHESS_EXCHANGE, 1f);
+			nextChess.SetMove (GetMirrorDir (dir), Const.CHESS_EXCHANGE, 1f);
 		}
 		else {
-			posChess.SetMove (dir, 8, 1f);
-			posChess2.SetMove (GetMirrorDir (dir), 8, 1f);
+			posChess.SetMove (dir, Const.CHESS_UNEXCHANGE, 1f);
+			nextChess.SetMove (GetMirrorDir (dir), Const.CHESS_UNEXCHANGE, 1f);
 		}
-		GridPosMap pos2 = GridPosViewToMap (pos);
-		GridPosMap pos3 = GridPosViewToMap (nextPos);
+		GridPosMap mapPos = GridPosViewToMap (pos);
+		GridPosMap nextMapPos = GridPosViewToMap (nextPos);
 		// Grid ownership is swapped right away so the analyzer below sees the new layout even
 		// while the pieces animate.
-		m_grids [pos2.x, pos2.y].SetStuff (2, posChess2);
-		m_grids [pos3.x, pos3.y].SetStuff (2, posChess);
+		m_grids [mapPos.x, mapPos.y].SetStuff (Const.LAYER_CHESS, nextChess);
+		m_grids [nextMapPos.x, nextMapPos.y].SetStuff (Const.LAYER_CHESS, posChess);
 		if (backUp) {
 			if (m_sweetAnalyzer == null) {
 				m_sweetAnalyzer = new SweetAnalyzer ();
@@ -978,10 +977,10 @@ public class GridMap : GameScene
 
 	private bool StopByFence (GridPosView pos, GridDir dir)
 	{
-		Fence stopByFence = GetStopByFence (pos, dir);
-		if (stopByFence != null) {
+		Fence fence = GetStopByFence (pos, dir);
+		if (fence != null) {
 			m_audioFence.Play ();
-			stopByFence.SetShake (UnityEngine.Random.Range (140, 150));
+			fence.SetShake (UnityEngine.Random.Range (140, 150));
 			return true;
 		}
 		return false;
