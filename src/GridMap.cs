@@ -1171,9 +1171,9 @@ public class GridMap : GameScene
 	private void InitScore ()
 	{
 		if (m_gameStarVal == null) {
-			m_gameStarVal = new int[3];
+			m_gameStarVal = new int[Const.GAME_STAR_NUM];
 		}
-		for (int i = 0; i < 3; i++) {
+		for (int i = 0; i < Const.GAME_STAR_NUM; i++) {
 			m_gameStarVal [i] = 0;
 		}
 		m_gameStar = 0;
@@ -1200,7 +1200,7 @@ public class GridMap : GameScene
 			}
 		}
 		// At most one star is gained per frame, checked against the shown score, not the real one.
-		if (m_gameStar < 3 && m_scoreDis >= m_gameStarVal [m_gameStar]) {
+		if (m_gameStar < Const.GAME_STAR_NUM && m_scoreDis >= m_gameStarVal [m_gameStar]) {
 			m_gameStar++;
 			UnityEngine.Debug.Log ("分数破星了");
 		}
@@ -1212,29 +1212,29 @@ public class GridMap : GameScene
 	/// </summary>
 	public float GetScoreProgress ()
 	{
-		if (m_gameStar >= 3) {
+		if (m_gameStar >= Const.GAME_STAR_NUM) {
 			return 1;
 		}
-		float num = 0f;
+		float lower = 0f;
 		for (int i = 0; i <= m_gameStar; i++) {
 			if (m_scoreDis < m_gameStarVal [i]) {
 				// Guards against non-rising thresholds, which would divide by zero or a negative
 				// span.
-				if ((float)m_gameStarVal [i] <= num) {
+				if (m_gameStarVal [i] <= lower) {
 					return 0f;
 				}
-				num = ((float)m_scoreDis - num) / ((float)m_gameStarVal [i] - num);
-				num /= 3f;
-				return num + (float)i / 3f;
+				float share = (m_scoreDis - lower) / (m_gameStarVal [i] - lower);
+				share /= Const.GAME_STAR_NUM;
+				return share + (float)i / Const.GAME_STAR_NUM;
 			}
-			num = m_gameStarVal [i];
+			lower = m_gameStarVal [i];
 		}
 		return 0f;
 	}
 
 	public int GetStarVal (int index)
 	{
-		if (index >= 0 && index < 3) {
+		if (index >= 0 && index < Const.GAME_STAR_NUM) {
 			return m_gameStarVal [index];
 		}
 		return 0;
@@ -1268,15 +1268,14 @@ public class GridMap : GameScene
 
 	private void ParseGAME_STAR (string param)
 	{
-		string[] array = param.Split (',');
-		int num = array.Length;
-		if (num < 3) {
+		string[] values = param.Split (',');
+		if (values.Length < Const.GAME_STAR_NUM) {
 			UnityEngine.Debug.Log (ValvanixGlobal.debug_line + "[GAME] STAR DATA ERROR");
 			return;
 		}
-		for (int i = 0; i < 3; i++) {
+		for (int i = 0; i < Const.GAME_STAR_NUM; i++) {
 			// TryParse writes 0 into the failing entry and later entries keep their old values.
-			if (!int.TryParse (array [i], out m_gameStarVal [i])) {
+			if (!int.TryParse (values [i], out m_gameStarVal [i])) {
 				UnityEngine.Debug.Log (ValvanixGlobal.debug_line + "[GAME] STAR DATA ERROR");
 				break;
 			}
@@ -1305,16 +1304,16 @@ public class GridMap : GameScene
 		if (m_goalDelay > 0) {
 			m_goalDelay--;
 			if (m_goalDelay == 0) {
-				bool flag = true;
+				bool mainGoalsMet = true;
 				for (int i = 0; i < m_goalNum; i++) {
 					m_goals [i].DoCheck ();
 					if (m_goals [i].m_main && !m_goals [i].IsOK ()) {
-						flag = false;
+						mainGoalsMet = false;
 					}
 				}
 				// A win also needs at least one star; with all main goals met but no star the
 				// level is not won here.
-				if (flag && m_gameStar > 0) {
+				if (mainGoalsMet && m_gameStar > 0) {
 					SaveGameMemory ();
 					m_gameWin = true;
 					m_ui.GameWin ();
@@ -1342,7 +1341,7 @@ public class GridMap : GameScene
 	{
 		AddNameCount (stuff.GetName ());
 		AddNameCountAlias (stuff.GetName ());
-		m_goalDelay = 45;
+		m_goalDelay = Const.GOAL_DELAY;
 	}
 
 	public void AddNameCount (string name)
@@ -1357,7 +1356,7 @@ public class GridMap : GameScene
 			}
 		}
 		// Up to 256 distinct names are tracked; later new names are silently dropped.
-		if (m_nameStNum < 256) {
+		if (m_nameStNum < Const.MAX_NAMEBUF_NUM) {
 			m_nameStuff [m_nameStNum] = name;
 			m_nameCount [m_nameStNum++] = 1;
 		}
