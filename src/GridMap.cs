@@ -1481,8 +1481,8 @@ public class GridMap : GameScene
 			SkipScrolling ();
 		}
 		else if (!m_ui.UpdateInput (x, y) && m_shuffleState <= 0 && m_gameStep > 0 && m_holdInput <= 0 && m_UpDownDelay <= 0 && m_sweetDelay <= 0) {
-			GridPosView touchGrid = m_touchGrid;
-			Chess focusChess = m_focusChess;
+			GridPosView lastTouchGrid = m_touchGrid;
+			Chess lastFocusChess = m_focusChess;
 			if (ScreenToGridView (x, y, out m_touchGrid)) {
 				if (m_ui.IsFocused ()) {
 					m_ui.ClickGrid (m_touchGrid);
@@ -1492,23 +1492,23 @@ public class GridMap : GameScene
 					CancelFocusChess ();
 					// A tap next to the focused chess swaps them in the tap's direction; any other
 					// tap just moves the focus.
-					if (touchGrid.x == m_touchGrid.x) {
-						if (touchGrid.y - 1 == m_touchGrid.y) {
-							TryExchangeChess (touchGrid, GridDir.up);
+					if (lastTouchGrid.x == m_touchGrid.x) {
+						if (lastTouchGrid.y - 1 == m_touchGrid.y) {
+							TryExchangeChess (lastTouchGrid, GridDir.up);
 							return;
 						}
-						if (touchGrid.y + 1 == m_touchGrid.y) {
-							TryExchangeChess (touchGrid, GridDir.down);
+						if (lastTouchGrid.y + 1 == m_touchGrid.y) {
+							TryExchangeChess (lastTouchGrid, GridDir.down);
 							return;
 						}
 					}
-					else if (touchGrid.y == m_touchGrid.y) {
-						if (touchGrid.x - 1 == m_touchGrid.x) {
-							TryExchangeChess (touchGrid, GridDir.left);
+					else if (lastTouchGrid.y == m_touchGrid.y) {
+						if (lastTouchGrid.x - 1 == m_touchGrid.x) {
+							TryExchangeChess (lastTouchGrid, GridDir.left);
 							return;
 						}
-						if (touchGrid.x + 1 == m_touchGrid.x) {
-							TryExchangeChess (touchGrid, GridDir.right);
+						if (lastTouchGrid.x + 1 == m_touchGrid.x) {
+							TryExchangeChess (lastTouchGrid, GridDir.right);
 							return;
 						}
 					}
@@ -1529,7 +1529,7 @@ public class GridMap : GameScene
 							break;
 						}
 						// Tapping the same chess twice shakes it.
-						if (focusChess == m_focusChess) {
+						if (lastFocusChess == m_focusChess) {
 							m_focusChess.SetShake (UnityEngine.Random.Range (200, 220));
 						}
 						m_focusChess.SetFocus (true);
@@ -1548,24 +1548,24 @@ public class GridMap : GameScene
 	/// </summary>
 	private void ChessTouchMove (float x, float y, int fingerID)
 	{
-		float num = x - m_touchPos.x;
+		float dx = x - m_touchPos.x;
 		// Screen y grows upward, so this is positive when dragging down.
-		float num2 = m_touchPos.y - y;
-		float num3 = Screen.width / (m_boardRange * 2);
-		float num4 = Mathf.Abs (num);
-		float num5 = Mathf.Abs (num2);
+		float dy = m_touchPos.y - y;
+		float halfCell = Screen.width / (m_boardRange * 2);
+		float absDx = Mathf.Abs (dx);
+		float absDy = Mathf.Abs (dy);
 		// Dragging straight by a swipe does not check fences, unlike tap swaps through
 		// TryExchangeChess.
-		if (!(!(num4 > num3) && !(num5 > num3))) {
-			if (num4 > num5) {
-				if (num > 0f) {
+		if (!(!(absDx > halfCell) && !(absDy > halfCell))) {
+			if (absDx > absDy) {
+				if (dx > 0f) {
 					ExchangeChess (m_touchGrid, GridDir.right, backUp: true);
 				}
 				else {
 					ExchangeChess (m_touchGrid, GridDir.left, backUp: true);
 				}
 			}
-			else if (num2 > 0f) {
+			else if (dy > 0f) {
 				ExchangeChess (m_touchGrid, GridDir.down, backUp: true);
 			}
 			else {
