@@ -1670,10 +1670,10 @@ public class GridMap : GameScene
 		m_state = MapParseState.init;
 		m_inRem = false;
 		if (m_grids == null) {
-			m_grids = new GridData[36, 36];
+			m_grids = new GridData[Const.MAX_GRID_NUM, Const.MAX_GRID_NUM];
 		}
-		for (int i = 0; i < 36; i++) {
-			for (int j = 0; j < 36; j++) {
+		for (int i = 0; i < Const.MAX_GRID_NUM; i++) {
+			for (int j = 0; j < Const.MAX_GRID_NUM; j++) {
 				m_grids [j, i] = new GridData ();
 				m_grids [j, i].Init (this, j, i);
 			}
@@ -1685,7 +1685,7 @@ public class GridMap : GameScene
 		if (m_actions == null) {
 			// Capacities: 16 actions, 16 goals, 32 kitties, 54 portals, 54 spawns; ChangeState
 			// does not check them.
-			m_actions = new ValvanixAction[16];
+			m_actions = new ValvanixAction[Const.MAX_ACTION_NUM];
 		}
 		m_actionParse.Init ();
 		m_goalNum = 0;
@@ -1693,7 +1693,7 @@ public class GridMap : GameScene
 			m_goalParse = new GoalParse ();
 		}
 		if (m_goals == null) {
-			m_goals = new GameGoal[16];
+			m_goals = new GameGoal[Const.MAX_GOAL_NUM];
 		}
 		m_goalParse.Init ();
 		m_kittyNum = 0;
@@ -1701,7 +1701,7 @@ public class GridMap : GameScene
 			m_kittyParse = new KittyParse ();
 		}
 		if (m_kittys == null) {
-			m_kittys = new GameKitty[32];
+			m_kittys = new GameKitty[Const.MAX_KITTY_NUM];
 		}
 		m_kittyParse.Init ();
 		if (m_laserParse == null) {
@@ -1713,7 +1713,7 @@ public class GridMap : GameScene
 			m_portalParse = new PortalParse ();
 		}
 		if (m_portals == null) {
-			m_portals = new Portal[54];
+			m_portals = new Portal[Const.MAX_PORTAL_NUM];
 		}
 		m_portalParse.Init ();
 		m_spawnNum = 0;
@@ -1721,7 +1721,7 @@ public class GridMap : GameScene
 			m_spawnParse = new SpawnParse ();
 		}
 		if (m_spawns == null) {
-			m_spawns = new Spawn[54];
+			m_spawns = new Spawn[Const.MAX_SPAWN_NUM];
 		}
 		m_spawnParse.Init ();
 		if (m_viewParse == null) {
@@ -1730,10 +1730,10 @@ public class GridMap : GameScene
 		m_viewParse.Init ();
 		m_nameStNum = 0;
 		if (m_nameStuff == null) {
-			m_nameStuff = new string[256];
+			m_nameStuff = new string[Const.MAX_NAMEBUF_NUM];
 		}
 		if (m_nameCount == null) {
-			m_nameCount = new int[256];
+			m_nameCount = new int[Const.MAX_NAMEBUF_NUM];
 		}
 	}
 
@@ -1745,10 +1745,10 @@ public class GridMap : GameScene
 
 	private void ParseLines (string[] lines)
 	{
-		int num = 0;
-		foreach (string text in lines) {
-			ValvanixGlobal.debug_line = "LINE " + string.Format ("{0:D3}", num++ + 1) + " |-> ";
-			ParseLine (text);
+		int lineNum = 0;
+		foreach (string line in lines) {
+			ValvanixGlobal.debug_line = "LINE " + string.Format ("{0:D3}", lineNum++ + 1) + " |-> ";
+			ParseLine (line);
 			if (m_state == MapParseState.end) {
 				break;
 			}
@@ -1762,9 +1762,9 @@ public class GridMap : GameScene
 	private void ParseLine (string line)
 	{
 		if (m_inRem) {
-			int num = line.IndexOf ("*/");
-			if (num >= 0) {
-				line = line.Remove (0, num + 2);
+			int commentEnd = line.IndexOf ("*/");
+			if (commentEnd >= 0) {
+				line = line.Remove (0, commentEnd + 2);
 				m_inRem = false;
 			}
 			else {
@@ -1774,20 +1774,20 @@ public class GridMap : GameScene
 		else {
 			// Only the first '/' on a line is checked; a lone '/' not starting a comment stops the
 			// scan.
-			int num2 = line.IndexOf ('/');
-			if (num2 >= 0 && num2 < line.Length - 1) {
-				switch (line [num2 + 1]) {
+			int slash = line.IndexOf ('/');
+			if (slash >= 0 && slash < line.Length - 1) {
+				switch (line [slash + 1]) {
 				case '/':
-					line = line.Remove (num2);
+					line = line.Remove (slash);
 					break;
 				case '*': {
-					int num3 = line.IndexOf ("*/");
-					if (num3 > num2 + 1) {
-						line = line.Remove (num2, num3 - num2 + 2);
+					int commentEnd = line.IndexOf ("*/");
+					if (commentEnd > slash + 1) {
+						line = line.Remove (slash, commentEnd - slash + 2);
 						m_inRem = false;
 					}
 					else {
-						line = line.Remove (num2);
+						line = line.Remove (slash);
 						m_inRem = true;
 					}
 					break;
@@ -1941,23 +1941,23 @@ public class GridMap : GameScene
 	private void ParseLineGAME (string line)
 	{
 		// Key=value pair; the value is upper-cased with the key.
-		int num = line.IndexOf ('=');
-		if (num > 0) {
+		int equals = line.IndexOf ('=');
+		if (equals > 0) {
 			line = line.ToUpper ();
-			string value = line.Remove (num);
-			string value2 = line.Remove (0, num + 1);
+			string key = line.Remove (equals);
+			string value = line.Remove (0, equals + 1);
+			key = key.Trim ();
 			value = value.Trim ();
-			value2 = value2.Trim ();
-			if (!string.IsNullOrEmpty (value2)) {
-				switch (value) {
+			if (!string.IsNullOrEmpty (value)) {
+				switch (key) {
 				case "STEP":
-					ParseGAME_STEP (value2);
+					ParseGAME_STEP (value);
 					return;
 				case "STAR":
-					ParseGAME_STAR (value2);
+					ParseGAME_STAR (value);
 					return;
 				case "WATER":
-					ParseGAME_WATER (value2);
+					ParseGAME_WATER (value);
 					return;
 				}
 			}
@@ -1976,66 +1976,63 @@ public class GridMap : GameScene
 	/// </summary>
 	private void ParseLineMAP (string line)
 	{
-		if (m_column >= 36) {
+		if (m_column >= Const.MAX_GRID_NUM) {
 			UnityEngine.Debug.Log (ValvanixGlobal.debug_line + "TOO MANY DATA Y");
 			return;
 		}
-		string[] array = line.Split (',');
-		int num = 0;
-		string[] array2 = array;
-		foreach (string value in array2) {
-			if (num >= 36) {
+		string[] cells = line.Split (',');
+		int x = 0;
+		foreach (string value in cells) {
+			if (x >= Const.MAX_GRID_NUM) {
 				UnityEngine.Debug.Log (ValvanixGlobal.debug_line + "TOO MANY DATA X");
 				continue;
 			}
 			GridPosMap pos;
-			pos.x = num;
+			pos.x = x;
 			pos.y = m_column;
-			m_grids [num++, m_column].ParseTextMAP (pos, value);
+			m_grids [x++, m_column].ParseTextMAP (pos, value);
 		}
 		m_column++;
 	}
 
 	private void ParseLineICE (string line)
 	{
-		if (m_column >= 36) {
+		if (m_column >= Const.MAX_GRID_NUM) {
 			UnityEngine.Debug.Log (ValvanixGlobal.debug_line + "TOO MANY DATA Y");
 			return;
 		}
-		string[] array = line.Split (',');
-		int num = 0;
-		string[] array2 = array;
-		foreach (string text in array2) {
-			if (num >= 36) {
+		string[] cells = line.Split (',');
+		int x = 0;
+		foreach (string text in cells) {
+			if (x >= Const.MAX_GRID_NUM) {
 				UnityEngine.Debug.Log (ValvanixGlobal.debug_line + "TOO MANY DATA X");
 				continue;
 			}
 			GridPosMap pos;
-			pos.x = num;
+			pos.x = x;
 			pos.y = m_column;
-			m_grids [num++, m_column].ParseText (pos, text);
+			m_grids [x++, m_column].ParseText (pos, text);
 		}
 		m_column++;
 	}
 
 	private void ParseLineMISC (string line)
 	{
-		if (m_column >= 36) {
+		if (m_column >= Const.MAX_GRID_NUM) {
 			UnityEngine.Debug.Log (ValvanixGlobal.debug_line + "TOO MANY DATA Y");
 			return;
 		}
-		string[] array = line.Split (',');
-		int num = 0;
-		string[] array2 = array;
-		foreach (string text in array2) {
-			if (num >= 36) {
+		string[] cells = line.Split (',');
+		int x = 0;
+		foreach (string text in cells) {
+			if (x >= Const.MAX_GRID_NUM) {
 				UnityEngine.Debug.Log (ValvanixGlobal.debug_line + "TOO MANY DATA X");
 				continue;
 			}
 			GridPosMap pos;
-			pos.x = num;
+			pos.x = x;
 			pos.y = m_column;
-			m_grids [num++, m_column].ParseText (pos, text);
+			m_grids [x++, m_column].ParseText (pos, text);
 		}
 		m_column++;
 	}
