@@ -2042,8 +2042,8 @@ public class GridMap : GameScene
 	/// </summary>
 	public bool IsGridPosValid (GridPosMap pos)
 	{
-		if (pos.x >= 0 && pos.x < 36 && pos.y >= 0) {
-			return pos.y < 36;
+		if (pos.x >= 0 && pos.x < Const.MAX_GRID_NUM && pos.y >= 0) {
+			return pos.y < Const.MAX_GRID_NUM;
 		}
 		return false;
 	}
@@ -2074,8 +2074,8 @@ public class GridMap : GameScene
 
 	public bool IsGridEmpty (int layer, GridPosView pos)
 	{
-		GridPosMap pos2 = GridPosViewToMap (pos);
-		return IsGridEmpty (layer, pos2);
+		GridPosMap mapPos = GridPosViewToMap (pos);
+		return IsGridEmpty (layer, mapPos);
 	}
 
 	public bool CanMoveDown (int layer, GridPosView pos)
@@ -2132,8 +2132,8 @@ public class GridMap : GameScene
 
 	public bool IsGridEven (GridPosView pos)
 	{
-		GridPosMap pos2 = GridPosViewToMap (pos);
-		return IsGridEven (pos2);
+		GridPosMap mapPos = GridPosViewToMap (pos);
+		return IsGridEven (mapPos);
 	}
 
 	public bool IsGridInJail (GridPosView pos)
@@ -2205,8 +2205,8 @@ public class GridMap : GameScene
 	public GridData GetPosData (GridPosView pos)
 	{
 		if (IsGridPosValid (pos)) {
-			GridPosMap pos2 = GridPosViewToMap (pos);
-			return GetPosData (pos2);
+			GridPosMap mapPos = GridPosViewToMap (pos);
+			return GetPosData (mapPos);
 		}
 		return null;
 	}
@@ -2214,7 +2214,7 @@ public class GridMap : GameScene
 	public Chess GetPosChess (GridPosMap pos)
 	{
 		if (IsGridPosValid (pos) && m_grids != null) {
-			Stuff stuff = m_grids [pos.x, pos.y].GetStuff (2);
+			Stuff stuff = m_grids [pos.x, pos.y].GetStuff (Const.LAYER_CHESS);
 			if ((bool)stuff) {
 				return stuff.GetComponent<Chess> ();
 			}
@@ -2225,8 +2225,8 @@ public class GridMap : GameScene
 	public Chess GetPosChess (GridPosView pos)
 	{
 		if (IsGridPosValid (pos)) {
-			GridPosMap pos2 = GridPosViewToMap (pos);
-			return GetPosChess (pos2);
+			GridPosMap mapPos = GridPosViewToMap (pos);
+			return GetPosChess (mapPos);
 		}
 		return null;
 	}
@@ -2250,8 +2250,8 @@ public class GridMap : GameScene
 
 	public Stuff GetPosStuff (int layer, GridPosView pos)
 	{
-		GridPosMap pos2 = GridPosViewToMap (pos);
-		return GetPosStuff (layer, pos2);
+		GridPosMap mapPos = GridPosViewToMap (pos);
+		return GetPosStuff (layer, mapPos);
 	}
 
 	public int GetPlayerStep ()
@@ -2266,17 +2266,17 @@ public class GridMap : GameScene
 	private void InitPortalBuffer ()
 	{
 		if (m_gridsTemp == null) {
-			m_gridsTemp = new GridData[36, 36];
-			for (int i = 0; i < 36; i++) {
-				for (int j = 0; j < 36; j++) {
+			m_gridsTemp = new GridData[Const.MAX_GRID_NUM, Const.MAX_GRID_NUM];
+			for (int i = 0; i < Const.MAX_GRID_NUM; i++) {
+				for (int j = 0; j < Const.MAX_GRID_NUM; j++) {
 					m_gridsTemp [j, i] = new GridData ();
 					m_gridsTemp [j, i].Init (this, j, i);
 				}
 			}
 			return;
 		}
-		for (int k = 0; k < 36; k++) {
-			for (int l = 0; l < 36; l++) {
+		for (int k = 0; k < Const.MAX_GRID_NUM; k++) {
+			for (int l = 0; l < Const.MAX_GRID_NUM; l++) {
 				m_gridsTemp [l, k].m_enable = false;
 			}
 		}
@@ -2286,9 +2286,9 @@ public class GridMap : GameScene
 	{
 		GridPosMap posIN = portal.GetPosIN ();
 		GridPosMap posOUT = portal.GetPosOUT ();
-		GridPosView pos = GridPosMapToView (posIN);
-		GridPosView pos2 = GridPosMapToView (posOUT);
-		if (IsGridPosValid (pos) && IsGridPosValid (pos2)) {
+		GridPosView viewIN = GridPosMapToView (posIN);
+		GridPosView viewOUT = GridPosMapToView (posOUT);
+		if (IsGridPosValid (viewIN) && IsGridPosValid (viewOUT)) {
 			// Entry cell is copied into the buffer at the exit, then cleared.
 			m_gridsTemp [posOUT.x, posOUT.y].BufferStuffsFrom (m_grids [posIN.x, posIN.y]);
 			m_grids [posIN.x, posIN.y].PortalStuffs (portal);
@@ -2298,17 +2298,17 @@ public class GridMap : GameScene
 
 	private void PickConveyorBeltData (GridPosView pos)
 	{
-		GridPosMap pos2 = GridPosViewToMap (pos);
-		if (IsGridPosValid (pos2)) {
-			ConveyorBelt conveyorBelt = m_grids [pos2.x, pos2.y].GetConveyorBelt ();
+		GridPosMap mapPos = GridPosViewToMap (pos);
+		if (IsGridPosValid (mapPos)) {
+			ConveyorBelt conveyorBelt = m_grids [mapPos.x, mapPos.y].GetConveyorBelt ();
 			if ((bool)conveyorBelt) {
 				conveyorBelt.Go ();
-				GridPosMap nextPos = GetNextPos (pos2, conveyorBelt.m_beltDir);
+				GridPosMap nextPos = GetNextPos (mapPos, conveyorBelt.m_beltDir);
 				// A belt moves its cell only onto another belt cell.
 				if (IsGridPosValid (nextPos) && m_grids [nextPos.x, nextPos.y].GetConveyorBelt () != null) {
-					m_gridsTemp [nextPos.x, nextPos.y].BufferStuffsFrom (m_grids [pos2.x, pos2.y]);
-					m_grids [pos2.x, pos2.y].MoveStuffs (conveyorBelt.m_beltDir);
-					m_grids [pos2.x, pos2.y].ClearStuffs ();
+					m_gridsTemp [nextPos.x, nextPos.y].BufferStuffsFrom (m_grids [mapPos.x, mapPos.y]);
+					m_grids [mapPos.x, mapPos.y].MoveStuffs (conveyorBelt.m_beltDir);
+					m_grids [mapPos.x, mapPos.y].ClearStuffs ();
 				}
 			}
 		}
@@ -2318,8 +2318,8 @@ public class GridMap : GameScene
 	{
 		GridPosMap posIN = portal.GetPosIN ();
 		GridPosMap posOUT = portal.GetPosOUT ();
-		m_grids [posIN.x, posIN.y].SetStuff (2, null);
-		m_grids [posOUT.x, posOUT.y].SetStuff (2, chess);
+		m_grids [posIN.x, posIN.y].SetStuff (Const.LAYER_CHESS, null);
+		m_grids [posOUT.x, posOUT.y].SetStuff (Const.LAYER_CHESS, chess);
 		chess.SetPortal (portal, 8, 0);
 	}
 
@@ -2329,7 +2329,7 @@ public class GridMap : GameScene
 	private void UpdatePortalFrame ()
 	{
 		for (int i = 0; i < m_portalNum; i++) {
-			if (m_portals [i].m_type == PortalType.WALL && IsGridEmpty (2, m_portals [i].GetPosOUT ())) {
+			if (m_portals [i].m_type == PortalType.WALL && IsGridEmpty (Const.LAYER_CHESS, m_portals [i].GetPosOUT ())) {
 				Chess posChess = GetPosChess (m_portals [i].GetPosIN ());
 				if ((bool)posChess && !posChess.IsMoving ()) {
 					PortalChess (posChess, m_portals [i]);
@@ -2361,8 +2361,8 @@ public class GridMap : GameScene
 				PickConveyorBeltData (pos);
 			}
 		}
-		for (int l = 0; l < 36; l++) {
-			for (int m = 0; m < 36; m++) {
+		for (int l = 0; l < Const.MAX_GRID_NUM; l++) {
+			for (int m = 0; m < Const.MAX_GRID_NUM; m++) {
 				if (m_gridsTemp [m, l].m_enable) {
 					m_grids [m, l].SetStuffsFrom (m_gridsTemp [m, l]);
 				}
@@ -2373,9 +2373,9 @@ public class GridMap : GameScene
 	public bool RemoveStuff (RemoveForce force, GridPosView pos, bool triggerEffect = true)
 	{
 		if (IsGridPosValid (pos)) {
-			GridPosMap pos2 = GridPosViewToMap (pos);
-			if (IsGridPosValid (pos2)) {
-				return m_grids [pos2.x, pos2.y].RemoveStuff (force, triggerEffect);
+			GridPosMap mapPos = GridPosViewToMap (pos);
+			if (IsGridPosValid (mapPos)) {
+				return m_grids [mapPos.x, mapPos.y].RemoveStuff (force, triggerEffect);
 			}
 		}
 		return false;
