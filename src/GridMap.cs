@@ -2393,54 +2393,54 @@ public class GridMap : GameScene
 		GridData posData = GetPosData (pos);
 		if (posData != null) {
 			bool inGrass = posData.InGRASS ();
-			bool flag = inGrass;
-			GridPosView pos2 = default(GridPosView);
-			pos2.x = pos.x;
+			bool spreadGrass = inGrass;
+			GridPosView hitPos = default(GridPosView);
+			hitPos.x = pos.x;
 			RemoveStuff (force, pos, triggerEffect);
-			int num = 1;
-			while (num < m_boardRange) {
-				pos2 = default(GridPosView);
-				pos2.x = pos.x;
-				pos2.y = pos.y - num;
-				if (flag) {
-					posData = GetPosData (pos2);
+			int upDist = 1;
+			while (upDist < m_boardRange) {
+				hitPos = default(GridPosView);
+				hitPos.x = pos.x;
+				hitPos.y = pos.y - upDist;
+				if (spreadGrass) {
+					posData = GetPosData (hitPos);
 					if (posData == null) {
 						break;
 					}
 					if (posData.CanGrassFall ()) {
-						CreateStuff ("GRAS", pos2);
+						CreateStuff ("GRAS", hitPos);
 					}
 					if (!posData.CanGrassPass ()) {
-						flag = false;
+						spreadGrass = false;
 					}
 				}
 				// A failed removal lets the beam pass on; the first removal ends that side.
-				if (!RemoveStuff (force, pos2, triggerEffect)) {
-					num++;
+				if (!RemoveStuff (force, hitPos, triggerEffect)) {
+					upDist++;
 					continue;
 				}
 				break;
 			}
-			flag = inGrass;
-			int num2 = 1;
-			while (num2 < m_boardRange) {
-				pos2 = default(GridPosView);
-				pos2.x = pos.x;
-				pos2.y = pos.y + num2;
-				if (flag) {
-					posData = GetPosData (pos2);
+			spreadGrass = inGrass;
+			int downDist = 1;
+			while (downDist < m_boardRange) {
+				hitPos = default(GridPosView);
+				hitPos.x = pos.x;
+				hitPos.y = pos.y + downDist;
+				if (spreadGrass) {
+					posData = GetPosData (hitPos);
 					if (posData == null) {
 						break;
 					}
 					if (posData.CanGrassFall ()) {
-						CreateStuff ("GRAS", pos2);
+						CreateStuff ("GRAS", hitPos);
 					}
 					if (!posData.CanGrassPass ()) {
-						flag = false;
+						spreadGrass = false;
 					}
 				}
-				if (!RemoveStuff (force, pos2, triggerEffect)) {
-					num2++;
+				if (!RemoveStuff (force, hitPos, triggerEffect)) {
+					downDist++;
 					continue;
 				}
 				break;
@@ -2456,53 +2456,53 @@ public class GridMap : GameScene
 		GridData posData = GetPosData (pos);
 		if (posData != null) {
 			bool inGrass = posData.InGRASS ();
-			bool flag = inGrass;
-			GridPosView pos2 = default(GridPosView);
-			pos2.y = pos.y;
+			bool spreadGrass = inGrass;
+			GridPosView hitPos = default(GridPosView);
+			hitPos.y = pos.y;
 			RemoveStuff (force, pos, triggerEffect);
-			int num = 1;
-			while (num < m_boardRange) {
-				pos2 = default(GridPosView);
-				pos2.x = pos.x - num;
-				pos2.y = pos.y;
-				if (flag) {
-					posData = GetPosData (pos2);
+			int leftDist = 1;
+			while (leftDist < m_boardRange) {
+				hitPos = default(GridPosView);
+				hitPos.x = pos.x - leftDist;
+				hitPos.y = pos.y;
+				if (spreadGrass) {
+					posData = GetPosData (hitPos);
 					if (posData == null) {
 						break;
 					}
 					if (posData.CanGrassFall ()) {
-						CreateStuff ("GRAS", pos2);
+						CreateStuff ("GRAS", hitPos);
 					}
 					if (!posData.CanGrassPass ()) {
-						flag = false;
+						spreadGrass = false;
 					}
 				}
-				if (!RemoveStuff (force, pos2, triggerEffect)) {
-					num++;
+				if (!RemoveStuff (force, hitPos, triggerEffect)) {
+					leftDist++;
 					continue;
 				}
 				break;
 			}
-			flag = inGrass;
-			int num2 = 1;
-			while (num2 < m_boardRange) {
-				pos2 = default(GridPosView);
-				pos2.x = pos.x + num2;
-				pos2.y = pos.y;
-				if (flag) {
-					posData = GetPosData (pos2);
+			spreadGrass = inGrass;
+			int rightDist = 1;
+			while (rightDist < m_boardRange) {
+				hitPos = default(GridPosView);
+				hitPos.x = pos.x + rightDist;
+				hitPos.y = pos.y;
+				if (spreadGrass) {
+					posData = GetPosData (hitPos);
 					if (posData == null) {
 						break;
 					}
 					if (posData.CanGrassFall ()) {
-						CreateStuff ("GRAS", pos2);
+						CreateStuff ("GRAS", hitPos);
 					}
 					if (!posData.CanGrassPass ()) {
-						flag = false;
+						spreadGrass = false;
 					}
 				}
-				if (!RemoveStuff (force, pos2, triggerEffect)) {
-					num2++;
+				if (!RemoveStuff (force, hitPos, triggerEffect)) {
+					rightDist++;
 					continue;
 				}
 				break;
@@ -2520,21 +2520,21 @@ public class GridMap : GameScene
 		if (posData == null) {
 			return;
 		}
-		bool flag = posData.InGRASS ();
+		bool inGrass = posData.InGRASS ();
 		for (int i = pos.y - range; i <= pos.y + range; i++) {
 			for (int j = pos.x - range; j <= pos.x + range; j++) {
-				int num = Mathf.Abs (j - pos.x);
-				int num2 = Mathf.Abs (i - pos.y);
-				if (num >= range && num2 >= range) {
+				int dx = Mathf.Abs (j - pos.x);
+				int dy = Mathf.Abs (i - pos.y);
+				if (dx >= range && dy >= range) {
 					continue;
 				}
-				GridPosView pos2;
-				pos2.x = j;
-				pos2.y = i;
-				if (flag) {
-					CreateStuff ("GRAS", pos2);
+				GridPosView hitPos;
+				hitPos.x = j;
+				hitPos.y = i;
+				if (inGrass) {
+					CreateStuff ("GRAS", hitPos);
 				}
-				RemoveStuff (force, pos2, triggerEffect);
+				RemoveStuff (force, hitPos, triggerEffect);
 			}
 		}
 	}
@@ -2559,14 +2559,14 @@ public class GridMap : GameScene
 		if (!IsGridPosValid (pos)) {
 			return;
 		}
-		GridPosMap pos2 = GridPosViewToMap (pos);
-		Chess posChess = GetPosChess (pos2);
+		GridPosMap mapPos = GridPosViewToMap (pos);
+		Chess posChess = GetPosChess (mapPos);
 		if ((bool)posChess) {
 			if (posChess.m_type != StuffType.chess || !posChess.CanWash ()) {
 				return;
 			}
-			posChess.FadeOut (16, true);
-			m_grids [pos2.x, pos2.y].RemoveLayerStuff (2, RemoveForce.destroy, false);
+			posChess.FadeOut (Const.CHESS_FADEOUT, true);
+			m_grids [mapPos.x, mapPos.y].RemoveLayerStuff (Const.LAYER_CHESS, RemoveForce.destroy, false);
 		}
 	}
 
