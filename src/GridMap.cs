@@ -2606,13 +2606,13 @@ public class GridMap : GameScene
 			switch (m_shuffleState) {
 			case 1: {
 				SetShade (true);
-				float num = (float)m_shuffleCount / 20f;
-				if (num > 1f) {
-					num = 1f;
+				float fade = m_shuffleCount / 20f;
+				if (fade > 1f) {
+					fade = 1f;
 				}
-				GameSupport.SetColorTree (m_shuffle, new Color (1f, 1f, 1f, num));
+				GameSupport.SetColorTree (m_shuffle, new Color (1f, 1f, 1f, fade));
 				m_shuffle.transform.Rotate (new Vector3 (0f, 0f, -18f));
-				m_shuffle.transform.localScale = new Vector3 (num, num, num);
+				m_shuffle.transform.localScale = new Vector3 (fade, fade, fade);
 				m_shuffleCount++;
 				if (m_shuffleCount >= 20) {
 					m_shuffleState = 2;
@@ -2640,14 +2640,14 @@ public class GridMap : GameScene
 			case 4: {
 				m_shuffleCount++;
 				m_shuffle.transform.Rotate (new Vector3 (0f, 0f, 72f));
-				float num = (float)m_shuffleCount / 15f;
-				num = 1f - num;
-				if (num < 0f) {
-					num = 0f;
+				float fade = m_shuffleCount / 15f;
+				fade = 1f - fade;
+				if (fade < 0f) {
+					fade = 0f;
 				}
-				GameSupport.SetColorTree (m_shuffle, new Color (1f, 1f, 1f, num));
-				num = 3f - num * 2f;
-				m_shuffle.transform.localScale = new Vector3 (num, num, num);
+				GameSupport.SetColorTree (m_shuffle, new Color (1f, 1f, 1f, fade));
+				fade = 3f - fade * 2f;
+				m_shuffle.transform.localScale = new Vector3 (fade, fade, fade);
 				if (m_shuffleCount >= 15) {
 					m_shuffle.SetActive (value: false);
 					SetShade (false);
@@ -2669,12 +2669,12 @@ public class GridMap : GameScene
 	{
 		SweetAnalyzer sweetAnalyzer = new SweetAnalyzer ();
 		GetChessSnap (sweetAnalyzer);
-		int num = m_boardRange * m_boardRange;
-		GridPosView[] array = new GridPosView[num];
-		int[] array2 = new int[num];
-		int num2 = 0;
-		int[] array3 = new int[7];
-		int num3 = 0;
+		int cellNum = m_boardRange * m_boardRange;
+		GridPosView[] positions = new GridPosView[cellNum];
+		int[] oldTypes = new int[cellNum];
+		int count = 0;
+		int[] colors = new int[7];
+		int colorNum = 0;
 		for (int i = 0; i < m_boardRange; i++) {
 			for (int j = 0; j < m_boardRange; j++) {
 				Chess chess = sweetAnalyzer.m_data [j, i].chess;
@@ -2684,57 +2684,57 @@ public class GridMap : GameScene
 				int subType = chess.GetSubType ();
 				// Known colours are kept so random recolouring only uses colours already on the
 				// board.
-				if (subType > 0 && subType <= 6) {
+				if (subType > 0 && subType <= Const.BASIC_CHESS_NUM) {
 					bool known = false;
-					for (int k = 0; k < num3; k++) {
-						if (array3 [k] == subType) {
+					for (int k = 0; k < colorNum; k++) {
+						if (colors [k] == subType) {
 							known = true;
 							break;
 						}
 					}
 					if (!known) {
-						array3 [num3++] = subType;
+						colors [colorNum++] = subType;
 					}
 				}
-				array2 [num2] = subType;
-				array [num2].x = j;
-				array [num2++].y = i;
+				oldTypes [count] = subType;
+				positions [count].x = j;
+				positions [count++].y = i;
 			}
 		}
-		if (num2 < 1) {
+		if (count < 1) {
 			return;
 		}
-		bool flag = true;
+		bool firstRound = true;
 		bool found = false;
 		while (!found) {
-			int num4 = UnityEngine.Random.Range (0, num2);
-			for (int l = 0; l < num2 - 1 && !found; l++) {
-				for (int m = l + 1; m < num2; m++) {
-					int num5 = num4 + l;
-					if (num5 >= num2) {
-						num5 -= num2;
+			int start = UnityEngine.Random.Range (0, count);
+			for (int l = 0; l < count - 1 && !found; l++) {
+				for (int m = l + 1; m < count; m++) {
+					int first = start + l;
+					if (first >= count) {
+						first -= count;
 					}
-					int num6 = num4 + m;
-					if (num6 >= num2) {
-						num6 -= num2;
+					int second = start + m;
+					if (second >= count) {
+						second -= count;
 					}
-					Chess chess3 = sweetAnalyzer.m_data [array [num5].x, array [num5].y].chess;
-					Chess chess4 = sweetAnalyzer.m_data [array [num6].x, array [num6].y].chess;
-					int subType2 = chess3.GetSubType ();
-					chess3.SetSubType (chess4.GetSubType ());
-					chess4.SetSubType (subType2);
+					Chess chessA = sweetAnalyzer.m_data [positions [first].x, positions [first].y].chess;
+					Chess chessB = sweetAnalyzer.m_data [positions [second].x, positions [second].y].chess;
+					int swapType = chessA.GetSubType ();
+					chessA.SetSubType (chessB.GetSubType ());
+					chessB.SetSubType (swapType);
 					sweetAnalyzer.Clean ();
 					// A swap that makes a ready match is rolled back; the board must not match on
 					// its own.
 					if (sweetAnalyzer.Analyze ()) {
-						subType2 = chess3.GetSubType ();
-						chess3.SetSubType (chess4.GetSubType ());
-						chess4.SetSubType (subType2);
+						swapType = chessA.GetSubType ();
+						chessA.SetSubType (chessB.GetSubType ());
+						chessB.SetSubType (swapType);
 						continue;
 					}
 					sweetAnalyzer.Clean ();
 					if (sweetAnalyzer.HasRemoveChance ()) {
-						UnityEngine.Debug.Log ("SHUFFLE - SWAP " + num5 + "," + num6 + " from " + num4);
+						UnityEngine.Debug.Log ("SHUFFLE - SWAP " + first + "," + second + " from " + start);
 						found = true;
 						break;
 					}
@@ -2743,15 +2743,15 @@ public class GridMap : GameScene
 			if (found) {
 				break;
 			}
-			UnityEngine.Debug.Log ("SHUFFLE - SWAP FAIL - from " + num4);
+			UnityEngine.Debug.Log ("SHUFFLE - SWAP FAIL - from " + start);
 			// Fallback tries up to six recolours per piece; the outer loop makes at most two
 			// rounds.
-			int num7 = num2 * 6;
-			while (num7-- > 0) {
-				int index = UnityEngine.Random.Range (0, num2);
-				Chess chess5 = sweetAnalyzer.m_data [array [index].x, array [index].y].chess;
-				if (chess5 != null) {
-					chess5.SetSubType (array3 [UnityEngine.Random.Range (0, num3)]);
+			int tries = count * 6;
+			while (tries-- > 0) {
+				int index = UnityEngine.Random.Range (0, count);
+				Chess target = sweetAnalyzer.m_data [positions [index].x, positions [index].y].chess;
+				if (target != null) {
+					target.SetSubType (colors [UnityEngine.Random.Range (0, colorNum)]);
 				}
 				sweetAnalyzer.Clean ();
 				if (!sweetAnalyzer.Analyze ()) {
@@ -2762,36 +2762,36 @@ public class GridMap : GameScene
 					}
 				}
 			}
-			if (found || !flag) {
+			if (found || !firstRound) {
 				break;
 			}
-			flag = false;
+			firstRound = false;
 		}
-		int[] array4 = new int[num2];
-		for (int n = 0; n < num2; n++) {
-			array4 [n] = sweetAnalyzer.m_data [array [n].x, array [n].y].chess.GetSubType ();
+		int[] newTypes = new int[count];
+		for (int n = 0; n < count; n++) {
+			newTypes [n] = sweetAnalyzer.m_data [positions [n].x, positions [n].y].chess.GetSubType ();
 		}
-		for (int num8 = 0; num8 < num2; num8++) {
-			if (array2 [num8] == array4 [num8]) {
+		for (int i = 0; i < count; i++) {
+			if (oldTypes [i] == newTypes [i]) {
 				// Unchanged pieces are marked 0 so they are left in place.
-				array4 [num8] = 0;
+				newTypes [i] = 0;
 			}
 			else {
-				RemoveChess (array [num8]);
+				RemoveChess (positions [i]);
 			}
 		}
 		GridPosView pos;
 		pos.x = m_boardRange / 2;
 		pos.y = m_boardRange / 2;
-		for (int num9 = 0; num9 < num2; num9++) {
-			if (array4 [num9] > 0) {
+		for (int i = 0; i < count; i++) {
+			if (newTypes [i] > 0) {
 				// New pieces jump in from the board centre.
-				Stuff stuff = CreateStuff ("CS0" + array4 [num9], array [num9]);
+				Stuff stuff = CreateStuff ("CS0" + newTypes [i], positions [i]);
 				stuff.SetJumpFrom (pos, 20);
 			}
 		}
 		// Holds matching so it waits for the jump-in animation.
-		HoldSweet (18);
+		HoldSweet (Const.SWEET_DELAY);
 	}
 
 	private void UpdateSpawn ()
