@@ -26,7 +26,7 @@ public class Cage : StuffHP
 	/// </summary>
 	public override void TriggerEffect(RemoveForce force) {
 		switch (m_hp) {
-		case 1: m_score = 100; break;
+		case 1: m_score = Const.SCORE_CAGE; break;
 		case 2: break;
 		case 3: break;
 		}

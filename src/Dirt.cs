@@ -24,7 +24,7 @@ public class Dirt : StuffHP
 	/// </summary>
 	public override void TriggerEffect(RemoveForce force) {
 		switch (m_hp) {
-		case 1: m_score = 100; break;
+		case 1: m_score = Const.SCORE_DIRT; break;
 		case 2: break;
 		case 3: break;
 		}

@@ -109,7 +109,7 @@ public class Fence : Stuff
     		// cell before the last ball is removed below.
     		case 1 :
     		{
-    			m_score = 500;
+    			m_score = Const.SCORE_FENCE;
     			DoGameScore();
     			m_data.RemoveFence(m_dir);
     			this.ZoomOut(30,true);

@@ -27,7 +27,7 @@ public class GameKitty
     public void CloneKitty(GridMap map, GameKitty kitty)
     {
         map.AddNameCount(m_type);
-        map.AddScore(1000);
+        map.AddScore(Const.SCORE_KITTY);
 
         // Must run before m_stuff is overwritten, or the old object would never get its removal
         // effect.

@@ -24,7 +24,7 @@ public class GoldOre : Chess
 	public override void TriggerEffect(RemoveForce force) {
 		// The last hit point sets the score for the final removal.
 		switch (m_hp) {
-		case 1: m_score = 500; break;
+		case 1: m_score = Const.SCORE_GOLD_ORE; break;
 		case 2: break;
 		}
 	}
