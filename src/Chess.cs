@@ -43,11 +43,11 @@ public abstract class Chess : StuffHP {
     }
 
     protected void OnRemoveChess(RemoveForce force, bool triggerEffect) {
-        FadeOut(16, true);
+        FadeOut(Const.CHESS_FADEOUT, true);
 
         // Laser removals fade without shrinking; destroy shrinks with a false flag.
         if (force != RemoveForce.laser) {
-            ZoomOut(16, force != RemoveForce.destroy);
+            ZoomOut(Const.CHESS_ZOOMOUT, force != RemoveForce.destroy);
         }
 
         if (triggerEffect) {

@@ -11,7 +11,7 @@ public class ChessBasic : Chess {
         m_type = StuffType.chess;
         m_canGrassFall = true;
         m_canGrassPass = true;
-        m_score = 100;
+        m_score = Const.SCORE_DEFAULT;
     }
 
     public int GetGlasses() {
@@ -73,7 +73,7 @@ public class ChessBasic : Chess {
         // Cross: one full row and one full column through this cell.
         MAP().RemoveStuffLineX(RemoveForce.sunglasses, pos);
         MAP().RemoveStuffLineY(RemoveForce.sunglasses, pos);
-        MAP().HoldUpDown(15);
+        MAP().HoldUpDown(Const.CHESS_BLAST_HOLD);
     }
 
     /// <summary>
@@ -109,7 +109,7 @@ public class ChessBasic : Chess {
             blastLinePs.transform.position = transform.position;
             // Beams are offset by one cell, 1.28 units, on each side of the centre.
             blastLinePs.transform.position = new Vector3(
-                blastLinePs.transform.position.x + k * 1.28f,
+                blastLinePs.transform.position.x + k * Const.GRID_SIZE,
                 blastLinePs.transform.position.y, blastLinePs.transform.position.z);
             BlastLine blastLine = blastLinePs.GetComponent<BlastLine>();
             blastLine.Init(true);
@@ -130,7 +130,7 @@ public class ChessBasic : Chess {
             blastLinePs.transform.position = transform.position;
             blastLinePs.transform.position = new Vector3(
                 blastLinePs.transform.position.x,
-                blastLinePs.transform.position.y + k * 1.28f,
+                blastLinePs.transform.position.y + k * Const.GRID_SIZE,
                 blastLinePs.transform.position.z);
             BlastLine blastLine = blastLinePs.GetComponent<BlastLine>();
             blastLine.Init(false);
@@ -138,7 +138,7 @@ public class ChessBasic : Chess {
             MAP().RemoveStuffLineY(RemoveForce.sunglasses, link);
         }
 
-        MAP().HoldUpDown(15);
+        MAP().HoldUpDown(Const.CHESS_BLAST_HOLD);
     }
 
     /// <summary>
@@ -161,23 +161,23 @@ public class ChessBasic : Chess {
 
         blastAreaPs = Instantiate(MAP().m_prefabBlastAreaPS, MAP().transform, true);
         Vector3 va = pivot;
-        va.y -= 1.28f;
+        va.y -= Const.GRID_SIZE;
         blastAreaPs.transform.position = va;
         blastAreaPs = Instantiate(MAP().m_prefabBlastAreaPS, MAP().transform, true);
         va = pivot;
-        va.y += 1.28f;
+        va.y += Const.GRID_SIZE;
         blastAreaPs.transform.position = va;
         blastAreaPs = Instantiate(MAP().m_prefabBlastAreaPS, MAP().transform, true);
         va = pivot;
-        va.x -= 1.28f;
+        va.x -= Const.GRID_SIZE;
         blastAreaPs.transform.position = va;
         blastAreaPs = Instantiate(MAP().m_prefabBlastAreaPS, MAP().transform, true);
         va = pivot;
-        va.x += 1.28f;
+        va.x += Const.GRID_SIZE;
         blastAreaPs.transform.position = va;
 
         MAP().RemoveStuffArea(RemoveForce.windglasses, pos, 3);
-        MAP().HoldUpDown(15);
+        MAP().HoldUpDown(Const.CHESS_BLAST_HOLD);
     }
 
     public override void DoLogicUpdate() {
@@ -261,7 +261,7 @@ public class ChessBasic : Chess {
                 MAP().RemoveStuffLineY(RemoveForce.sunglasses, pos);
             }
 
-            MAP().HoldUpDown(15);
+            MAP().HoldUpDown(Const.CHESS_BLAST_HOLD);
         }
         else if (m_glasses == 3) {
             MAP().m_audioBlast.pitch = Random.Range(0.9f, 1.0f);
@@ -272,7 +272,7 @@ public class ChessBasic : Chess {
 
             // A single area piece clears size 2; the double area combo uses 3.
             MAP().RemoveStuffArea(RemoveForce.windglasses, pos, 2);
-            MAP().HoldUpDown(15);
+            MAP().HoldUpDown(Const.CHESS_BLAST_HOLD);
         }
     }
 
@@ -289,13 +289,13 @@ public class ChessBasic : Chess {
 
         m_glasses = arrowDir ? 1 : 2;
         // Line glasses raise the piece score from 100 to 1000; area glasses to 2000.
-        m_score = 1000;
+        m_score = Const.SCORE_SUN_CHESS;
     }
 
     public void CreateWindglasses() {
         m_addOn1 = Instantiate(MAP().m_prefabWindglasses, transform);
         m_glasses = 3;
-        m_score = 2000;
+        m_score = Const.SCORE_WIND_CHESS;
     }
 
     public void CreateBubble() {

@@ -15,7 +15,7 @@ public class ChessGhost : Chess
 		m_type = StuffType.ghost;
 		m_canGrassFall = true;
 		m_canGrassPass = true;
-		m_score = 5000;
+		m_score = Const.SCORE_GHOST;
 	}
 	public void EffectWithGlasses(int glasses) {
 		m_glasses = glasses;
@@ -35,7 +35,7 @@ public class ChessGhost : Chess
 		// State 1 grows the mouth over 12 ticks, then fires one ball every second tick until no
 		// targets remain.
 		if (m_behavior == 1) {
-			if (m_mouseCnt < 12) {
+			if (m_mouseCnt < Const.GHOST_MOUSE_STEP) {
 				m_mouseCnt++;
 				if (m_company) m_scale *= 1.03f;
 				float f = m_mouseCnt / 12.0f;
@@ -47,7 +47,7 @@ public class ChessGhost : Chess
 			else {
 				m_addOn1.SetActive(false);
 				if (m_tick <= 0) {
-					m_tick = 1;
+					m_tick = Const.GHOST_DELAY;
 					if (m_found > 0) {
 						MAP().m_audioGhost.pitch = Random.Range(0.8f, 1.0f);
 						MAP().m_audioGhost.Play();
@@ -73,8 +73,8 @@ public class ChessGhost : Chess
 				}
 			}
 			// Keeps the board from settling while the ghost is still firing.
-			MAP().HoldUpDown(3);
-			MAP().HoldSweet(10);
+			MAP().HoldUpDown(Const.GHOST_FALL_HOLD);
+			MAP().HoldSweet(Const.SWEET_HOLD);
 		}
 		else if (m_behavior == 2) {
 			if (m_tick > 0) {
@@ -82,17 +82,17 @@ public class ChessGhost : Chess
 			}
 			else {
 				m_behavior = 3;
-				FadeOut(16, true);
-				ZoomOut(16, false);
-				m_data.SetStuff(2, null);
+				FadeOut(Const.CHESS_FADEOUT, true);
+				ZoomOut(Const.CHESS_ZOOMOUT, false);
+				m_data.SetStuff(StuffLayer.chess, null);
 			}
-			MAP().HoldUpDown(3);
-			MAP().HoldSweet(10);
+			MAP().HoldUpDown(Const.GHOST_FALL_HOLD);
+			MAP().HoldSweet(Const.SWEET_HOLD);
 		}
 	}
 	public override void OnRemove(RemoveForce force, bool triggerEffect) {
 		if (force == RemoveForce.destroy) {
-			FadeOut(16, true);
+			FadeOut(Const.CHESS_FADEOUT, true);
 		}
 		else if (triggerEffect) {
 			TriggerEffect(force);
@@ -100,17 +100,17 @@ public class ChessGhost : Chess
 			// four neighbours.
 			if (force != RemoveForce.nearby) {
 				GridPosView view = GetPosView();
-				GridPosView view2;
-				view2.x = view.x;
-				view2.y = view.y - 1;
-				MAP().RemoveStuff(RemoveForce.nearby, view2, true);
-				view2.y = view.y + 1;
-				MAP().RemoveStuff(RemoveForce.nearby, view2, true);
-				view2.x = view.x - 1;
-				view2.y = view.y;
-				MAP().RemoveStuff(RemoveForce.nearby, view2, true);
-				view2.x = view.x + 1;
-				MAP().RemoveStuff(RemoveForce.nearby, view2, true);
+				GridPosView blast;
+				blast.x = view.x;
+				blast.y = view.y - 1;
+				MAP().RemoveStuff(RemoveForce.nearby, blast, true);
+				blast.y = view.y + 1;
+				MAP().RemoveStuff(RemoveForce.nearby, blast, true);
+				blast.x = view.x - 1;
+				blast.y = view.y;
+				MAP().RemoveStuff(RemoveForce.nearby, blast, true);
+				blast.x = view.x + 1;
+				MAP().RemoveStuff(RemoveForce.nearby, blast, true);
 			}
 		}
 	}
@@ -138,7 +138,7 @@ public class ChessGhost : Chess
 				dir = s.y < t.y ? GridDir.up : GridDir.down;
 			} else if (s.x < t.x) dir = GridDir.left; else dir = GridDir.right;
 			m_company.SetMove(dir, 16, 1.0f);
-			m_company.FadeOut(16, true);
+			m_company.FadeOut(Const.CHESS_FADEOUT, true);
 			m_found = MAP().FindAllOtherChesses(this, out m_array);
 		}
 		else {
