@@ -50,7 +50,7 @@ public class Bubble : MonoBehaviour {
         // Destroy when reach water top
         if (transform.position.y >= m_waterSim.transform.position.y + 16f * 0.104f) {
             // Maps x to a column index, 12 columns per 1.28 units, with 12 as the centre column.
-            float x = (transform.position.x - m_waterSim.transform.position.x) / 1.28f * 12f + 12f;
+            float x = (transform.position.x - m_waterSim.transform.position.x) / Const.GRID_SIZE * 12f + 12f;
             // Bigger bubbles disturb a wider band: scale 0.2 to 0.4 gives a width of 3 or 4.
             m_waterSim.AddEnergy((int) x, (int) (m_scale * 6f) + 2, m_speed * 0.15f);
             Destroy(gameObject);

@@ -38,7 +38,7 @@ public class ConveyorBelt : Stuff
 				m_lightStep++;
 			}
 			MAP().HoldUpDown(6);
-			MAP().HoldSweet(10);
+			MAP().HoldSweet(Const.SWEET_HOLD);
 		}
 		else {
 			// While idle, the highlight keeps pulsing at the current key.

@@ -30,8 +30,8 @@ public class GhostBall : MonoBehaviour {
 
         if (m_alive) {
             // Holds map falling and matching while the ball is still in flight.
-            m_map.HoldUpDown(3);
-            m_map.HoldSweet(10);
+            m_map.HoldUpDown(Const.GHOST_FALL_HOLD);
+            m_map.HoldSweet(Const.SWEET_HOLD);
 
             if (m_fade < 10) {
                 m_fade++;
@@ -66,7 +66,7 @@ public class GhostBall : MonoBehaviour {
 
                         ((ChessBasic) target).PutOnGlasses(sunType);
 
-                        target.FadeIn(6);
+                        target.FadeIn(Const.CHESS_FADEIN);
                         // A zero-speed move is used so the effect triggers after the move
                         // finishes.
                         target.SetMove(GridDir.down, 25, 0f);
@@ -111,8 +111,8 @@ public class GhostBall : MonoBehaviour {
             // Random.Range with ints excludes the top, giving 42 to 48 steps.
             m_deltaStep = Random.Range(STEP_C - 3, STEP_C + 4); // 42~48
             // 1.28 is one cell in world units; grid y grows downward, so y is flipped.
-            m_deltaX = (to.x - from.x) * (1.28f * 1) / m_deltaStep;
-            m_deltaY = (from.y - to.y) * (1.28f * 1) / m_deltaStep;
+            m_deltaX = (to.x - from.x) * (Const.GRID_SIZE * 1) / m_deltaStep;
+            m_deltaY = (from.y - to.y) * (Const.GRID_SIZE * 1) / m_deltaStep;
 
             float dirAngle;
             // Without this, straight sideways flight would divide by zero in the Atan.

@@ -29,7 +29,7 @@ public class GuideLine : MonoBehaviour {
 				GameObject obj = GameObject.Instantiate(m_prefabGrid, transform, false);
 				Renderer rend = obj.GetComponent<Renderer>();
 				obj.transform.localPosition = m_pos[i,j];
-				obj.layer = 13;
+				obj.layer = Const.UNITY_LAYER_POPUP;
 				if ((i+j)%2 == 0) {
 					rend.material.color = new Color(0.25f,0.25f,0.25f, 0.4f);
 				}
@@ -58,8 +58,8 @@ public class GuideLine : MonoBehaviour {
 		for (int j = 0; j < m_h; ++j) {
 			for (int i = 0; i < m_w; ++i) {
 				m_chess[i,j].transform.localPosition = m_pos[i,j];
-				m_chess[i,j].FadeIn(6);
-				m_chess[i,j].ZoomIn(8);
+				m_chess[i,j].FadeIn(Const.CHESS_FADEIN);
+				m_chess[i,j].ZoomIn(Const.CHESS_ZOOMIN);
 			}
 		}
 		if (m_chessKey) {
