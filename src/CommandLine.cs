@@ -8,13 +8,13 @@ public class CommandLine : MonoBehaviour
 	void Start()
 	{
 		string cmd = System.Environment.CommandLine;
-		string[] sString = System.Environment.GetCommandLineArgs();
+		string[] args = System.Environment.GetCommandLineArgs();
 
 		// Element 0 is the executable. A first argument is taken as a map path and jumps straight
 		// to the game scene.
-		if( sString.Length > 1 )
+		if( args.Length > 1 )
 		{
-			ValvanixGlobal.MapFilePath = sString[ 1 ];
+			ValvanixGlobal.MapFilePath = args[ 1 ];
 			SceneManager.LoadScene( "4) GAME" );
 		}
 		else

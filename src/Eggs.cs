@@ -112,7 +112,7 @@ public class Eggs : Stuff
 
     void CreateEggsShot()
     {
-    	GameObject obj = Instantiate(MAP().m_prefabGhostBallPS,m_root.transform,false);
+    	Instantiate(MAP().m_prefabGhostBallPS,m_root.transform,false);
     }
 
 
@@ -189,42 +189,42 @@ public class Eggs : Stuff
 						{
 							MAP().RemoveChess(m_array[pos]);
 						}
-						Stuff obj = null;
+						Stuff stuff = null;
 						if (m_chessGlasses == 1)
 						{
 							string s = "CS";
 							// Sunglasses pieces randomly use variant 1 or 2.
 							s += (UnityEngine.Random.Range(0,2)==0)?("1"):("2");
 							s += m_chessType.ToString();
-							obj = MAP().CreateStuff(s,m_array[pos]);
-							if(obj != null)
+							stuff = MAP().CreateStuff(s,m_array[pos]);
+							if(stuff != null)
 							{
-    							obj.TriggerEffectAfterMove();
+    							stuff.TriggerEffectAfterMove();
 							}
 						}
 						else if (m_chessGlasses == 3)
 						{
 							string s = "CS3" + m_chessType.ToString();
-							obj = MAP().CreateStuff(s,m_array[pos]);
-							if(obj != null)
+							stuff = MAP().CreateStuff(s,m_array[pos]);
+							if(stuff != null)
 							{
-    							obj.TriggerEffectAfterMove();
+    							stuff.TriggerEffectAfterMove();
 							}
 						}
 						else
 						{
 							string s = "CS0" + m_chessType.ToString();
-							obj = MAP().CreateStuff(s,m_array[pos]);
+							stuff = MAP().CreateStuff(s,m_array[pos]);
 						}
-    					if (obj != null)
+    					if (stuff != null)
     					{
     						MAP().m_audioFall.pitch = UnityEngine.Random.Range(0.8f,1.0f);
     						MAP().m_audioFall.Play();
     						if (InGRASS())
     						{
-    							obj.BringGrass();
+    							stuff.BringGrass();
     						}
-    						obj.SetJumpFrom(GetPosView(), UnityEngine.Random.Range(25,35));
+    						stuff.SetJumpFrom(GetPosView(), UnityEngine.Random.Range(25,35));
 
     						m_generate -= 1;
     						m_found -= 1;
@@ -351,7 +351,7 @@ public class Eggs : Stuff
     	// third light starts the hatch and holds board movement for 35 frames.
     	if (m_epCnt <= 0 && m_EP < 3 && m_shotState == 0)
     	{
-    		m_epCnt = 16;
+    		m_epCnt = Const.EGGS_CHARGE;
     		m_chessShake = 120;
 
     		if (m_EP == 2)

@@ -137,8 +137,8 @@ public class Fence : Stuff
 			// Decrementing first makes m_hp the index of the topmost ball, which is the one
 			// switched off.
 			m_balls[m_hp].SetActive(false);
-    		GameObject obj = Instantiate(m_prefabBlast, this.transform, true);
-			obj.transform.position = m_balls[m_hp].transform.position;
+    		GameObject blast = Instantiate(m_prefabBlast, this.transform, true);
+			blast.transform.position = m_balls[m_hp].transform.position;
 			for (int i = 0; i < m_hp; i++)
 			{
 				if (m_hp > 0)

@@ -102,16 +102,16 @@ public class GoalParse {
 	/// </summary>
 	private void ParseTARGET( string param ) {
 		string[] arr = param.Split (',');
-		int num = arr.Length;
+		int fieldCount = arr.Length;
 
-		if (num > 1) {
+		if (fieldCount > 1) {
 			m_target = arr [0].Trim ();
 			m_number = 1;
-			if (num == 2) {
+			if (fieldCount == 2) {
 				if (!int.TryParse (arr [1], out m_number)) {
 					Debug.Log( ValvanixGlobal.debug_line + "NUMBER ERROR"  );
 				}
-			} else if (num > 2) {
+			} else if (fieldCount > 2) {
 				// With extra fields the target is kept and the count stays 1.
 				Debug.Log( ValvanixGlobal.debug_line + "FORMAT ERROR, USE 'TARGET=XXXX,n'"  );
 			}
