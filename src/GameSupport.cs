@@ -252,7 +252,7 @@ public class GameSupport : MonoBehaviour
             {
                 // Samples at j / width, so the last column reads just short of the source's right
                 // edge.
-                result.SetPixel(j, i, source.GetPixelBilinear((float)j / (float)result.width, (float)i / (float)result.height));
+                result.SetPixel(j, i, source.GetPixelBilinear((float)j / result.width, (float)i / result.height));
             }
         }
 
