@@ -47,7 +47,7 @@ public class GameWin : MonoBehaviour {
                 UpdateScore();
             }
 
-            if (m_star < 3) {
+            if (m_star < Const.GAME_STAR_NUM) {
                 UpdateStar();
             }
         }
