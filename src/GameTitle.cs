@@ -356,7 +356,7 @@ public class GameTitle : GameScene
 		DoHandleResultFB( result );
 
 		// Type 2 is set only when a successful result supplied a user id.
-		if ( Login.m_type == 2 )
+		if ( Login.m_type == Login.LOGIN_FACEBOOK )
 		{
 			// The chain runs /me, then /me/picture, then /me/friends, then StartGame. Each step
 			// runs even if the one before it returned an error.
@@ -446,7 +446,7 @@ public class GameTitle : GameScene
 
 			if ( !string.IsNullOrEmpty( Login.m_id ) )
 			{
-				Login.m_type = 2;
+				Login.m_type = Login.LOGIN_FACEBOOK;
 			}
 		}
 	}
@@ -474,7 +474,7 @@ public class GameTitle : GameScene
 
 					if ( !string.IsNullOrEmpty( Login.m_id ) )
 					{
-						Login.m_type = 3;
+						Login.m_type = Login.LOGIN_GOOGLEPLAY;
 					}
 
 					// The icon and friends are saved here, as soon as sign-in succeeds.
@@ -607,7 +607,7 @@ public class GameTitle : GameScene
 	/// </summary>
 	private void LoginGuset()
 	{
-		Login.m_type = 1;
+		Login.m_type = Login.LOGIN_GUEST;
 		Login.m_name = "GUEST PLAYER";
 		StartGame();
 	}
@@ -616,11 +616,11 @@ public class GameTitle : GameScene
 	private void LoginOut()
 	{
 		// Provider sign-out reads Login.m_type, so it runs before Login.Logout.
-		if ( Login.m_type == 2 )
+		if ( Login.m_type == Login.LOGIN_FACEBOOK )
 		{
 			LogoutFacebook();
 		}
-		else if ( Login.m_type == 3 )
+		else if ( Login.m_type == Login.LOGIN_GOOGLEPLAY )
 		{
 			LogoutGooglePlay();
 		}
@@ -656,14 +656,14 @@ public class GameTitle : GameScene
 
 	private void SaveLoginFile()
 	{
-		if ( Login.m_type == 2 ) // FACEBOOK
+		if ( Login.m_type == Login.LOGIN_FACEBOOK ) // FACEBOOK
 		{
 			if ( m_facebookTexture != null )
 			{
 				Login.SaveIcon( m_facebookTexture );
 			}
 		}
-		else if ( Login.m_type == 3 ) // GOOGLE PLAY
+		else if ( Login.m_type == Login.LOGIN_GOOGLEPLAY ) // GOOGLE PLAY
 		{
 			if ( Social.localUser.authenticated )
 			{
@@ -688,8 +688,8 @@ public class GameTitle : GameScene
 		m_cardText.text = Login.m_name;
 		switch ( Login.m_type )
 		{
-		case 2: m_cardFrom.text = "FACEBOOK"; break;
-		case 3: m_cardFrom.text = "GOOGLE PLAY"; break;
+		case Login.LOGIN_FACEBOOK: m_cardFrom.text = "FACEBOOK"; break;
+		case Login.LOGIN_GOOGLEPLAY: m_cardFrom.text = "GOOGLE PLAY"; break;
 		default: m_cardFrom.text = string.Empty; break;
 		}
 	}
