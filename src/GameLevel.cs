@@ -333,10 +333,10 @@ public class GameLevel : GameScene
         }
         else if(rand < 100 && m_delay <= 0 && m_meteorolite < 5)
         {
-            int num = Random.Range(1, 15);
-            // A meteorite burst of num pieces blocks further meteors and bursts for 15 + 5 × num
+            int pieces = Random.Range(1, 15);
+            // A burst of that many meteorites blocks further meteors and bursts for 15 + 5 × pieces
             // frames. For example, 4 pieces block them for 35 frames.
-            m_delay += 15 + num * 5;
+            m_delay += 15 + pieces * 5;
 
             float baseSpeed = Random.Range(0.01f, 0.03f); 
             float angle = Random.Range(-30, 30);
@@ -345,7 +345,7 @@ public class GameLevel : GameScene
             // 3 to 5, so at least six entries are needed.
             int offset = direction ? 3 : 0;
 
-            for(int i = 0; i < num; i++)
+            for(int i = 0; i < pieces; i++)
             {   
                 prefab = Instantiate(m_prefabMeteorolite[Random.Range(0, 3) + offset], transform, true);
                 if(prefab != null)
@@ -550,7 +550,7 @@ public class GameLevel : GameScene
 					ValvanixGlobal.MapLevelFile = Level.GetLevelFile(focus);
 					// The first-time help flag is cleared once the chosen level index is 5 or
 					// more.
-					if(focus >= 5)
+					if(focus >= ValvanixGlobal.HelpLevel)
 					{
 						ValvanixGlobal.FirstHelp = false;
 					}
@@ -612,7 +612,7 @@ public class GameLevel : GameScene
 		// Levels are spaced 2.2 world units apart in y, so a row index comes from y alone. For
 		// example, y = 4.4 gives 2.75, which truncates to level 2. The distance check below then
 		// requires a tap within a radius of about 0.8 (squared distance 0.65) of that level.
-		int index = (int)(pos.y / 2.2f + 0.75f);
+		int index = (int)(pos.y / Const.LEVEL_SPAN + 0.75f);
 
 		if(index >= 0 && index < Level.GetTotal())
 		{
