@@ -178,13 +178,13 @@ public class GameUI : GameShade {
 		// digits.
 		if (m_mainGoals == null)
 		{
-			m_mainGoals = new GameGoal[3];
+			m_mainGoals = new GameGoal[Const.MAX_MAINGOAL_NUM];
 		}
 		if (m_objGoals == null)
 		{
-			m_objGoals = new GameObject[3];
+			m_objGoals = new GameObject[Const.MAX_MAINGOAL_NUM];
 		}
-		for (int i = 0; i < 3; ++i) {
+		for (int i = 0; i < Const.MAX_MAINGOAL_NUM; ++i) {
 			m_objGoals[i] = m_panelT.transform.GetChild(0).transform.GetChild(i).gameObject;
 			SpriteRenderer rend = m_objGoals[i].transform.GetChild(3).GetComponent<SpriteRenderer>();
 			rend.sprite = null;
@@ -197,7 +197,7 @@ public class GameUI : GameShade {
 		}
 		// A fourth goal is logged and dropped, but the layout and digits below are still
 		// refreshed.
-		if (m_mainGoalsNum < 3) {
+		if (m_mainGoalsNum < Const.MAX_MAINGOAL_NUM) {
 			string sc = GetGoalFileByStuffName(goal.GetName());
 			
 			UnityEngine.U2D.SpriteAtlas MyGameAtlas = MyAtlas.GetGameAtlas();
@@ -252,7 +252,7 @@ public class GameUI : GameShade {
 			m_objGoals[2].transform.localPosition = new Vector3(2.0f, -0.75f, 0);
 			break;
 		}
-		for (int i = 0; i < 3; ++i) {
+		for (int i = 0; i < Const.MAX_MAINGOAL_NUM; ++i) {
 			m_objGoals[i].SetActive(i < m_mainGoalsNum);
 		}
 		UpdateGoal();
@@ -260,22 +260,22 @@ public class GameUI : GameShade {
 
 	private void UpdateGoal() {
 		for (int i = 0; i < m_mainGoalsNum; ++i) {
-			string num = m_mainGoals[i].GetNumText();
+			string numText = m_mainGoals[i].GetNumText();
 			for (int j = 0; j < 3; ++j) {
 				GameObject obj = m_objGoals[i].transform.GetChild(j).gameObject;
 				// Digits are centred on the slot at 0.3 spacing. For example, a 2-character text
 				// puts digit 0 at -0.15 and digit 1 at +0.15.
-				float pX = (j - 0.5f * (num.Length - 1)) * 0.3f;
+				float pX = (j - 0.5f * (numText.Length - 1)) * 0.3f;
 				obj.transform.localPosition = new Vector3(pX, obj.transform.localPosition.y, 0);
-				if (j >= num.Length) {
+				if (j >= numText.Length) {
 					obj.SetActive(false);
 					continue;
 				}
 				obj.SetActive(true);
 				SpriteRenderer rend = obj.GetComponent<SpriteRenderer>();
-				rend.sprite = GameSupport.GetFontSprite(num[j]);
+				rend.sprite = GameSupport.GetFontSprite(numText[j]);
 				// The text "OK" marks a finished goal and is tinted green.
-				if (num == "OK") {
+				if (numText == "OK") {
 					rend.material.color = new Color(0.3f, 1f, 0.1f, 1f);
 				} else {
 					rend.material.color = Color.white;
@@ -380,18 +380,18 @@ public class GameUI : GameShade {
 		m_itemFocus = -1;
 		m_itemWorking = -1;
 		if (m_itemUsed == null) {
-			m_itemUsed = new bool[4];
-			for (int i = 0; i < 4; ++i) {
+			m_itemUsed = new bool[Const.ITEM_MAX];
+			for (int i = 0; i < Const.ITEM_MAX; ++i) {
 				m_itemUsed[i] = false;
 			}
 		}
 		if (m_itemScale == null) {
-			m_itemScale = new int[4];
-			for (int i = 0; i < 4; ++i) {
+			m_itemScale = new int[Const.ITEM_MAX];
+			for (int i = 0; i < Const.ITEM_MAX; ++i) {
 				m_itemScale[i] = 0;
 			}
 		}
-		for (int i = 0; i < 4; ++i) {
+		for (int i = 0; i < Const.ITEM_MAX; ++i) {
 			ItemPanel panel = m_items.transform.GetChild(i).GetComponent<ItemPanel>();
 			if (panel != null) {
 				panel.SetItem(ValvanixPlayer.m_ItemChoosed[i]);
@@ -406,7 +406,7 @@ public class GameUI : GameShade {
 	/// |counter| gives a scale of 1.0 to 1.15. Unfocused items ease back to 0.
 	/// </summary>
 	private void UpdateItems() {
-		for (int i = 0; i < 4; ++i) {
+		for (int i = 0; i < Const.ITEM_MAX; ++i) {
 			if (i == m_itemFocus) {
 				m_itemScale[i] ++;
 				if (m_itemScale[i] > 10) {
@@ -426,7 +426,7 @@ public class GameUI : GameShade {
 	}
 
 	private void SyncItems() {
-		for (int i = 0; i < 4; ++i) {
+		for (int i = 0; i < Const.ITEM_MAX; ++i) {
 			ItemPanel panel = m_items.transform.GetChild(i).GetComponent<ItemPanel>();
 			if (panel != null) {
 				panel.SetShow(CanItemEffect(i), false);
@@ -442,7 +442,7 @@ public class GameUI : GameShade {
 		// The hit box for each slot is 1.5 x 1.5 world units, centred on its item.
 		if (posW.y > m_items.transform.position.y - 0.75f	&&
 		    posW.y < m_items.transform.position.y + 0.75f		) {
-			for (int i = 0 ; i < 4 ; ++i)
+			for (int i = 0 ; i < Const.ITEM_MAX ; ++i)
 			{
 				GameObject obj = m_items.transform.GetChild(i).gameObject;
 				if (obj != null) {
@@ -475,7 +475,7 @@ public class GameUI : GameShade {
 	}
 
 	public void ClickGrid(GridPosView grid) {
-		if (m_itemFocus < 0 || m_itemFocus >= 4) {
+		if (m_itemFocus < 0 || m_itemFocus >= Const.ITEM_MAX) {
 			return;
 		}
 		bool err;
@@ -498,7 +498,7 @@ public class GameUI : GameShade {
 	/// level and one is taken from the player's stock.
 	/// </summary>
 	private void MakeClickEffect(GridPosView grid) {
-		if (m_itemWorking < 0 || m_itemWorking >= 4) {
+		if (m_itemWorking < 0 || m_itemWorking >= Const.ITEM_MAX) {
 			return;
 		}
 
@@ -513,12 +513,12 @@ public class GameUI : GameShade {
 			if (item == 0 || item == 1 || item == 2) {
 				// new items
 				obj.transform.position = m_panelL.transform.position;
-				obj.layer = 13;
+				obj.layer = Const.UNITY_LAYER_POPUP;
 			}
 			else {
 				// other
 				m_map.FixObjectOffset(obj, gridPos);
-				obj.layer = 11;
+				obj.layer = Const.UNITY_LAYER_VFX;
 			}
 		}
 
@@ -540,7 +540,7 @@ public class GameUI : GameShade {
 	/// if the stock is above zero.
 	/// </summary>
 	private bool CanItemEffect(int item) {
-		if (item < 0 || item >= 4) {
+		if (item < 0 || item >= Const.ITEM_MAX) {
 			return false;
 		}
 		if (m_itemUsed[item]) {
@@ -555,7 +555,7 @@ public class GameUI : GameShade {
 
 	private bool ItemEffect(GridPosView grid, int item, out bool err) {
 		err = true;
-		if (item < 0 || item >= 4) {
+		if (item < 0 || item >= Const.ITEM_MAX) {
 			return false;
 		}
 
@@ -704,8 +704,8 @@ public class GameUI : GameShade {
 			// Six score digits are spaced 0.31 apart starting at x = -2.6.
 			m_numScore[i].transform.localPosition = new Vector3(i* 0.31f - 2.6f, m_numScore[i].transform.localPosition.y, 0);
 		}
-		m_tinyStar = new GameObject[3];
-		for (int i = 0; i < 3; ++i) {
+		m_tinyStar = new GameObject[Const.GAME_STAR_NUM];
+		for (int i = 0; i < Const.GAME_STAR_NUM; ++i) {
 			m_tinyStar[i] = m_panelT.transform.GetChild(2).transform.GetChild(i).gameObject;
 		}
 		m_bar2 = m_panelT.transform.GetChild(2).transform.GetChild(4).gameObject;
@@ -812,7 +812,7 @@ public class GameUI : GameShade {
 		}
 		m_star = n;
 		SpriteRenderer rend;
-		for (int i = 0; i < 3; ++i) {
+		for (int i = 0; i < Const.GAME_STAR_NUM; ++i) {
 			rend = m_tinyStar[i].GetComponent<SpriteRenderer>();
 			// The first n stars are lit and the rest stay empty.
 			if (i >= n) {
@@ -905,7 +905,7 @@ public class GameUI : GameShade {
 		m_audioClickBtn.Play();
 		// Layer 2 of the cell is checked. Only a chess piece with a ChessBasic gets sunglasses,
 		// and the item is spent only in that case.
-		Stuff stuff = m_data.GetStuff(2);
+		Stuff stuff = m_data.GetStuff(StuffLayer.chess);
 		if (stuff != null && stuff.m_type == StuffType.chess) {
 			ChessBasic chess = stuff.GetComponent<ChessBasic>();
 			if (chess != null) {
