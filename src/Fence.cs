@@ -109,7 +109,7 @@ public class Fence : Stuff
     		// cell before the last ball is removed below.
     		case 1 :
     		{
-    			m_score = 500;
+    			m_score = Const.SCORE_FENCE;
     			DoGameScore();
     			m_data.RemoveFence(m_dir);
     			this.ZoomOut(30,true);
@@ -137,8 +137,8 @@ public class Fence : Stuff
 			// Decrementing first makes m_hp the index of the topmost ball, which is the one
 			// switched off.
 			m_balls[m_hp].SetActive(false);
-    		GameObject obj = Instantiate(m_prefabBlast, this.transform, true);
-			obj.transform.position = m_balls[m_hp].transform.position;
+    		GameObject blast = Instantiate(m_prefabBlast, this.transform, true);
+			blast.transform.position = m_balls[m_hp].transform.position;
 			for (int i = 0; i < m_hp; i++)
 			{
 				if (m_hp > 0)

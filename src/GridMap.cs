@@ -1478,8 +1478,8 @@ public class GridMap : GameScene
 			SkipScrolling ();
 		}
 		else if (!m_ui.UpdateInput (x, y) && m_shuffleState <= 0 && m_gameStep > 0 && m_holdInput <= 0 && m_UpDownDelay <= 0 && m_sweetDelay <= 0) {
-			GridPosView touchGrid = m_touchGrid;
-			Chess focusChess = m_focusChess;
+			GridPosView lastTouchGrid = m_touchGrid;
+			Chess lastFocusChess = m_focusChess;
 			if (ScreenToGridView (x, y, out m_touchGrid)) {
 				if (m_ui.IsFocused ()) {
 					m_ui.ClickGrid (m_touchGrid);
@@ -1489,23 +1489,23 @@ public class GridMap : GameScene
 					CancelFocusChess ();
 					// A tap next to the focused chess swaps them in the tap's direction; any other
 					// tap just moves the focus.
-					if (touchGrid.x == m_touchGrid.x) {
-						if (touchGrid.y - 1 == m_touchGrid.y) {
-							TryExchangeChess (touchGrid, GridDir.up);
+					if (lastTouchGrid.x == m_touchGrid.x) {
+						if (lastTouchGrid.y - 1 == m_touchGrid.y) {
+							TryExchangeChess (lastTouchGrid, GridDir.up);
 							return;
 						}
-						if (touchGrid.y + 1 == m_touchGrid.y) {
-							TryExchangeChess (touchGrid, GridDir.down);
+						if (lastTouchGrid.y + 1 == m_touchGrid.y) {
+							TryExchangeChess (lastTouchGrid, GridDir.down);
 							return;
 						}
 					}
-					else if (touchGrid.y == m_touchGrid.y) {
-						if (touchGrid.x - 1 == m_touchGrid.x) {
-							TryExchangeChess (touchGrid, GridDir.left);
+					else if (lastTouchGrid.y == m_touchGrid.y) {
+						if (lastTouchGrid.x - 1 == m_touchGrid.x) {
+							TryExchangeChess (lastTouchGrid, GridDir.left);
 							return;
 						}
-						if (touchGrid.x + 1 == m_touchGrid.x) {
-							TryExchangeChess (touchGrid, GridDir.right);
+						if (lastTouchGrid.x + 1 == m_touchGrid.x) {
+							TryExchangeChess (lastTouchGrid, GridDir.right);
 							return;
 						}
 					}
@@ -1526,7 +1526,7 @@ public class GridMap : GameScene
 							break;
 						}
 						// Tapping the same chess twice shakes it.
-						if (focusChess == m_focusChess) {
+						if (lastFocusChess == m_focusChess) {
 							m_focusChess.SetShake (UnityEngine.Random.Range (200, 220));
 						}
 						m_focusChess.SetFocus (true);
@@ -1545,24 +1545,24 @@ public class GridMap : GameScene
 	/// </summary>
 	private void ChessTouchMove (float x, float y, int fingerID)
 	{
-		float num = x - m_touchPos.x;
+		float dx = x - m_touchPos.x;
 		// Screen y grows upward, so this is positive when dragging down.
-		float num2 = m_touchPos.y - y;
-		float num3 = Screen.width / (m_boardRange * 2);
-		float num4 = Mathf.Abs (num);
-		float num5 = Mathf.Abs (num2);
+		float dy = m_touchPos.y - y;
+		float halfCell = Screen.width / (m_boardRange * 2);
+		float absDx = Mathf.Abs (dx);
+		float absDy = Mathf.Abs (dy);
 		// Dragging straight by a swipe does not check fences, unlike tap swaps through
 		// TryExchangeChess.
-		if (!(!(num4 > num3) && !(num5 > num3))) {
-			if (num4 > num5) {
-				if (num > 0f) {
+		if (!(!(absDx > halfCell) && !(absDy > halfCell))) {
+			if (absDx > absDy) {
+				if (dx > 0f) {
 					ExchangeChess (m_touchGrid, GridDir.right, backUp: true);
 				}
 				else {
 					ExchangeChess (m_touchGrid, GridDir.left, backUp: true);
 				}
 			}
-			else if (num2 > 0f) {
+			else if (dy > 0f) {
 				ExchangeChess (m_touchGrid, GridDir.down, backUp: true);
 			}
 			else {
@@ -1667,10 +1667,10 @@ public class GridMap : GameScene
 		m_state = MapParseState.init;
 		m_inRem = false;
 		if (m_grids == null) {
-			m_grids = new GridData[36, 36];
+			m_grids = new GridData[Const.MAX_GRID_NUM, Const.MAX_GRID_NUM];
 		}
-		for (int i = 0; i < 36; i++) {
-			for (int j = 0; j < 36; j++) {
+		for (int i = 0; i < Const.MAX_GRID_NUM; i++) {
+			for (int j = 0; j < Const.MAX_GRID_NUM; j++) {
 				m_grids [j, i] = new GridData ();
 				m_grids [j, i].Init (this, j, i);
 			}
@@ -1682,7 +1682,7 @@ public class GridMap : GameScene
 		if (m_actions == null) {
 			// Capacities: 16 actions, 16 goals, 32 kitties, 54 portals, 54 spawns; ChangeState
 			// does not check them.
-			m_actions = new ValvanixAction[16];
+			m_actions = new ValvanixAction[Const.MAX_ACTION_NUM];
 		}
 		m_actionParse.Init ();
 		m_goalNum = 0;
@@ -1690,7 +1690,7 @@ public class GridMap : GameScene
 			m_goalParse = new GoalParse ();
 		}
 		if (m_goals == null) {
-			m_goals = new GameGoal[16];
+			m_goals = new GameGoal[Const.MAX_GOAL_NUM];
 		}
 		m_goalParse.Init ();
 		m_kittyNum = 0;
@@ -1698,7 +1698,7 @@ public class GridMap : GameScene
 			m_kittyParse = new KittyParse ();
 		}
 		if (m_kittys == null) {
-			m_kittys = new GameKitty[32];
+			m_kittys = new GameKitty[Const.MAX_KITTY_NUM];
 		}
 		m_kittyParse.Init ();
 		if (m_laserParse == null) {
@@ -1710,7 +1710,7 @@ public class GridMap : GameScene
 			m_portalParse = new PortalParse ();
 		}
 		if (m_portals == null) {
-			m_portals = new Portal[54];
+			m_portals = new Portal[Const.MAX_PORTAL_NUM];
 		}
 		m_portalParse.Init ();
 		m_spawnNum = 0;
@@ -1718,7 +1718,7 @@ public class GridMap : GameScene
 			m_spawnParse = new SpawnParse ();
 		}
 		if (m_spawns == null) {
-			m_spawns = new Spawn[54];
+			m_spawns = new Spawn[Const.MAX_SPAWN_NUM];
 		}
 		m_spawnParse.Init ();
 		if (m_viewParse == null) {
@@ -1727,10 +1727,10 @@ public class GridMap : GameScene
 		m_viewParse.Init ();
 		m_nameStNum = 0;
 		if (m_nameStuff == null) {
-			m_nameStuff = new string[256];
+			m_nameStuff = new string[Const.MAX_NAMEBUF_NUM];
 		}
 		if (m_nameCount == null) {
-			m_nameCount = new int[256];
+			m_nameCount = new int[Const.MAX_NAMEBUF_NUM];
 		}
 	}
 
@@ -1742,10 +1742,10 @@ public class GridMap : GameScene
 
 	private void ParseLines (string[] lines)
 	{
-		int num = 0;
-		foreach (string text in lines) {
-			ValvanixGlobal.debug_line = "LINE " + string.Format ("{0:D3}", num++ + 1) + " |-> ";
-			ParseLine (text);
+		int lineNum = 0;
+		foreach (string line in lines) {
+			ValvanixGlobal.debug_line = "LINE " + string.Format ("{0:D3}", lineNum++ + 1) + " |-> ";
+			ParseLine (line);
 			if (m_state == MapParseState.end) {
 				break;
 			}
@@ -1759,9 +1759,9 @@ public class GridMap : GameScene
 	private void ParseLine (string line)
 	{
 		if (m_inRem) {
-			int num = line.IndexOf ("*/");
-			if (num >= 0) {
-				line = line.Remove (0, num + 2);
+			int commentEnd = line.IndexOf ("*/");
+			if (commentEnd >= 0) {
+				line = line.Remove (0, commentEnd + 2);
 				m_inRem = false;
 			}
 			else {
@@ -1771,20 +1771,20 @@ public class GridMap : GameScene
 		else {
 			// Only the first '/' on a line is checked; a lone '/' not starting a comment stops the
 			// scan.
-			int num2 = line.IndexOf ('/');
-			if (num2 >= 0 && num2 < line.Length - 1) {
-				switch (line [num2 + 1]) {
+			int slash = line.IndexOf ('/');
+			if (slash >= 0 && slash < line.Length - 1) {
+				switch (line [slash + 1]) {
 				case '/':
-					line = line.Remove (num2);
+					line = line.Remove (slash);
 					break;
 				case '*': {
-					int num3 = line.IndexOf ("*/");
-					if (num3 > num2 + 1) {
-						line = line.Remove (num2, num3 - num2 + 2);
+					int commentEnd = line.IndexOf ("*/");
+					if (commentEnd > slash + 1) {
+						line = line.Remove (slash, commentEnd - slash + 2);
 						m_inRem = false;
 					}
 					else {
-						line = line.Remove (num2);
+						line = line.Remove (slash);
 						m_inRem = true;
 					}
 					break;
@@ -1938,23 +1938,23 @@ public class GridMap : GameScene
 	private void ParseLineGAME (string line)
 	{
 		// Key=value pair; the value is upper-cased with the key.
-		int num = line.IndexOf ('=');
-		if (num > 0) {
+		int equals = line.IndexOf ('=');
+		if (equals > 0) {
 			line = line.ToUpper ();
-			string value = line.Remove (num);
-			string value2 = line.Remove (0, num + 1);
+			string key = line.Remove (equals);
+			string value = line.Remove (0, equals + 1);
+			key = key.Trim ();
 			value = value.Trim ();
-			value2 = value2.Trim ();
-			if (!string.IsNullOrEmpty (value2)) {
-				switch (value) {
+			if (!string.IsNullOrEmpty (value)) {
+				switch (key) {
 				case "STEP":
-					ParseGAME_STEP (value2);
+					ParseGAME_STEP (value);
 					return;
 				case "STAR":
-					ParseGAME_STAR (value2);
+					ParseGAME_STAR (value);
 					return;
 				case "WATER":
-					ParseGAME_WATER (value2);
+					ParseGAME_WATER (value);
 					return;
 				}
 			}
@@ -1973,66 +1973,63 @@ public class GridMap : GameScene
 	/// </summary>
 	private void ParseLineMAP (string line)
 	{
-		if (m_column >= 36) {
+		if (m_column >= Const.MAX_GRID_NUM) {
 			UnityEngine.Debug.Log (ValvanixGlobal.debug_line + "TOO MANY DATA Y");
 			return;
 		}
-		string[] array = line.Split (',');
-		int num = 0;
-		string[] array2 = array;
-		foreach (string value in array2) {
-			if (num >= 36) {
+		string[] cells = line.Split (',');
+		int x = 0;
+		foreach (string value in cells) {
+			if (x >= Const.MAX_GRID_NUM) {
 				UnityEngine.Debug.Log (ValvanixGlobal.debug_line + "TOO MANY DATA X");
 				continue;
 			}
 			GridPosMap pos;
-			pos.x = num;
+			pos.x = x;
 			pos.y = m_column;
-			m_grids [num++, m_column].ParseTextMAP (pos, value);
+			m_grids [x++, m_column].ParseTextMAP (pos, value);
 		}
 		m_column++;
 	}
 
 	private void ParseLineICE (string line)
 	{
-		if (m_column >= 36) {
+		if (m_column >= Const.MAX_GRID_NUM) {
 			UnityEngine.Debug.Log (ValvanixGlobal.debug_line + "TOO MANY DATA Y");
 			return;
 		}
-		string[] array = line.Split (',');
-		int num = 0;
-		string[] array2 = array;
-		foreach (string text in array2) {
-			if (num >= 36) {
+		string[] cells = line.Split (',');
+		int x = 0;
+		foreach (string text in cells) {
+			if (x >= Const.MAX_GRID_NUM) {
 				UnityEngine.Debug.Log (ValvanixGlobal.debug_line + "TOO MANY DATA X");
 				continue;
 			}
 			GridPosMap pos;
-			pos.x = num;
+			pos.x = x;
 			pos.y = m_column;
-			m_grids [num++, m_column].ParseText (pos, text);
+			m_grids [x++, m_column].ParseText (pos, text);
 		}
 		m_column++;
 	}
 
 	private void ParseLineMISC (string line)
 	{
-		if (m_column >= 36) {
+		if (m_column >= Const.MAX_GRID_NUM) {
 			UnityEngine.Debug.Log (ValvanixGlobal.debug_line + "TOO MANY DATA Y");
 			return;
 		}
-		string[] array = line.Split (',');
-		int num = 0;
-		string[] array2 = array;
-		foreach (string text in array2) {
-			if (num >= 36) {
+		string[] cells = line.Split (',');
+		int x = 0;
+		foreach (string text in cells) {
+			if (x >= Const.MAX_GRID_NUM) {
 				UnityEngine.Debug.Log (ValvanixGlobal.debug_line + "TOO MANY DATA X");
 				continue;
 			}
 			GridPosMap pos;
-			pos.x = num;
+			pos.x = x;
 			pos.y = m_column;
-			m_grids [num++, m_column].ParseText (pos, text);
+			m_grids [x++, m_column].ParseText (pos, text);
 		}
 		m_column++;
 	}
@@ -2042,8 +2039,8 @@ public class GridMap : GameScene
 	/// </summary>
 	public bool IsGridPosValid (GridPosMap pos)
 	{
-		if (pos.x >= 0 && pos.x < 36 && pos.y >= 0) {
-			return pos.y < 36;
+		if (pos.x >= 0 && pos.x < Const.MAX_GRID_NUM && pos.y >= 0) {
+			return pos.y < Const.MAX_GRID_NUM;
 		}
 		return false;
 	}
@@ -2074,8 +2071,8 @@ public class GridMap : GameScene
 
 	public bool IsGridEmpty (int layer, GridPosView pos)
 	{
-		GridPosMap pos2 = GridPosViewToMap (pos);
-		return IsGridEmpty (layer, pos2);
+		GridPosMap mapPos = GridPosViewToMap (pos);
+		return IsGridEmpty (layer, mapPos);
 	}
 
 	public bool CanMoveDown (int layer, GridPosView pos)
@@ -2132,8 +2129,8 @@ public class GridMap : GameScene
 
 	public bool IsGridEven (GridPosView pos)
 	{
-		GridPosMap pos2 = GridPosViewToMap (pos);
-		return IsGridEven (pos2);
+		GridPosMap mapPos = GridPosViewToMap (pos);
+		return IsGridEven (mapPos);
 	}
 
 	public bool IsGridInJail (GridPosView pos)
@@ -2205,8 +2202,8 @@ public class GridMap : GameScene
 	public GridData GetPosData (GridPosView pos)
 	{
 		if (IsGridPosValid (pos)) {
-			GridPosMap pos2 = GridPosViewToMap (pos);
-			return GetPosData (pos2);
+			GridPosMap mapPos = GridPosViewToMap (pos);
+			return GetPosData (mapPos);
 		}
 		return null;
 	}
@@ -2214,7 +2211,7 @@ public class GridMap : GameScene
 	public Chess GetPosChess (GridPosMap pos)
 	{
 		if (IsGridPosValid (pos) && m_grids != null) {
-			Stuff stuff = m_grids [pos.x, pos.y].GetStuff (2);
+			Stuff stuff = m_grids [pos.x, pos.y].GetStuff (Const.LAYER_CHESS);
 			if ((bool)stuff) {
 				return stuff.GetComponent<Chess> ();
 			}
@@ -2225,8 +2222,8 @@ public class GridMap : GameScene
 	public Chess GetPosChess (GridPosView pos)
 	{
 		if (IsGridPosValid (pos)) {
-			GridPosMap pos2 = GridPosViewToMap (pos);
-			return GetPosChess (pos2);
+			GridPosMap mapPos = GridPosViewToMap (pos);
+			return GetPosChess (mapPos);
 		}
 		return null;
 	}
@@ -2250,8 +2247,8 @@ public class GridMap : GameScene
 
 	public Stuff GetPosStuff (int layer, GridPosView pos)
 	{
-		GridPosMap pos2 = GridPosViewToMap (pos);
-		return GetPosStuff (layer, pos2);
+		GridPosMap mapPos = GridPosViewToMap (pos);
+		return GetPosStuff (layer, mapPos);
 	}
 
 	public int GetPlayerStep ()
@@ -2266,17 +2263,17 @@ public class GridMap : GameScene
 	private void InitPortalBuffer ()
 	{
 		if (m_gridsTemp == null) {
-			m_gridsTemp = new GridData[36, 36];
-			for (int i = 0; i < 36; i++) {
-				for (int j = 0; j < 36; j++) {
+			m_gridsTemp = new GridData[Const.MAX_GRID_NUM, Const.MAX_GRID_NUM];
+			for (int i = 0; i < Const.MAX_GRID_NUM; i++) {
+				for (int j = 0; j < Const.MAX_GRID_NUM; j++) {
 					m_gridsTemp [j, i] = new GridData ();
 					m_gridsTemp [j, i].Init (this, j, i);
 				}
 			}
 			return;
 		}
-		for (int k = 0; k < 36; k++) {
-			for (int l = 0; l < 36; l++) {
+		for (int k = 0; k < Const.MAX_GRID_NUM; k++) {
+			for (int l = 0; l < Const.MAX_GRID_NUM; l++) {
 				m_gridsTemp [l, k].m_enable = false;
 			}
 		}
@@ -2286,9 +2283,9 @@ public class GridMap : GameScene
 	{
 		GridPosMap posIN = portal.GetPosIN ();
 		GridPosMap posOUT = portal.GetPosOUT ();
-		GridPosView pos = GridPosMapToView (posIN);
-		GridPosView pos2 = GridPosMapToView (posOUT);
-		if (IsGridPosValid (pos) && IsGridPosValid (pos2)) {
+		GridPosView viewIN = GridPosMapToView (posIN);
+		GridPosView viewOUT = GridPosMapToView (posOUT);
+		if (IsGridPosValid (viewIN) && IsGridPosValid (viewOUT)) {
 			// Entry cell is copied into the buffer at the exit, then cleared.
 			m_gridsTemp [posOUT.x, posOUT.y].BufferStuffsFrom (m_grids [posIN.x, posIN.y]);
 			m_grids [posIN.x, posIN.y].PortalStuffs (portal);
@@ -2298,17 +2295,17 @@ public class GridMap : GameScene
 
 	private void PickConveyorBeltData (GridPosView pos)
 	{
-		GridPosMap pos2 = GridPosViewToMap (pos);
-		if (IsGridPosValid (pos2)) {
-			ConveyorBelt conveyorBelt = m_grids [pos2.x, pos2.y].GetConveyorBelt ();
+		GridPosMap mapPos = GridPosViewToMap (pos);
+		if (IsGridPosValid (mapPos)) {
+			ConveyorBelt conveyorBelt = m_grids [mapPos.x, mapPos.y].GetConveyorBelt ();
 			if ((bool)conveyorBelt) {
 				conveyorBelt.Go ();
-				GridPosMap nextPos = GetNextPos (pos2, conveyorBelt.m_beltDir);
+				GridPosMap nextPos = GetNextPos (mapPos, conveyorBelt.m_beltDir);
 				// A belt moves its cell only onto another belt cell.
 				if (IsGridPosValid (nextPos) && m_grids [nextPos.x, nextPos.y].GetConveyorBelt () != null) {
-					m_gridsTemp [nextPos.x, nextPos.y].BufferStuffsFrom (m_grids [pos2.x, pos2.y]);
-					m_grids [pos2.x, pos2.y].MoveStuffs (conveyorBelt.m_beltDir);
-					m_grids [pos2.x, pos2.y].ClearStuffs ();
+					m_gridsTemp [nextPos.x, nextPos.y].BufferStuffsFrom (m_grids [mapPos.x, mapPos.y]);
+					m_grids [mapPos.x, mapPos.y].MoveStuffs (conveyorBelt.m_beltDir);
+					m_grids [mapPos.x, mapPos.y].ClearStuffs ();
 				}
 			}
 		}
@@ -2318,8 +2315,8 @@ public class GridMap : GameScene
 	{
 		GridPosMap posIN = portal.GetPosIN ();
 		GridPosMap posOUT = portal.GetPosOUT ();
-		m_grids [posIN.x, posIN.y].SetStuff (2, null);
-		m_grids [posOUT.x, posOUT.y].SetStuff (2, chess);
+		m_grids [posIN.x, posIN.y].SetStuff (Const.LAYER_CHESS, null);
+		m_grids [posOUT.x, posOUT.y].SetStuff (Const.LAYER_CHESS, chess);
 		chess.SetPortal (portal, 8, 0);
 	}
 
@@ -2329,7 +2326,7 @@ public class GridMap : GameScene
 	private void UpdatePortalFrame ()
 	{
 		for (int i = 0; i < m_portalNum; i++) {
-			if (m_portals [i].m_type == PortalType.WALL && IsGridEmpty (2, m_portals [i].GetPosOUT ())) {
+			if (m_portals [i].m_type == PortalType.WALL && IsGridEmpty (Const.LAYER_CHESS, m_portals [i].GetPosOUT ())) {
 				Chess posChess = GetPosChess (m_portals [i].GetPosIN ());
 				if ((bool)posChess && !posChess.IsMoving ()) {
 					PortalChess (posChess, m_portals [i]);
@@ -2361,8 +2358,8 @@ public class GridMap : GameScene
 				PickConveyorBeltData (pos);
 			}
 		}
-		for (int l = 0; l < 36; l++) {
-			for (int m = 0; m < 36; m++) {
+		for (int l = 0; l < Const.MAX_GRID_NUM; l++) {
+			for (int m = 0; m < Const.MAX_GRID_NUM; m++) {
 				if (m_gridsTemp [m, l].m_enable) {
 					m_grids [m, l].SetStuffsFrom (m_gridsTemp [m, l]);
 				}
@@ -2373,9 +2370,9 @@ public class GridMap : GameScene
 	public bool RemoveStuff (RemoveForce force, GridPosView pos, bool triggerEffect = true)
 	{
 		if (IsGridPosValid (pos)) {
-			GridPosMap pos2 = GridPosViewToMap (pos);
-			if (IsGridPosValid (pos2)) {
-				return m_grids [pos2.x, pos2.y].RemoveStuff (force, triggerEffect);
+			GridPosMap mapPos = GridPosViewToMap (pos);
+			if (IsGridPosValid (mapPos)) {
+				return m_grids [mapPos.x, mapPos.y].RemoveStuff (force, triggerEffect);
 			}
 		}
 		return false;
@@ -2393,54 +2390,54 @@ public class GridMap : GameScene
 		GridData posData = GetPosData (pos);
 		if (posData != null) {
 			bool inGrass = posData.InGRASS ();
-			bool flag = inGrass;
-			GridPosView pos2 = default(GridPosView);
-			pos2.x = pos.x;
+			bool spreadGrass = inGrass;
+			GridPosView hitPos = default(GridPosView);
+			hitPos.x = pos.x;
 			RemoveStuff (force, pos, triggerEffect);
-			int num = 1;
-			while (num < m_boardRange) {
-				pos2 = default(GridPosView);
-				pos2.x = pos.x;
-				pos2.y = pos.y - num;
-				if (flag) {
-					posData = GetPosData (pos2);
+			int upDist = 1;
+			while (upDist < m_boardRange) {
+				hitPos = default(GridPosView);
+				hitPos.x = pos.x;
+				hitPos.y = pos.y - upDist;
+				if (spreadGrass) {
+					posData = GetPosData (hitPos);
 					if (posData == null) {
 						break;
 					}
 					if (posData.CanGrassFall ()) {
-						CreateStuff ("GRAS", pos2);
+						CreateStuff ("GRAS", hitPos);
 					}
 					if (!posData.CanGrassPass ()) {
-						flag = false;
+						spreadGrass = false;
 					}
 				}
 				// A failed removal lets the beam pass on; the first removal ends that side.
-				if (!RemoveStuff (force, pos2, triggerEffect)) {
-					num++;
+				if (!RemoveStuff (force, hitPos, triggerEffect)) {
+					upDist++;
 					continue;
 				}
 				break;
 			}
-			flag = inGrass;
-			int num2 = 1;
-			while (num2 < m_boardRange) {
-				pos2 = default(GridPosView);
-				pos2.x = pos.x;
-				pos2.y = pos.y + num2;
-				if (flag) {
-					posData = GetPosData (pos2);
+			spreadGrass = inGrass;
+			int downDist = 1;
+			while (downDist < m_boardRange) {
+				hitPos = default(GridPosView);
+				hitPos.x = pos.x;
+				hitPos.y = pos.y + downDist;
+				if (spreadGrass) {
+					posData = GetPosData (hitPos);
 					if (posData == null) {
 						break;
 					}
 					if (posData.CanGrassFall ()) {
-						CreateStuff ("GRAS", pos2);
+						CreateStuff ("GRAS", hitPos);
 					}
 					if (!posData.CanGrassPass ()) {
-						flag = false;
+						spreadGrass = false;
 					}
 				}
-				if (!RemoveStuff (force, pos2, triggerEffect)) {
-					num2++;
+				if (!RemoveStuff (force, hitPos, triggerEffect)) {
+					downDist++;
 					continue;
 				}
 				break;
@@ -2456,53 +2453,53 @@ public class GridMap : GameScene
 		GridData posData = GetPosData (pos);
 		if (posData != null) {
 			bool inGrass = posData.InGRASS ();
-			bool flag = inGrass;
-			GridPosView pos2 = default(GridPosView);
-			pos2.y = pos.y;
+			bool spreadGrass = inGrass;
+			GridPosView hitPos = default(GridPosView);
+			hitPos.y = pos.y;
 			RemoveStuff (force, pos, triggerEffect);
-			int num = 1;
-			while (num < m_boardRange) {
-				pos2 = default(GridPosView);
-				pos2.x = pos.x - num;
-				pos2.y = pos.y;
-				if (flag) {
-					posData = GetPosData (pos2);
+			int leftDist = 1;
+			while (leftDist < m_boardRange) {
+				hitPos = default(GridPosView);
+				hitPos.x = pos.x - leftDist;
+				hitPos.y = pos.y;
+				if (spreadGrass) {
+					posData = GetPosData (hitPos);
 					if (posData == null) {
 						break;
 					}
 					if (posData.CanGrassFall ()) {
-						CreateStuff ("GRAS", pos2);
+						CreateStuff ("GRAS", hitPos);
 					}
 					if (!posData.CanGrassPass ()) {
-						flag = false;
+						spreadGrass = false;
 					}
 				}
-				if (!RemoveStuff (force, pos2, triggerEffect)) {
-					num++;
+				if (!RemoveStuff (force, hitPos, triggerEffect)) {
+					leftDist++;
 					continue;
 				}
 				break;
 			}
-			flag = inGrass;
-			int num2 = 1;
-			while (num2 < m_boardRange) {
-				pos2 = default(GridPosView);
-				pos2.x = pos.x + num2;
-				pos2.y = pos.y;
-				if (flag) {
-					posData = GetPosData (pos2);
+			spreadGrass = inGrass;
+			int rightDist = 1;
+			while (rightDist < m_boardRange) {
+				hitPos = default(GridPosView);
+				hitPos.x = pos.x + rightDist;
+				hitPos.y = pos.y;
+				if (spreadGrass) {
+					posData = GetPosData (hitPos);
 					if (posData == null) {
 						break;
 					}
 					if (posData.CanGrassFall ()) {
-						CreateStuff ("GRAS", pos2);
+						CreateStuff ("GRAS", hitPos);
 					}
 					if (!posData.CanGrassPass ()) {
-						flag = false;
+						spreadGrass = false;
 					}
 				}
-				if (!RemoveStuff (force, pos2, triggerEffect)) {
-					num2++;
+				if (!RemoveStuff (force, hitPos, triggerEffect)) {
+					rightDist++;
 					continue;
 				}
 				break;
@@ -2520,21 +2517,21 @@ public class GridMap : GameScene
 		if (posData == null) {
 			return;
 		}
-		bool flag = posData.InGRASS ();
+		bool inGrass = posData.InGRASS ();
 		for (int i = pos.y - range; i <= pos.y + range; i++) {
 			for (int j = pos.x - range; j <= pos.x + range; j++) {
-				int num = Mathf.Abs (j - pos.x);
-				int num2 = Mathf.Abs (i - pos.y);
-				if (num >= range && num2 >= range) {
+				int dx = Mathf.Abs (j - pos.x);
+				int dy = Mathf.Abs (i - pos.y);
+				if (dx >= range && dy >= range) {
 					continue;
 				}
-				GridPosView pos2;
-				pos2.x = j;
-				pos2.y = i;
-				if (flag) {
-					CreateStuff ("GRAS", pos2);
+				GridPosView hitPos;
+				hitPos.x = j;
+				hitPos.y = i;
+				if (inGrass) {
+					CreateStuff ("GRAS", hitPos);
 				}
-				RemoveStuff (force, pos2, triggerEffect);
+				RemoveStuff (force, hitPos, triggerEffect);
 			}
 		}
 	}
@@ -2559,14 +2556,14 @@ public class GridMap : GameScene
 		if (!IsGridPosValid (pos)) {
 			return;
 		}
-		GridPosMap pos2 = GridPosViewToMap (pos);
-		Chess posChess = GetPosChess (pos2);
+		GridPosMap mapPos = GridPosViewToMap (pos);
+		Chess posChess = GetPosChess (mapPos);
 		if ((bool)posChess) {
 			if (posChess.m_type != StuffType.chess || !posChess.CanWash ()) {
 				return;
 			}
-			posChess.FadeOut (16, true);
-			m_grids [pos2.x, pos2.y].RemoveLayerStuff (2, RemoveForce.destroy, false);
+			posChess.FadeOut (Const.CHESS_FADEOUT, true);
+			m_grids [mapPos.x, mapPos.y].RemoveLayerStuff (Const.LAYER_CHESS, RemoveForce.destroy, false);
 		}
 	}
 
@@ -2606,13 +2603,13 @@ public class GridMap : GameScene
 			switch (m_shuffleState) {
 			case 1: {
 				SetShade (true);
-				float num = (float)m_shuffleCount / 20f;
-				if (num > 1f) {
-					num = 1f;
+				float fade = m_shuffleCount / 20f;
+				if (fade > 1f) {
+					fade = 1f;
 				}
-				GameSupport.SetColorTree (m_shuffle, new Color (1f, 1f, 1f, num));
+				GameSupport.SetColorTree (m_shuffle, new Color (1f, 1f, 1f, fade));
 				m_shuffle.transform.Rotate (new Vector3 (0f, 0f, -18f));
-				m_shuffle.transform.localScale = new Vector3 (num, num, num);
+				m_shuffle.transform.localScale = new Vector3 (fade, fade, fade);
 				m_shuffleCount++;
 				if (m_shuffleCount >= 20) {
 					m_shuffleState = 2;
@@ -2640,14 +2637,14 @@ public class GridMap : GameScene
 			case 4: {
 				m_shuffleCount++;
 				m_shuffle.transform.Rotate (new Vector3 (0f, 0f, 72f));
-				float num = (float)m_shuffleCount / 15f;
-				num = 1f - num;
-				if (num < 0f) {
-					num = 0f;
+				float fade = m_shuffleCount / 15f;
+				fade = 1f - fade;
+				if (fade < 0f) {
+					fade = 0f;
 				}
-				GameSupport.SetColorTree (m_shuffle, new Color (1f, 1f, 1f, num));
-				num = 3f - num * 2f;
-				m_shuffle.transform.localScale = new Vector3 (num, num, num);
+				GameSupport.SetColorTree (m_shuffle, new Color (1f, 1f, 1f, fade));
+				fade = 3f - fade * 2f;
+				m_shuffle.transform.localScale = new Vector3 (fade, fade, fade);
 				if (m_shuffleCount >= 15) {
 					m_shuffle.SetActive (value: false);
 					SetShade (false);
@@ -2669,12 +2666,12 @@ public class GridMap : GameScene
 	{
 		SweetAnalyzer sweetAnalyzer = new SweetAnalyzer ();
 		GetChessSnap (sweetAnalyzer);
-		int num = m_boardRange * m_boardRange;
-		GridPosView[] array = new GridPosView[num];
-		int[] array2 = new int[num];
-		int num2 = 0;
-		int[] array3 = new int[7];
-		int num3 = 0;
+		int cellNum = m_boardRange * m_boardRange;
+		GridPosView[] positions = new GridPosView[cellNum];
+		int[] oldTypes = new int[cellNum];
+		int count = 0;
+		int[] colors = new int[7];
+		int colorNum = 0;
 		for (int i = 0; i < m_boardRange; i++) {
 			for (int j = 0; j < m_boardRange; j++) {
 				Chess chess = sweetAnalyzer.m_data [j, i].chess;
@@ -2684,57 +2681,57 @@ public class GridMap : GameScene
 				int subType = chess.GetSubType ();
 				// Known colours are kept so random recolouring only uses colours already on the
 				// board.
-				if (subType > 0 && subType <= 6) {
+				if (subType > 0 && subType <= Const.BASIC_CHESS_NUM) {
 					bool known = false;
-					for (int k = 0; k < num3; k++) {
-						if (array3 [k] == subType) {
+					for (int k = 0; k < colorNum; k++) {
+						if (colors [k] == subType) {
 							known = true;
 							break;
 						}
 					}
 					if (!known) {
-						array3 [num3++] = subType;
+						colors [colorNum++] = subType;
 					}
 				}
-				array2 [num2] = subType;
-				array [num2].x = j;
-				array [num2++].y = i;
+				oldTypes [count] = subType;
+				positions [count].x = j;
+				positions [count++].y = i;
 			}
 		}
-		if (num2 < 1) {
+		if (count < 1) {
 			return;
 		}
-		bool flag = true;
+		bool firstRound = true;
 		bool found = false;
 		while (!found) {
-			int num4 = UnityEngine.Random.Range (0, num2);
-			for (int l = 0; l < num2 - 1 && !found; l++) {
-				for (int m = l + 1; m < num2; m++) {
-					int num5 = num4 + l;
-					if (num5 >= num2) {
-						num5 -= num2;
+			int start = UnityEngine.Random.Range (0, count);
+			for (int l = 0; l < count - 1 && !found; l++) {
+				for (int m = l + 1; m < count; m++) {
+					int first = start + l;
+					if (first >= count) {
+						first -= count;
 					}
-					int num6 = num4 + m;
-					if (num6 >= num2) {
-						num6 -= num2;
+					int second = start + m;
+					if (second >= count) {
+						second -= count;
 					}
-					Chess chess3 = sweetAnalyzer.m_data [array [num5].x, array [num5].y].chess;
-					Chess chess4 = sweetAnalyzer.m_data [array [num6].x, array [num6].y].chess;
-					int subType2 = chess3.GetSubType ();
-					chess3.SetSubType (chess4.GetSubType ());
-					chess4.SetSubType (subType2);
+					Chess chessA = sweetAnalyzer.m_data [positions [first].x, positions [first].y].chess;
+					Chess chessB = sweetAnalyzer.m_data [positions [second].x, positions [second].y].chess;
+					int swapType = chessA.GetSubType ();
+					chessA.SetSubType (chessB.GetSubType ());
+					chessB.SetSubType (swapType);
 					sweetAnalyzer.Clean ();
 					// A swap that makes a ready match is rolled back; the board must not match on
 					// its own.
 					if (sweetAnalyzer.Analyze ()) {
-						subType2 = chess3.GetSubType ();
-						chess3.SetSubType (chess4.GetSubType ());
-						chess4.SetSubType (subType2);
+						swapType = chessA.GetSubType ();
+						chessA.SetSubType (chessB.GetSubType ());
+						chessB.SetSubType (swapType);
 						continue;
 					}
 					sweetAnalyzer.Clean ();
 					if (sweetAnalyzer.HasRemoveChance ()) {
-						UnityEngine.Debug.Log ("SHUFFLE - SWAP " + num5 + "," + num6 + " from " + num4);
+						UnityEngine.Debug.Log ("SHUFFLE - SWAP " + first + "," + second + " from " + start);
 						found = true;
 						break;
 					}
@@ -2743,15 +2740,15 @@ public class GridMap : GameScene
 			if (found) {
 				break;
 			}
-			UnityEngine.Debug.Log ("SHUFFLE - SWAP FAIL - from " + num4);
+			UnityEngine.Debug.Log ("SHUFFLE - SWAP FAIL - from " + start);
 			// Fallback tries up to six recolours per piece; the outer loop makes at most two
 			// rounds.
-			int num7 = num2 * 6;
-			while (num7-- > 0) {
-				int index = UnityEngine.Random.Range (0, num2);
-				Chess chess5 = sweetAnalyzer.m_data [array [index].x, array [index].y].chess;
-				if (chess5 != null) {
-					chess5.SetSubType (array3 [UnityEngine.Random.Range (0, num3)]);
+			int tries = count * 6;
+			while (tries-- > 0) {
+				int index = UnityEngine.Random.Range (0, count);
+				Chess target = sweetAnalyzer.m_data [positions [index].x, positions [index].y].chess;
+				if (target != null) {
+					target.SetSubType (colors [UnityEngine.Random.Range (0, colorNum)]);
 				}
 				sweetAnalyzer.Clean ();
 				if (!sweetAnalyzer.Analyze ()) {
@@ -2762,36 +2759,36 @@ public class GridMap : GameScene
 					}
 				}
 			}
-			if (found || !flag) {
+			if (found || !firstRound) {
 				break;
 			}
-			flag = false;
+			firstRound = false;
 		}
-		int[] array4 = new int[num2];
-		for (int n = 0; n < num2; n++) {
-			array4 [n] = sweetAnalyzer.m_data [array [n].x, array [n].y].chess.GetSubType ();
+		int[] newTypes = new int[count];
+		for (int n = 0; n < count; n++) {
+			newTypes [n] = sweetAnalyzer.m_data [positions [n].x, positions [n].y].chess.GetSubType ();
 		}
-		for (int num8 = 0; num8 < num2; num8++) {
-			if (array2 [num8] == array4 [num8]) {
+		for (int i = 0; i < count; i++) {
+			if (oldTypes [i] == newTypes [i]) {
 				// Unchanged pieces are marked 0 so they are left in place.
-				array4 [num8] = 0;
+				newTypes [i] = 0;
 			}
 			else {
-				RemoveChess (array [num8]);
+				RemoveChess (positions [i]);
 			}
 		}
 		GridPosView pos;
 		pos.x = m_boardRange / 2;
 		pos.y = m_boardRange / 2;
-		for (int num9 = 0; num9 < num2; num9++) {
-			if (array4 [num9] > 0) {
+		for (int i = 0; i < count; i++) {
+			if (newTypes [i] > 0) {
 				// New pieces jump in from the board centre.
-				Stuff stuff = CreateStuff ("CS0" + array4 [num9], array [num9]);
+				Stuff stuff = CreateStuff ("CS0" + newTypes [i], positions [i]);
 				stuff.SetJumpFrom (pos, 20);
 			}
 		}
 		// Holds matching so it waits for the jump-in animation.
-		HoldSweet (18);
+		HoldSweet (Const.SWEET_DELAY);
 	}
 
 	private void UpdateSpawn ()
