@@ -2831,8 +2831,8 @@ public class GridMap : GameScene
 							break;
 						}
 						if (name [3] == 'R') {
-							int num = UnityEngine.Random.Range (1, 7);
-							return CreateStuff ("OI" + name [2] + num, pos);
+							int color = UnityEngine.Random.Range (1, 7);
+							return CreateStuff ("OI" + name [2] + color, pos);
 						}
 					}
 					if (name.StartsWith ("PGN") && name [3] >= '0' && name [3] <= '9') {
@@ -2848,8 +2848,8 @@ public class GridMap : GameScene
 			case "CS06":
 				stuff = CreateChessBasic (pos, name [3] - 48);
 				if (m_chessBorned == null) {
-					m_chessBorned = new bool[6];
-					for (int j = 0; j < 6; j++) {
+					m_chessBorned = new bool[Const.BASIC_CHESS_NUM];
+					for (int j = 0; j < Const.BASIC_CHESS_NUM; j++) {
 						m_chessBorned [j] = false;
 					}
 				}
@@ -2905,8 +2905,8 @@ public class GridMap : GameScene
 			case "CS3R":
 			case "CS6R":
 			case "CSDR": {
-				int num = UnityEngine.Random.Range (1, 7);
-				return CreateStuff ("CS" + name [2] + num, pos);
+				int color = UnityEngine.Random.Range (1, 7);
+				return CreateStuff ("CS" + name [2] + color, pos);
 			}
 			case "TBX1":
 			case "TBX2":
@@ -2975,8 +2975,8 @@ public class GridMap : GameScene
 				stuff = CreateOctopus (pos, name [3] - 48);
 				break;
 			case "OCTR": {
-				int num = UnityEngine.Random.Range (1, 7);
-				return CreateStuff ("OCT" + num, pos);
+				int color = UnityEngine.Random.Range (1, 7);
+				return CreateStuff ("OCT" + color, pos);
 			}
 			case "ROCK":
 				stuff = CreateRock (pos);
@@ -3018,9 +3018,9 @@ public class GridMap : GameScene
 
 	public void FixObjectOffset (GameObject obj, GridPosMap pos)
 	{
-		float num = (float)pos.x * 1.28f;
-		float num2 = (float)(-pos.y) * 1.28f;
-		obj.transform.position = new Vector3 (num, num2, obj.transform.position.z);
+		float x = pos.x * Const.GRID_SIZE;
+		float y = -pos.y * Const.GRID_SIZE;
+		obj.transform.position = new Vector3 (x, y, obj.transform.position.z);
 	}
 
 	/// <summary>
