@@ -3041,7 +3041,7 @@ public class GridMap : GameScene
 			PutSweetSnap (m_sweetAnalyzer);
 			CleanExchangeUndo ();
 			HoldUpDown (16);
-			m_sweetDelay = 18;
+			m_sweetDelay = Const.SWEET_DELAY;
 			return true;
 		}
 		// A ghost swap that formed no match still runs its per-step tick right away.
@@ -3131,7 +3131,7 @@ public class GridMap : GameScene
 		analyzer.Reset ();
 	}
 
-	public void HoldSweet (int value = 10)
+	public void HoldSweet (int value = Const.SWEET_HOLD)
 	{
 		if (m_sweetDelay < value) {
 			m_sweetDelay = value;
@@ -3166,10 +3166,10 @@ public class GridMap : GameScene
 	{
 		m_chessMoving = false;
 		if (m_fallFlag == null) {
-			m_fallFlag = new bool[9];
+			m_fallFlag = new bool[Const.MAX_GRID_VIEW_NUM];
 		}
 		if (m_floatFlag == null) {
-			m_floatFlag = new bool[9];
+			m_floatFlag = new bool[Const.MAX_GRID_VIEW_NUM];
 		}
 		for (int i = 0; i < m_boardRange; i++) {
 			m_fallFlag [i] = false;
@@ -3198,9 +3198,9 @@ public class GridMap : GameScene
 	/// </summary>
 	private void UpdateChessFall ()
 	{
-		GridPosMap pos = default(GridPosMap);
-		GridPosView pos2 = default(GridPosView);
-		GridPosView pos3 = default(GridPosView);
+		GridPosMap mapPos = default(GridPosMap);
+		GridPosView toPos = default(GridPosView);
+		GridPosView fromPos = default(GridPosView);
 		int waterGridView = GetWaterGridView ();
 		if (waterGridView > m_boardRange) {
 			waterGridView = m_boardRange;
@@ -3208,25 +3208,25 @@ public class GridMap : GameScene
 		// Starting at row 1 means row 0 is never a fall target from above.
 		for (int i = 1; i < waterGridView; i++) {
 			for (int j = 0; j < m_boardRange; j++) {
-				pos2.x = j;
-				pos2.y = i;
-				if (!IsGridEmpty (2, pos2) || IsGridInJail (pos2)) {
+				toPos.x = j;
+				toPos.y = i;
+				if (!IsGridEmpty (Const.LAYER_CHESS, toPos) || IsGridInJail (toPos)) {
 					continue;
 				}
-				pos3.x = j;
-				pos3.y = i - 1;
-				Chess posChess = GetPosChess (pos3);
-				if (!posChess || CanStopByFence (pos3, GridDir.down) || !posChess.IsReadyToFall ()) {
+				fromPos.x = j;
+				fromPos.y = i - 1;
+				Chess posChess = GetPosChess (fromPos);
+				if (!posChess || CanStopByFence (fromPos, GridDir.down) || !posChess.IsReadyToFall ()) {
 					continue;
 				}
 				if (!m_audioFall.isPlaying) {
 					m_audioFall.pitch = UnityEngine.Random.Range (0.8f, 1f);
 					m_audioFall.Play ();
 				}
-				pos = GridPosViewToMap (pos2);
-				m_grids [pos.x, pos.y - 1].SetStuff (2, null);
-				m_grids [pos.x, pos.y].SetStuff (2, posChess);
-				posChess.SetMove (GridDir.down, 3, 1f);
+				mapPos = GridPosViewToMap (toPos);
+				m_grids [mapPos.x, mapPos.y - 1].SetStuff (Const.LAYER_CHESS, null);
+				m_grids [mapPos.x, mapPos.y].SetStuff (Const.LAYER_CHESS, posChess);
+				posChess.SetMove (GridDir.down, Const.CHESS_SPEED, 1f);
 				m_fallFlag [j] = true;
 			}
 		}
@@ -3234,54 +3234,54 @@ public class GridMap : GameScene
 			m_LRFallDelay = false;
 			return;
 		}
-		for (int num = waterGridView - 1; num > 0; num--) {
+		for (int row = waterGridView - 1; row > 0; row--) {
 			for (int k = 0; k < m_boardRange; k++) {
 				if (m_fallFlag [k]) {
 					continue;
 				}
-				pos2.x = k;
-				pos2.y = num;
-				if (!IsGridEmpty (2, pos2) || IsGridInJail (pos2)) {
+				toPos.x = k;
+				toPos.y = row;
+				if (!IsGridEmpty (Const.LAYER_CHESS, toPos) || IsGridInJail (toPos)) {
 					continue;
 				}
-				pos3.x = k + 1;
-				pos3.y = num - 1;
-				Chess posChess = GetPosChess (pos3);
+				fromPos.x = k + 1;
+				fromPos.y = row - 1;
+				Chess posChess = GetPosChess (fromPos);
 				Chess posChess2;
-				if ((bool)posChess && !CanStopByFence (pos3, GridDir.down_left)) {
-					pos3.x = k;
-					posChess2 = GetPosChess (pos3);
+				if ((bool)posChess && !CanStopByFence (fromPos, GridDir.down_left)) {
+					fromPos.x = k;
+					posChess2 = GetPosChess (fromPos);
 					// Diagonal fall only when the cell straight above cannot fall in itself.
-					if ((!posChess2 || !posChess2.CanFall () || CanStopByFence (pos3, GridDir.down)) && posChess.IsReadyToFall ()) {
+					if ((!posChess2 || !posChess2.CanFall () || CanStopByFence (fromPos, GridDir.down)) && posChess.IsReadyToFall ()) {
 						if (!m_audioFall.isPlaying) {
 							m_audioFall.pitch = UnityEngine.Random.Range (0.8f, 1f);
 							m_audioFall.Play ();
 						}
-						pos = GridPosViewToMap (pos2);
-						m_grids [pos.x + 1, pos.y - 1].SetStuff (2, null);
-						m_grids [pos.x, pos.y].SetStuff (2, posChess);
-						posChess.SetMove (GridDir.down_left, 3, 1f);
+						mapPos = GridPosViewToMap (toPos);
+						m_grids [mapPos.x + 1, mapPos.y - 1].SetStuff (Const.LAYER_CHESS, null);
+						m_grids [mapPos.x, mapPos.y].SetStuff (Const.LAYER_CHESS, posChess);
+						posChess.SetMove (GridDir.down_left, Const.CHESS_SPEED, 1f);
 						m_fallFlag [k] = true;
 						continue;
 					}
 				}
-				pos3.x = k - 1;
-				pos3.y = num - 1;
-				posChess = GetPosChess (pos3);
-				if (!posChess || CanStopByFence (pos3, GridDir.down_right)) {
+				fromPos.x = k - 1;
+				fromPos.y = row - 1;
+				posChess = GetPosChess (fromPos);
+				if (!posChess || CanStopByFence (fromPos, GridDir.down_right)) {
 					continue;
 				}
-				pos3.x = k;
-				posChess2 = GetPosChess (pos3);
-				if ((!posChess2 || !posChess2.CanFall () || CanStopByFence (pos3, GridDir.down)) && posChess.IsReadyToFall ()) {
+				fromPos.x = k;
+				posChess2 = GetPosChess (fromPos);
+				if ((!posChess2 || !posChess2.CanFall () || CanStopByFence (fromPos, GridDir.down)) && posChess.IsReadyToFall ()) {
 					if (!m_audioFall.isPlaying) {
 						m_audioFall.pitch = UnityEngine.Random.Range (0.8f, 1f);
 						m_audioFall.Play ();
 					}
-					pos = GridPosViewToMap (pos2);
-					m_grids [pos.x - 1, pos.y - 1].SetStuff (2, null);
-					m_grids [pos.x, pos.y].SetStuff (2, posChess);
-					posChess.SetMove (GridDir.down_right, 3, 1f);
+					mapPos = GridPosViewToMap (toPos);
+					m_grids [mapPos.x - 1, mapPos.y - 1].SetStuff (Const.LAYER_CHESS, null);
+					m_grids [mapPos.x, mapPos.y].SetStuff (Const.LAYER_CHESS, posChess);
+					posChess.SetMove (GridDir.down_right, Const.CHESS_SPEED, 1f);
 					m_fallFlag [k] = true;
 				}
 			}
@@ -3294,9 +3294,9 @@ public class GridMap : GameScene
 	/// </summary>
 	private void UpdateChessFloat ()
 	{
-		GridPosMap pos = default(GridPosMap);
-		GridPosView pos2 = default(GridPosView);
-		GridPosView pos3 = default(GridPosView);
+		GridPosMap mapPos = default(GridPosMap);
+		GridPosView toPos = default(GridPosView);
+		GridPosView fromPos = default(GridPosView);
 		int waterGridView = GetWaterGridView ();
 		if (waterGridView >= m_boardRange - 1) {
 			return;
@@ -3304,27 +3304,27 @@ public class GridMap : GameScene
 		if (waterGridView < 0) {
 			waterGridView = 0;
 		}
-		for (int num = m_boardRange - 1; num >= waterGridView; num--) {
+		for (int row = m_boardRange - 1; row >= waterGridView; row--) {
 			for (int i = 0; i < m_boardRange; i++) {
-				pos2.x = i;
-				pos2.y = num;
-				if (!IsGridEmpty (2, pos2) || IsGridInJail (pos2)) {
+				toPos.x = i;
+				toPos.y = row;
+				if (!IsGridEmpty (Const.LAYER_CHESS, toPos) || IsGridInJail (toPos)) {
 					continue;
 				}
-				pos3.x = i;
-				pos3.y = num + 1;
-				Chess posChess = GetPosChess (pos3);
-				if (!posChess || CanStopByFence (pos3, GridDir.up) || !posChess.IsReadyToFloat ()) {
+				fromPos.x = i;
+				fromPos.y = row + 1;
+				Chess posChess = GetPosChess (fromPos);
+				if (!posChess || CanStopByFence (fromPos, GridDir.up) || !posChess.IsReadyToFloat ()) {
 					continue;
 				}
 				if (!m_audioFloat.isPlaying) {
 					m_audioFloat.pitch = UnityEngine.Random.Range (0.8f, 1.2f);
 					m_audioFloat.Play ();
 				}
-				pos = GridPosViewToMap (pos2);
-				m_grids [pos.x, pos.y + 1].SetStuff (2, null);
-				m_grids [pos.x, pos.y].SetStuff (2, posChess);
-				posChess.SetMove (GridDir.up, 5, 1f);
+				mapPos = GridPosViewToMap (toPos);
+				m_grids [mapPos.x, mapPos.y + 1].SetStuff (Const.LAYER_CHESS, null);
+				m_grids [mapPos.x, mapPos.y].SetStuff (Const.LAYER_CHESS, posChess);
+				posChess.SetMove (GridDir.up, Const.CHESS_SPEED_FLOAT, 1f);
 				m_floatFlag [i] = true;
 			}
 		}
@@ -3337,48 +3337,48 @@ public class GridMap : GameScene
 				if (m_floatFlag [k]) {
 					continue;
 				}
-				pos2.x = k;
-				pos2.y = j;
-				if (!IsGridEmpty (2, pos2) || IsGridInJail (pos2)) {
+				toPos.x = k;
+				toPos.y = j;
+				if (!IsGridEmpty (Const.LAYER_CHESS, toPos) || IsGridInJail (toPos)) {
 					continue;
 				}
-				pos3.x = k + 1;
-				pos3.y = j + 1;
-				Chess posChess = GetPosChess (pos3);
+				fromPos.x = k + 1;
+				fromPos.y = j + 1;
+				Chess posChess = GetPosChess (fromPos);
 				Chess posChess2;
-				if ((bool)posChess && !CanStopByFence (pos3, GridDir.up_left)) {
-					pos3.x = k;
-					posChess2 = GetPosChess (pos3);
-					if ((!posChess2 || !posChess2.CanFloat () || CanStopByFence (pos3, GridDir.up)) && posChess.IsReadyToFloat ()) {
+				if ((bool)posChess && !CanStopByFence (fromPos, GridDir.up_left)) {
+					fromPos.x = k;
+					posChess2 = GetPosChess (fromPos);
+					if ((!posChess2 || !posChess2.CanFloat () || CanStopByFence (fromPos, GridDir.up)) && posChess.IsReadyToFloat ()) {
 						if (!m_audioFloat.isPlaying) {
 							m_audioFloat.pitch = UnityEngine.Random.Range (0.8f, 1.2f);
 							m_audioFloat.Play ();
 						}
-						pos = GridPosViewToMap (pos2);
-						m_grids [pos.x + 1, pos.y + 1].SetStuff (2, null);
-						m_grids [pos.x, pos.y].SetStuff (2, posChess);
-						posChess.SetMove (GridDir.up_left, 5, 1f);
+						mapPos = GridPosViewToMap (toPos);
+						m_grids [mapPos.x + 1, mapPos.y + 1].SetStuff (Const.LAYER_CHESS, null);
+						m_grids [mapPos.x, mapPos.y].SetStuff (Const.LAYER_CHESS, posChess);
+						posChess.SetMove (GridDir.up_left, Const.CHESS_SPEED_FLOAT, 1f);
 						m_floatFlag [k] = true;
 						continue;
 					}
 				}
-				pos3.x = k - 1;
-				pos3.y = j + 1;
-				posChess = GetPosChess (pos3);
-				if (!posChess || CanStopByFence (pos3, GridDir.up_right)) {
+				fromPos.x = k - 1;
+				fromPos.y = j + 1;
+				posChess = GetPosChess (fromPos);
+				if (!posChess || CanStopByFence (fromPos, GridDir.up_right)) {
 					continue;
 				}
-				pos3.x = k;
-				posChess2 = GetPosChess (pos3);
-				if ((!posChess2 || !posChess2.CanFloat () || CanStopByFence (pos3, GridDir.up)) && posChess.IsReadyToFloat ()) {
+				fromPos.x = k;
+				posChess2 = GetPosChess (fromPos);
+				if ((!posChess2 || !posChess2.CanFloat () || CanStopByFence (fromPos, GridDir.up)) && posChess.IsReadyToFloat ()) {
 					if (!m_audioFloat.isPlaying) {
 						m_audioFloat.pitch = UnityEngine.Random.Range (0.8f, 1.2f);
 						m_audioFloat.Play ();
 					}
-					pos = GridPosViewToMap (pos2);
-					m_grids [pos.x - 1, pos.y + 1].SetStuff (2, null);
-					m_grids [pos.x, pos.y].SetStuff (2, posChess);
-					posChess.SetMove (GridDir.up_right, 5, 1f);
+					mapPos = GridPosViewToMap (toPos);
+					m_grids [mapPos.x - 1, mapPos.y + 1].SetStuff (Const.LAYER_CHESS, null);
+					m_grids [mapPos.x, mapPos.y].SetStuff (Const.LAYER_CHESS, posChess);
+					posChess.SetMove (GridDir.up_right, Const.CHESS_SPEED_FLOAT, 1f);
 					m_floatFlag [k] = true;
 				}
 			}
