@@ -3473,7 +3473,7 @@ public class GridMap : GameScene
 		m_scrollX = 0f;
 		m_scrollY = 0f;
 		if (m_scrollCnt <= 0) {
-			m_scrollCnt = 15;
+			m_scrollCnt = Const.VIEW_SCROLL;
 			m_offsetOld.x = m_offsetPos.x;
 			m_offsetOld.y = m_offsetPos.y;
 			if (m_offsetPos.x < m_scrollPos.x) {
@@ -3491,18 +3491,18 @@ public class GridMap : GameScene
 		}
 		m_scrollCnt--;
 		// Offset shrinks from one cell to zero, e.g. count 14 gives 1.28 * 14 / 15, about 1.19.
-		float num = 1.28f * (float)m_scrollCnt / 15f;
+		float offset = Const.GRID_SIZE * m_scrollCnt / Const.VIEW_SCROLL;
 		if (m_offsetOld.x < m_scrollPos.x) {
-			m_scrollX = 0f - num;
+			m_scrollX = 0f - offset;
 		}
 		if (m_offsetOld.x > m_scrollPos.x) {
-			m_scrollX = num;
+			m_scrollX = offset;
 		}
 		if (m_offsetOld.y < m_scrollPos.y) {
-			m_scrollY = num;
+			m_scrollY = offset;
 		}
 		if (m_offsetOld.y > m_scrollPos.y) {
-			m_scrollY = 0f - num;
+			m_scrollY = 0f - offset;
 		}
 		FixeCameraPosition ();
 	}
@@ -3564,7 +3564,7 @@ public class GridMap : GameScene
 		else {
 			m_water.SetGridView (m_waterLevel - m_offsetPos.y);
 		}
-		m_water.SetDisplayOffset ((float)m_offsetPos.x * 1.28f + m_scrollX, (float)(-m_offsetPos.y) * 1.28f);
+		m_water.SetDisplayOffset (m_offsetPos.x * Const.GRID_SIZE + m_scrollX, -m_offsetPos.y * Const.GRID_SIZE);
 		m_water.SyncWaterGrid ();
 	}
 
@@ -3583,8 +3583,8 @@ public class GridMap : GameScene
 		pos.y = UnityEngine.Random.Range (0, m_boardRange);
 		Chess posChess = GetPosChess (pos);
 		if ((bool)posChess && posChess.InWater ()) {
-			int num = UnityEngine.Random.Range (1, 3);
-			for (int i = 0; i < num; i++) {
+			int bubbles = UnityEngine.Random.Range (1, 3);
+			for (int i = 0; i < bubbles; i++) {
 				CreateBubble (pos);
 			}
 		}
@@ -3594,8 +3594,8 @@ public class GridMap : GameScene
 	{
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabBubbleSmall, base.transform, false);
 		FixObjectOffset (gameObject, pos);
-		Bubble component = gameObject.GetComponent<Bubble> ();
-		component.m_waterSim = m_water;
+		Bubble bubble = gameObject.GetComponent<Bubble> ();
+		bubble.m_waterSim = m_water;
 	}
 
 	public void CreateBubble (GridPosView pos)
