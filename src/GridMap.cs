@@ -3609,12 +3609,12 @@ public class GridMap : GameScene
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabGhostBall, base.transform, true);
 		if ((bool)gameObject) {
 			gameObject.transform.localScale = new Vector3 (0.4f, 0.4f, 0.4f);
-			GhostBall component = gameObject.GetComponent<GhostBall> ();
+			GhostBall ghostBall = gameObject.GetComponent<GhostBall> ();
 			GridPosMap pos2 = GridPosViewToMap (pos);
 			GridPosMap target2 = GridPosViewToMap (target);
-			component.Init (this, pos2, target2, glasses);
+			ghostBall.Init (this, pos2, target2, glasses);
 			FixObjectOffset (gameObject, pos2);
-			return component;
+			return ghostBall;
 		}
 		return null;
 	}
@@ -3679,114 +3679,114 @@ public class GridMap : GameScene
 	/// </summary>
 	private Chess CreateChessSub (GridPosMap pos, int subType, int glasses)
 	{
-		if (!IsGridEmpty (2, pos)) {
+		if (!IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
-		if (subType < 1 || subType > 6) {
+		if (subType < 1 || subType > Const.BASIC_CHESS_NUM) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabChessBasic [subType - 1], base.transform, true);
 		if ((bool)gameObject) {
-			ChessBasic component = gameObject.GetComponent<ChessBasic> ();
-			m_grids [pos.x, pos.y].SetStuff (2, component);
-			component.FadeIn (6);
-			component.SetSubType (subType);
+			ChessBasic chess = gameObject.GetComponent<ChessBasic> ();
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, chess);
+			chess.FadeIn (Const.CHESS_FADEIN);
+			chess.SetSubType (subType);
 			switch (glasses) {
 			case 1:
-				component.CreateUnderArrow ();
-				component.CreateSunglasses (true);
+				chess.CreateUnderArrow ();
+				chess.CreateSunglasses (true);
 				break;
 			case 2:
-				component.CreateUnderArrow ();
-				component.CreateSunglasses (false);
+				chess.CreateUnderArrow ();
+				chess.CreateSunglasses (false);
 				break;
 			case 3:
-				component.CreateUnderGear ();
-				component.CreateWindglasses ();
+				chess.CreateUnderGear ();
+				chess.CreateWindglasses ();
 				break;
 			case 4:
-				component.CreateBubble ();
+				chess.CreateBubble ();
 				break;
 			case 5:
-				component.CreateHeadband ();
+				chess.CreateHeadband ();
 				break;
 			}
-			component.ZoomIn (8);
+			chess.ZoomIn (Const.CHESS_ZOOMIN);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return chess;
 		}
 		return null;
 	}
 
 	public ChessGhost CreateChessGhost (GridPosMap pos)
 	{
-		if (!IsGridEmpty (2, pos)) {
+		if (!IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabGhost, base.transform, true);
 		if ((bool)gameObject) {
-			ChessGhost component = gameObject.GetComponent<ChessGhost> ();
-			m_grids [pos.x, pos.y].SetStuff (2, component);
-			component.CreateEye ();
-			component.CreateMouse ();
-			component.FadeIn (6);
+			ChessGhost ghost = gameObject.GetComponent<ChessGhost> ();
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, ghost);
+			ghost.CreateEye ();
+			ghost.CreateMouse ();
+			ghost.FadeIn (Const.CHESS_FADEIN);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return ghost;
 		}
 		return null;
 	}
 
 	public StuffHP CreateGoldOre (GridPosMap pos, int hp)
 	{
-		return CreateStuffHP (m_prefabGoldOre, 2, pos, hp);
+		return CreateStuffHP (m_prefabGoldOre, Const.LAYER_CHESS, pos, hp);
 	}
 
 	public Stuff CreateOctopus (GridPosMap pos, int subType)
 	{
-		if (subType < 1 || subType > 6 || !IsGridEmpty (2, pos)) {
+		if (subType < 1 || subType > Const.BASIC_CHESS_NUM || !IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabOctopus, base.transform, true);
 		if ((bool)gameObject) {
-			Octopus component = gameObject.GetComponent<Octopus> ();
-			component.FadeIn (6);
-			component.InitData (subType);
-			m_grids [pos.x, pos.y].SetStuff (2, component);
+			Octopus octopus = gameObject.GetComponent<Octopus> ();
+			octopus.FadeIn (Const.CHESS_FADEIN);
+			octopus.InitData (subType);
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, octopus);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return octopus;
 		}
 		return null;
 	}
 
 	public Stuff CreateOiler (GridPosMap pos, int subType, int addStep)
 	{
-		if (subType < 1 || subType > 6 || !IsGridEmpty (2, pos)) {
+		if (subType < 1 || subType > Const.BASIC_CHESS_NUM || !IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabOiler, base.transform, true);
 		if ((bool)gameObject) {
-			Oiler component = gameObject.GetComponent<Oiler> ();
-			component.FadeIn (6);
-			component.InitData (subType, addStep);
-			m_grids [pos.x, pos.y].SetStuff (2, component);
+			Oiler oiler = gameObject.GetComponent<Oiler> ();
+			oiler.FadeIn (Const.CHESS_FADEIN);
+			oiler.InitData (subType, addStep);
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, oiler);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return oiler;
 		}
 		return null;
 	}
 
 	public Soccer CreateSoccer (GridPosMap pos)
 	{
-		if (!IsGridEmpty (2, pos)) {
+		if (!IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabSoccer, base.transform, true);
 		if ((bool)gameObject) {
-			Soccer component = gameObject.GetComponent<Soccer> ();
-			component.FadeIn (6);
-			m_grids [pos.x, pos.y].SetStuff (2, component);
+			Soccer soccer = gameObject.GetComponent<Soccer> ();
+			soccer.FadeIn (Const.CHESS_FADEIN);
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, soccer);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return soccer;
 		}
 		return null;
 	}
@@ -3811,58 +3811,58 @@ public class GridMap : GameScene
 
 	public Chess CreateTreasureBox (GridPosMap pos, int subType)
 	{
-		if (subType < 1 || subType > 6 || !IsGridEmpty (2, pos)) {
+		if (subType < 1 || subType > Const.BASIC_CHESS_NUM || !IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabTreasureBox [subType - 1], base.transform, true);
 		if ((bool)gameObject) {
-			Chess component = gameObject.GetComponent<Chess> ();
-			m_grids [pos.x, pos.y].SetStuff (2, component);
-			component.FadeIn (6);
-			component.ZoomIn (8);
-			component.SetSubType (subType);
+			Chess treasureBox = gameObject.GetComponent<Chess> ();
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, treasureBox);
+			treasureBox.FadeIn (Const.CHESS_FADEIN);
+			treasureBox.ZoomIn (Const.CHESS_ZOOMIN);
+			treasureBox.SetSubType (subType);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return treasureBox;
 		}
 		return null;
 	}
 
 	public StuffHP CreateBox (GridPosMap pos, int hp)
 	{
-		return CreateStuffHP (m_prefabBox, 2, pos, hp);
+		return CreateStuffHP (m_prefabBox, Const.LAYER_CHESS, pos, hp);
 	}
 
 	public StuffHP CreateCage (GridPosMap pos, int hp)
 	{
-		return CreateStuffHP (m_prefabCage, 3, pos, hp);
+		return CreateStuffHP (m_prefabCage, Const.LAYER_CAGE, pos, hp);
 	}
 
 	public ConveyorBelt CreateConveyorBelt (GridPosMap pos, GridDir dir)
 	{
-		if (!IsGridEmpty (0, pos)) {
+		if (!IsGridEmpty (Const.LAYER_CBLET, pos)) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabConveyorBelt, base.transform, true);
 		if ((bool)gameObject) {
-			ConveyorBelt component = gameObject.GetComponent<ConveyorBelt> ();
-			component.m_beltDir = dir;
-			m_grids [pos.x, pos.y].SetConveyorBelt (component);
+			ConveyorBelt belt = gameObject.GetComponent<ConveyorBelt> ();
+			belt.m_beltDir = dir;
+			m_grids [pos.x, pos.y].SetConveyorBelt (belt);
 			// Each direction step turns the belt 45 degrees clockwise.
 			gameObject.transform.Rotate (0f, 0f, -(int)dir * 45);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return belt;
 		}
 		return null;
 	}
 
 	public StuffHP CreateDirt (GridPosMap pos, int hp)
 	{
-		return CreateStuffHP (m_prefabDirt, 2, pos, hp);
+		return CreateStuffHP (m_prefabDirt, Const.LAYER_CHESS, pos, hp);
 	}
 
 	public Stuff CreateEggs (GridPosMap pos, char ctype, int num)
 	{
-		if (!IsGridEmpty (2, pos)) {
+		if (!IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
 		if (num < 1) {
@@ -3873,31 +3873,31 @@ public class GridMap : GameScene
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabEggs, base.transform, true);
 		if ((bool)gameObject) {
-			Eggs component = gameObject.GetComponent<Eggs> ();
-			component.SetEggType (ctype);
-			component.SetEggNum (num);
-			m_grids [pos.x, pos.y].SetStuff (2, component);
+			Eggs eggs = gameObject.GetComponent<Eggs> ();
+			eggs.SetEggType (ctype);
+			eggs.SetEggNum (num);
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, eggs);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return eggs;
 		}
 		return null;
 	}
 
 	public Fence CreateFence (GridPosMap pos, int dir, int hp)
 	{
-		if (dir < 0 || dir > 1 || hp < 1 || hp > 5) {
+		if (dir < 0 || dir > 1 || hp < 1 || hp > Const.MAX_HP_FENCE) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabFence, base.transform, true);
 		if ((bool)gameObject) {
 			FixObjectOffset (gameObject, pos);
-			Fence component = gameObject.GetComponent<Fence> ();
+			Fence fence = gameObject.GetComponent<Fence> ();
 			GridData gridData = m_grids [pos.x, pos.y];
-			component.FadeIn (6);
-			component.SetSubType (-1);
-			component.Init (gridData, dir, hp);
-			gridData.SetFence (component, dir);
-			return component;
+			fence.FadeIn (6);
+			fence.SetSubType (-1);
+			fence.Init (gridData, dir, hp);
+			gridData.SetFence (fence, dir);
+			return fence;
 		}
 		return null;
 	}
@@ -3905,23 +3905,23 @@ public class GridMap : GameScene
 	public Goal CreateGoal (GridPosMap pos, bool up)
 	{
 		// Goals sit on layer 4, moved nearly a cell up or down and turned for the down case.
-		if (!IsGridEmpty (4, pos)) {
+		if (!IsGridEmpty (Const.LAYER_GOAL, pos)) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabGoal, base.transform, true);
 		if ((bool)gameObject) {
-			Goal component = gameObject.GetComponent<Goal> ();
-			component.FadeIn (6);
-			m_grids [pos.x, pos.y].SetStuff (4, component);
+			Goal goal = gameObject.GetComponent<Goal> ();
+			goal.FadeIn (6);
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_GOAL, goal);
 			FixObjectOffset (gameObject, pos);
 			if (up) {
-				component.transform.position = new Vector3 (component.transform.position.x, component.transform.position.y + 0.97279996f, component.transform.position.z);
+				goal.transform.position = new Vector3 (goal.transform.position.x, goal.transform.position.y + 0.97279996f, goal.transform.position.z);
 			}
 			else {
-				component.transform.position = new Vector3 (component.transform.position.x, component.transform.position.y - 0.97279996f, component.transform.position.z);
-				component.SetDegree (180f);
+				goal.transform.position = new Vector3 (goal.transform.position.x, goal.transform.position.y - 0.97279996f, goal.transform.position.z);
+				goal.SetDegree (180f);
 			}
-			return component;
+			return goal;
 		}
 		return null;
 	}
@@ -3938,11 +3938,11 @@ public class GridMap : GameScene
 		if (posData != null && posData.CanGrassFall ()) {
 			GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabGrass, base.transform, true);
 			if ((bool)gameObject) {
-				Grass component = gameObject.GetComponent<Grass> ();
-				component.FadeIn (6);
-				m_grids [pos.x, pos.y].SetStuff (1, component);
+				Grass grass = gameObject.GetComponent<Grass> ();
+				grass.FadeIn (6);
+				m_grids [pos.x, pos.y].SetStuff (Const.LAYER_GRASS, grass);
 				FixObjectOffset (gameObject, pos);
-				return component;
+				return grass;
 			}
 		}
 		return null;
@@ -3954,12 +3954,12 @@ public class GridMap : GameScene
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabGrid, base.transform, true);
-		Renderer component = gameObject.GetComponent<Renderer> ();
+		Renderer gridRenderer = gameObject.GetComponent<Renderer> ();
 		if (IsGridEven (pos)) {
-			component.material.color = new Color (0.35f, 0.35f, 0.35f, 0.4f);
+			gridRenderer.material.color = new Color (0.35f, 0.35f, 0.35f, 0.4f);
 		}
 		else {
-			component.material.color = new Color (0.45f, 0.45f, 0.45f, 0.5f);
+			gridRenderer.material.color = new Color (0.45f, 0.45f, 0.45f, 0.5f);
 		}
 		FixObjectOffset (gameObject, pos);
 		return gameObject;
@@ -3967,28 +3967,28 @@ public class GridMap : GameScene
 
 	public StuffHP CreateIce (GridPosMap pos, int hp)
 	{
-		return CreateStuffHP (m_prefabIce, 1, pos, hp);
+		return CreateStuffHP (m_prefabIce, Const.LAYER_ICE, pos, hp);
 	}
 
 	public Iron CreateIron (GridPosMap pos)
 	{
-		if (!IsGridEmpty (2, pos)) {
+		if (!IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabIron, base.transform, true);
 		if ((bool)gameObject) {
-			Iron component = gameObject.GetComponent<Iron> ();
-			component.FadeIn (6);
-			m_grids [pos.x, pos.y].SetStuff (2, component);
+			Iron iron = gameObject.GetComponent<Iron> ();
+			iron.FadeIn (6);
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, iron);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return iron;
 		}
 		return null;
 	}
 
 	public StuffHP CreateJelly (GridPosMap pos, int hp)
 	{
-		return CreateStuffHP (m_prefabJelly, 3, pos, hp);
+		return CreateStuffHP (m_prefabJelly, Const.LAYER_JELLY, pos, hp);
 	}
 
 	public Kitty CreateKitty (GridPosMap pos, string name, int dir, int w, int h)
@@ -3999,25 +3999,25 @@ public class GridMap : GameScene
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabKitty, base.transform, true);
 		if ((bool)gameObject) {
 			FixObjectOffset (gameObject, pos);
-			Kitty component = gameObject.GetComponent<Kitty> ();
-			component.InitData (name, dir, w, h);
-			component.FadeIn (30);
-			component.m_map = this;
-			return component;
+			Kitty kitty = gameObject.GetComponent<Kitty> ();
+			kitty.InitData (name, dir, w, h);
+			kitty.FadeIn (30);
+			kitty.m_map = this;
+			return kitty;
 		}
 		return null;
 	}
 
 	public Laser CreateLaser (GridPosMap pos, GridDir dir, int EP, int maxEP, int rotate)
 	{
-		if (!IsGridEmpty (2, pos)) {
+		if (!IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
 		if (maxEP < 1) {
 			maxEP = 1;
 		}
-		if (maxEP > 4) {
-			maxEP = 4;
+		if (maxEP > Const.MAX_EP_LASER) {
+			maxEP = Const.MAX_EP_LASER;
 		}
 		if (EP < 0) {
 			EP = 0;
@@ -4027,28 +4027,28 @@ public class GridMap : GameScene
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabLaser, base.transform, true);
 		if ((bool)gameObject) {
-			Laser component = gameObject.GetComponent<Laser> ();
-			component.InitLaser (dir, rotate, EP, maxEP);
-			m_grids [pos.x, pos.y].SetStuff (2, component);
+			Laser laser = gameObject.GetComponent<Laser> ();
+			laser.InitLaser (dir, rotate, EP, maxEP);
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, laser);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return laser;
 		}
 		return null;
 	}
 
 	public Stuff CreatePenguin (GridPosMap pos, int hp)
 	{
-		if (hp < 0 || hp > 9 || !IsGridEmpty (2, pos)) {
+		if (hp < 0 || hp > 9 || !IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabPenguin, base.transform, true);
 		if ((bool)gameObject) {
-			Penguin component = gameObject.GetComponent<Penguin> ();
-			component.FadeIn (6);
-			component.InitData (hp);
-			m_grids [pos.x, pos.y].SetStuff (2, component);
+			Penguin penguin = gameObject.GetComponent<Penguin> ();
+			penguin.FadeIn (6);
+			penguin.InitData (hp);
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, penguin);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return penguin;
 		}
 		return null;
 	}
@@ -4058,10 +4058,10 @@ public class GridMap : GameScene
 		if (IsGridEnable (pos)) {
 			GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabPortalIN, base.transform, true);
 			if ((bool)gameObject) {
-				PortalFloorIN component = gameObject.GetComponent<PortalFloorIN> ();
-				if (m_grids [pos.x, pos.y].SetPortal (component)) {
+				PortalFloorIN portal = gameObject.GetComponent<PortalFloorIN> ();
+				if (m_grids [pos.x, pos.y].SetPortal (portal)) {
 					FixObjectOffset (gameObject, pos);
-					return component;
+					return portal;
 				}
 			}
 		}
@@ -4073,10 +4073,10 @@ public class GridMap : GameScene
 		if (IsGridEnable (pos)) {
 			GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabPortalOUT, base.transform, true);
 			if ((bool)gameObject) {
-				PortalFloorOUT component = gameObject.GetComponent<PortalFloorOUT> ();
-				if (m_grids [pos.x, pos.y].SetPortal (component)) {
+				PortalFloorOUT portal = gameObject.GetComponent<PortalFloorOUT> ();
+				if (m_grids [pos.x, pos.y].SetPortal (portal)) {
 					FixObjectOffset (gameObject, pos);
-					return component;
+					return portal;
 				}
 			}
 		}
@@ -4152,32 +4152,32 @@ public class GridMap : GameScene
 
 	public Stuff CreateRedPenguin (GridPosMap pos)
 	{
-		if (!IsGridEmpty (2, pos)) {
+		if (!IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabRedPenguin, base.transform, true);
 		if ((bool)gameObject) {
-			RedPenguin component = gameObject.GetComponent<RedPenguin> ();
-			component.FadeIn (6);
-			m_grids [pos.x, pos.y].SetStuff (2, component);
+			RedPenguin redPenguin = gameObject.GetComponent<RedPenguin> ();
+			redPenguin.FadeIn (6);
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, redPenguin);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return redPenguin;
 		}
 		return null;
 	}
 
 	public Rock CreateRock (GridPosMap pos)
 	{
-		if (!IsGridEmpty (2, pos)) {
+		if (!IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabRock, base.transform, true);
 		if ((bool)gameObject) {
-			Rock component = gameObject.GetComponent<Rock> ();
-			component.FadeIn (6);
-			m_grids [pos.x, pos.y].SetStuff (2, component);
+			Rock rock = gameObject.GetComponent<Rock> ();
+			rock.FadeIn (6);
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, rock);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return rock;
 		}
 		return null;
 	}
@@ -4192,14 +4192,14 @@ public class GridMap : GameScene
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (prefabs [hp - 1], base.transform, true);
 		if ((bool)gameObject) {
-			StuffHP component = gameObject.GetComponent<StuffHP> ();
-			component.FadeIn (6);
-			component.SetSubType (-1);
-			component.SetHP (hp);
-			component.SetMaxHP (prefabs.Length);
-			m_grids [pos.x, pos.y].SetStuff (layer, component);
+			StuffHP stuff = gameObject.GetComponent<StuffHP> ();
+			stuff.FadeIn (6);
+			stuff.SetSubType (-1);
+			stuff.SetHP (hp);
+			stuff.SetMaxHP (prefabs.Length);
+			m_grids [pos.x, pos.y].SetStuff (layer, stuff);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return stuff;
 		}
 		return null;
 	}
@@ -4208,11 +4208,11 @@ public class GridMap : GameScene
 	{
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabUFO, base.transform, true);
 		if ((bool)gameObject) {
-			ItemUFO component = gameObject.GetComponent<ItemUFO> ();
-			if ((bool)component) {
-				component.InitUFO (this, pos);
+			ItemUFO ufo = gameObject.GetComponent<ItemUFO> ();
+			if ((bool)ufo) {
+				ufo.InitUFO (this, pos);
 			}
-			return component;
+			return ufo;
 		}
 		return null;
 	}
