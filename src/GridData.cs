@@ -36,9 +36,9 @@ public class GridData
 		// The six-slot array is allocated once and reused across Init calls. Layer indices are
 		// always 0 to 5.
 		if (m_stuff == null) {
-			m_stuff = new Stuff[6];
+			m_stuff = new Stuff[Const.LAYER_TOTAL_NUM];
 		}
-		for (int i = 0; i < 6; i++) {
+		for (int i = 0; i < Const.LAYER_TOTAL_NUM; i++) {
 			m_stuff[i] = null;
 		}
 		// This starts in sync with the map, so the cell counts as already processed for the
@@ -135,7 +135,7 @@ public class GridData
 	//-----------------------------------------------------
 	public void SetStuff(int layer, Stuff stuff)
 	{
-		if (layer < 0 || layer >= 6) {
+		if (layer < 0 || layer >= Const.LAYER_TOTAL_NUM) {
 			return;
 		}
 		m_stuff[ layer ] = stuff;
@@ -151,7 +151,7 @@ public class GridData
 	// 해당 레이어에 포함된 스터프 반환
 	public Stuff GetStuff(int layer)
 	{
-		if (layer < 0 || layer >= 6) {
+		if (layer < 0 || layer >= Const.LAYER_TOTAL_NUM) {
 			return null;
 		}
 		return m_stuff[layer];
@@ -175,7 +175,7 @@ public class GridData
 	//-----------------------------------------------------
 	public bool InCAGE()
 	{
-		var stuff = m_stuff[3];
+		var stuff = m_stuff[Const.LAYER_CAGE];
 		if (stuff) {
 			return stuff.m_type == StuffType.cage;
 		}
@@ -185,7 +185,7 @@ public class GridData
 	//-----------------------------------------------------
 	public bool InGRASS()
 	{
-		var stuff = m_stuff[1];
+		var stuff = m_stuff[Const.LAYER_GRASS];
 		if (stuff) {
 			return stuff.m_type == StuffType.grass;
 		}
@@ -219,7 +219,7 @@ public class GridData
 	//-----------------------------------------------------
 	public bool InICE()
 	{
-		var stuff = m_stuff[1];
+		var stuff = m_stuff[Const.LAYER_ICE];
 		if (stuff) {
 			return stuff.m_type == StuffType.ice;
 		}
@@ -229,7 +229,7 @@ public class GridData
 	//-----------------------------------------------------
 	public bool InJELLY()
 	{
-		var stuff = m_stuff[3];
+		var stuff = m_stuff[Const.LAYER_JELLY];
 		if (stuff) {
 			return stuff.m_type == StuffType.jelly;
 		}
@@ -292,7 +292,7 @@ public class GridData
 		// This cell acts as a buffer. It is marked enabled so the copied stuff can be moved or
 		// teleported. The stuff's owner is left unchanged until SetStuffsFrom runs.
 		m_enable = true;
-		for (int i = 0; i < 6; ++i) {
+		for (int i = 0; i < Const.LAYER_TOTAL_NUM; ++i) {
 			m_stuff[i] = from.m_stuff[i];
 		}
 	}
@@ -301,9 +301,9 @@ public class GridData
 	// 버퍼된 스터프에 이동 처리 수행
 	public void PortalStuffs(Portal portal)
 	{
-		for (int i = 0; i < 6; ++i) {
+		for (int i = 0; i < Const.LAYER_TOTAL_NUM; ++i) {
 			if (m_stuff[i]) {
-				m_stuff[i].SetPortal(portal, 12, 8);
+				m_stuff[i].SetPortal(portal, Const.PORTAL_SPEED, Const.PORTAL_DELAY);
 			}
 		}
 	}
@@ -311,7 +311,7 @@ public class GridData
 	//-----------------------------------------------------
 	public void MoveStuffs(GridDir dir)
 	{
-		for (int i = 0; i < 6; ++i) {
+		for (int i = 0; i < Const.LAYER_TOTAL_NUM; ++i) {
 			if (m_stuff[i]) {
 				m_stuff[i].SetMove(dir, 32, 1.0f);
 			}
@@ -322,7 +322,7 @@ public class GridData
 	// 버퍼된 스터프를 현재 그리드로 복사
 	public void SetStuffsFrom(GridData from)
 	{
-		for (int i = 0; i < 6; ++i) {
+		for (int i = 0; i < Const.LAYER_TOTAL_NUM; ++i) {
 			m_stuff[i] = from.m_stuff[i];
 			if (m_stuff[i]) {
 				// The owner is rebound here, but the layer recorded by SetStuff is not updated.
@@ -336,7 +336,7 @@ public class GridData
 	// 버퍼된 스터프를 현재 그리드에서 제거
 	public void ClearStuffs()
 	{
-		for (int i = 0; i < 6; ++i) {
+		for (int i = 0; i < Const.LAYER_TOTAL_NUM; ++i) {
 			m_stuff[i] = null;
 		}
 	}
