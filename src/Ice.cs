@@ -42,7 +42,7 @@ public class Ice : StuffHP
     	{
     		case 1 :
     		{
-    			m_score = 100;
+    			m_score = Const.SCORE_ICE;
     		} break;
     		case 2 : 
     		{

@@ -35,8 +35,8 @@ public class Iron : Stuff
     	{
     		TriggerEffect(force);
     	}
-    	m_score = 100;
-        MAP().HoldUpDown(15);
+    	m_score = Const.SCORE_IRON;
+        MAP().HoldUpDown(Const.STUFF_FALL_HOLD);
     }
 
     public override void TriggerEffect(RemoveForce force)

@@ -35,7 +35,7 @@ public class Jelly : StuffHP
     	{
     		case 1 :
     		{
-    			m_score = 100;
+    			m_score = Const.SCORE_JELLY;
     		} break;
     		case 2 : 
     		{

@@ -7,7 +7,7 @@ public class Octopus : Chess
 		m_type = StuffType.octopus;
 		m_canGrassFall = true;
 		m_canGrassPass = true;
-		m_score = 1000;
+		m_score = Const.SCORE_OCTOPUS;
 		m_scale = 0.935f;
 	}
 	public void InitData(int subType) {
@@ -42,17 +42,17 @@ public class Octopus : Chess
 	/// same UUID.
 	/// </summary>
 	public override void DoSingleStep() {
-		m_data.SetStuff(2, null);
+		m_data.SetStuff(Const.LAYER_CHESS, null);
 		int r = Random.Range(1, 7);
 		// Bumping a repeat by one with wrap from 7 to 1 makes the neighbour colour twice as likely
 		// as the others.
 		if (r == m_subType) {
 			r++;
-			if (r > 6) r = 1;
+			if (r > Const.BASIC_CHESS_NUM) r = 1;
 		}
-		Stuff b = MAP().CreateOctopus(GetPosMap(), r);
-		b.SetUUID(GetUUID());
-		FadeOut(16, true);
+		Stuff octopus = MAP().CreateOctopus(GetPosMap(), r);
+		octopus.SetUUID(GetUUID());
+		FadeOut(Const.CHESS_FADEOUT, true);
 		// Raising the layer draws the fading old octopus apart from the new one.
 		++gameObject.layer;
 		++m_addOn1.gameObject.layer;

@@ -25,7 +25,7 @@ public class Penguin : Stuff
 		m_addOn1 = transform.GetChild(0).gameObject;
 		m_addOn2 = transform.GetChild(1).gameObject;
 		int w = m_textureNum.width;
-		int h = (int)(m_textureNum.height/10);
+		int h = m_textureNum.height/10;
 		// The number strip holds ten equal rows with hp 9 at the bottom; hp must lie in 0..9, e.g.
 		// hp 2 gives the row starting at h*7.
 		GameSupport.SetSprite(m_addOn2, Sprite.Create(m_textureNum, new Rect(0, h*(9-hp), w, h), new Vector2(0.5f, 0.5f)));
@@ -40,7 +40,7 @@ public class Penguin : Stuff
 		GridData data = MAP().GetPosData(pos);
 		if (data != null)
 		{
-			Stuff stuff = data.GetStuff(2);
+			Stuff stuff = data.GetStuff(Const.LAYER_CHESS);
 			if (stuff && stuff.m_type == StuffType.penguin)
 			{
 				data.ResetFrameCount();
@@ -123,7 +123,7 @@ public class Penguin : Stuff
 			if (m_deadCnt == 45)
 			{
 				FadeOut(10, true);
-				MAP().AddScore(200);
+				MAP().AddScore(Const.SCORE_PENGUIN);
 			}
 			// At frame 35 the upward speed is cut to 35%, so the penguin slows sharply just as the
 			// blast appears.
@@ -216,7 +216,7 @@ public class Penguin : Stuff
 			m_addOn1.gameObject.layer++;
 			Destroy(m_addOn2.gameObject);
 			m_addOn2 = null;
-			MAP().HoldUpDown(25);
+			MAP().HoldUpDown(Const.PENGUIN_FALL_HOLD);
 			// hp -1 keeps the hp 0 self-removal check in DoLogicUpdate from firing during the
 			// flight.
 			m_hp = -1;

@@ -56,7 +56,7 @@ public class RedPenguin : Stuff
 		{
 			TriggerEffect(force);
 		}
-		m_score = 2000;
+		m_score = Const.SCORE_RED_PENGUIN;
 	}
 	
 	// 触发效果
@@ -74,6 +74,6 @@ public class RedPenguin : Stuff
 		// Clears within range 2 using the windglasses force, which also removes penguins and red
 		// penguins caught in the area.
 		MAP().RemoveStuffArea(RemoveForce.windglasses, posView, 2, true);
-		MAP().HoldUpDown (15);
+		MAP().HoldUpDown (Const.STUFF_FALL_HOLD);
 	}
 }

@@ -34,8 +34,8 @@ public class Rock : Stuff
 		{
 			TriggerEffect(force);
 		}
-		m_score = 100;
-		MAP().HoldUpDown(15);
+		m_score = Const.SCORE_ROCK;
+		MAP().HoldUpDown(Const.STUFF_FALL_HOLD);
 	}
 
 	// 触发效果

@@ -7,7 +7,7 @@ public class Soccer : Chess
 		m_canGrassFall = true;
 		m_canGrassPass = true;
 		m_scale = 0.825f;
-		m_score = 10000;
+		m_score = Const.SCORE_SOCCER;
 	}
 	/// <summary>
 	/// Scores when the ball rests on a cell whose layer-4 stuff is a goal; does nothing while
@@ -15,14 +15,14 @@ public class Soccer : Chess
 	/// </summary>
 	public void CheckGoal() {
 		if (IsMoving()) return;
-		Stuff n = m_data.GetStuff(4);
-		if (n != null && n.m_type == StuffType.goal) {
+		Stuff goal = m_data.GetStuff(Const.LAYER_GOAL);
+		if (goal != null && goal.m_type == StuffType.goal) {
 			MAP().m_audioSoccer.pitch = Random.Range(0.9f, 1.0f);
 			MAP().m_audioSoccer.Play();
 			MAP().m_audioKidsCheering.pitch = Random.Range(0.9f, 1.0f);
 			MAP().m_audioKidsCheering.Play();
-			n.SetShake(150f);
-			m_data.RemoveLayerStuff(2, RemoveForce.destroy, false);
+			goal.SetShake(150f);
+			m_data.RemoveLayerStuff(Const.LAYER_CHESS, RemoveForce.destroy, false);
 		}
 	}
 	/// <summary>

@@ -41,7 +41,7 @@ public class StuffHP : Stuff
 		}
 		else
 		{
-			MAP().HoldUpDown(15);
+			MAP().HoldUpDown(Const.STUFF_FALL_HOLD);
 		}
 	}
 }
