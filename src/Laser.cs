@@ -123,7 +123,7 @@ public class Laser : Stuff
     				}
     				if (MAP().IsGridPosValid(pv))
     				{
-    					Stuff stuff = MAP().GetPosStuff(2, pv);
+    					Stuff stuff = MAP().GetPosStuff(Const.LAYER_CHESS, pv);
     					if (null != stuff)
     					{
     						if (stuff.m_type != StuffType.laser && stuff.CanRemove(RemoveForce.laser))
@@ -133,15 +133,15 @@ public class Laser : Stuff
     						}
     						if (stuff.CanStopLaser())
     						{
-    							// Setting this to 9 ends the sweep on boards whose m_boardRange is
-    							// at most 9.
-    							m_laserHit = 9;
+    							// Setting this to MAX_GRID_VIEW_NUM ends the sweep, as m_boardRange
+    							// is at most that.
+    							m_laserHit = Const.MAX_GRID_VIEW_NUM;
     						}
     					}
 					}
 					else
 				   {
-				      m_laserHit = 9;
+				      m_laserHit = Const.MAX_GRID_VIEW_NUM;
 				   }
     			}
     		}
@@ -192,12 +192,12 @@ public class Laser : Stuff
 							m_laserGrass = true;
 						}
 						
-						Stuff stuff = MAP().GetPosStuff(2, pv);
+						Stuff stuff = MAP().GetPosStuff(Const.LAYER_CHESS, pv);
     					if (null != stuff)
     					{
     						if (stuff.CanStopLaser())
     						{
-    							m_laserHit2 = 9;
+    							m_laserHit2 = Const.MAX_GRID_VIEW_NUM;
     						}
     					}
 						
@@ -207,7 +207,7 @@ public class Laser : Stuff
 					}
 					else
 				   {
-				      m_laserHit2 = 9;
+				      m_laserHit2 = Const.MAX_GRID_VIEW_NUM;
 				   }
     			}
     		}
@@ -230,7 +230,7 @@ public class Laser : Stuff
     				if (m_EP >= m_maxEP)
     				{
     					CreateLaserShot();
-    					MAP().HoldUpDown(12 * 5);
+    					MAP().HoldUpDown(Const.LASER_FALL_HOLD);
     				}
     			}
     		}
@@ -294,7 +294,7 @@ public class Laser : Stuff
     	if (m_epCnt <= 0 && m_laserCnt <= 0 && m_rotateCnt == 0)
     	{
           MAP().m_audioLaserUp.Play();
-    		m_epCnt = 16;
+    		m_epCnt = Const.LASER_CHARGE;
     	}
     }
 
