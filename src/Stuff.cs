@@ -324,7 +324,7 @@ public abstract class Stuff : MonoBehaviour
 		if (m_fadeCnt < 0)
 		{
 			m_fadeCnt++;
-			v = (float)(m_fadeStep + m_fadeCnt) / (float)m_fadeStep;
+			v = (float)(m_fadeStep + m_fadeCnt) / m_fadeStep;
 		}
 		else
 		{
@@ -333,7 +333,7 @@ public abstract class Stuff : MonoBehaviour
 			{
 				destroy = true;
 			}
-			v = (float)m_fadeCnt / (float)m_fadeStep;
+			v = (float)m_fadeCnt / m_fadeStep;
 		}
         GameSupport.SetColorTree(gameObject, new Color(1.0f, 1.0f, 1.0f, v));
 		if (destroy)
@@ -396,7 +396,7 @@ public abstract class Stuff : MonoBehaviour
 			}
 			int cnt = (m_focusCnt > 10) ? (20 - m_focusCnt) : m_focusCnt;
             // The selected scale pulses up to 25% over a 20-frame cycle.
-            scale = m_scale + 0.25f * (float)cnt / 10.0f;
+            scale = m_scale + 0.25f * cnt / 10.0f;
 		}
 		else
 		{
@@ -411,12 +411,12 @@ public abstract class Stuff : MonoBehaviour
 	public void SetJumpFrom(GridPosView from, int step)
 	{
 		GridPosView posView = GetPosView();
-		float x = (posView.x - from.x) * 1.28f;
-		float y = (from.y - posView.y) * 1.28f;
+		float x = (posView.x - from.x) * Const.GRID_SIZE;
+		float y = (from.y - posView.y) * Const.GRID_SIZE;
 		m_jumpCnt = step;
-		m_jumpDX = x / (float)step;
-		m_jumpDY = y / (float)step;
-		m_jumpDD = Mathf.PI / (float)step;
+		m_jumpDX = x / step;
+		m_jumpDY = y / step;
+		m_jumpDD = Mathf.PI / step;
 		m_jumpX  = transform.position.x - x;
 		m_jumpY  = transform.position.y - y;
 		m_jumpD  = 0.0f;
@@ -449,7 +449,7 @@ public abstract class Stuff : MonoBehaviour
 			m_jumpX += m_jumpDX;
 			m_jumpY += m_jumpDY;
 			m_jumpD += m_jumpDD;
-			float y = m_jumpY + Mathf.Sin (m_jumpD) * 1.28f * 3.0f;
+			float y = m_jumpY + Mathf.Sin (m_jumpD) * Const.GRID_SIZE * 3.0f;
 			transform.position = new Vector3 (m_jumpX, y, transform.position.z);
 
 			// 减慢节拍
@@ -475,7 +475,7 @@ public abstract class Stuff : MonoBehaviour
 		m_moveDir = dir;
 		m_moveCnt = step;
 		// One cell is 1.28 units, e.g. 12 steps at range 1 move about 0.107 per frame.
-		m_moveStep = 1.28f / step;
+		m_moveStep = Const.GRID_SIZE / step;
 		m_moveStep *= range;
 		// The shake starts one frame after the move ends.
 		m_moveDelay = step + 1;
@@ -632,11 +632,11 @@ public abstract class Stuff : MonoBehaviour
 					x = 1;
 					break;
 				}
-				x *= 1.28f * range;
-				y *= 1.28f * range;
+				x *= Const.GRID_SIZE * range;
+				y *= Const.GRID_SIZE * range;
 				// The piece is placed at the exit cell, offset back by 0.7 cells, so the move
 				// slides it onto the cell; the map row is negated because y grows downward.
-				transform.position = new Vector3(m_portal.m_apos[1,0]*1.28f+x, -m_portal.m_apos[1,1]*1.28f+y, transform.position.z);
+				transform.position = new Vector3(m_portal.m_apos[1,0]*Const.GRID_SIZE+x, -m_portal.m_apos[1,1]*Const.GRID_SIZE+y, transform.position.z);
 				SetMove(dir, m_portalSpeed, range);
 				FadeIn(m_portalSpeed);
 				ZoomIn(m_portalSpeed);
@@ -707,7 +707,7 @@ public abstract class Stuff : MonoBehaviour
 		if (m_zoomCnt < 0)
 		{
 			m_zoomCnt++;
-			scale = (float)(m_zoomStep + m_zoomCnt) / (float)m_zoomStep;
+			scale = (float)(m_zoomStep + m_zoomCnt) / m_zoomStep;
 			scale *= m_scale;
 			transform.localScale = new Vector3(scale, scale, transform.localScale.z);
 		}
@@ -717,7 +717,7 @@ public abstract class Stuff : MonoBehaviour
 			// Each frame nudges z slightly toward the camera so the vanishing piece draws in front
 			// of its neighbours.
 			transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z-0.001f);
-			scale = (float)m_zoomCnt / (float)m_zoomStep;
+			scale = (float)m_zoomCnt / m_zoomStep;
 			if (m_zoomBig)
 			{
 				// A big zoom-out grows from 0.75 to 1.5 times while fading.
