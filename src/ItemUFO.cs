@@ -149,8 +149,8 @@ public class ItemUFO : MonoBehaviour {
 
     void UpdatePos() {
         // 1.28 is the cell size. Rows grow downward, so y is negated and then raised by 1.92.
-        float fX = m_target.x * 1.28f;
-        float fY = -m_target.y * 1.28f + 1.92f;
+        float fX = m_target.x * Const.GRID_SIZE;
+        float fY = -m_target.y * Const.GRID_SIZE + 1.92f;
         transform.position = new Vector3(fX + m_offsetX, fY + m_offsetY, 0);
     }
 

@@ -51,8 +51,8 @@ public class Kitty : Stuff
 		m_scale = scale;
 		// Moves the centre from the first cell to the middle of the area. For example, w=3 shifts
 		// right by 1.28.
-		scale = (w-1)*0.5f*1.28f;
-		scale2 = (h-1)*0.5f*1.28f;
+		scale = (w-1)*0.5f*Const.GRID_SIZE;
+		scale2 = (h-1)*0.5f*Const.GRID_SIZE;
         this.transform.localPosition = new Vector3(this.transform.localPosition.x + scale,
          this.transform.localPosition.y - scale2,this.transform.localPosition.z);
       

@@ -28,7 +28,7 @@ public class Planet : MonoBehaviour {
 		// sits at x=4, y=(6+3)*2.2=19.8.
 		transform.position = new Vector3 (
 			 (index & 1) == 0 ? -4 : 4,
-			(index * 6 + 3f)*2.2f,
+			(index * 6 + 3f)*Const.LEVEL_SPAN,
 			0f );
 
 		// The sine factor ranges 0.625..1.375, and squared the scale spans about 0.39..1.89.

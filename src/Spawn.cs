@@ -83,17 +83,17 @@ public abstract class Spawn
         float real = 0.6f;
         if (stuff.InWater())
         {
-            stuff.SetMove(dir, 5, real);
+            stuff.SetMove(dir, Const.CHESS_SPEED_FLOAT, real);
         }
         else
         {
-            stuff.SetMove(dir, 3, real);
+            stuff.SetMove(dir, Const.CHESS_SPEED, real);
         }
 
         x *= real;
         y *= real;
-        x = x * 1.28f + stuff.transform.position.x;
-        y = y * 1.28f + stuff.transform.position.y;
+        x = x * Const.GRID_SIZE + stuff.transform.position.x;
+        y = y * Const.GRID_SIZE + stuff.transform.position.y;
         stuff.transform.position = new Vector3(x, y, stuff.transform.position.z);
     }
 }

@@ -47,7 +47,7 @@ public class SpawnList : Spawn
                 if (pos.y >= water) { continue; }
             }
 
-            if (m_map.IsGridEmpty(2, pos))
+            if (m_map.IsGridEmpty(Const.LAYER_CHESS, pos))
             {
                 // m_rate is cumulative, so the first threshold at or above the roll picks the
                 // item.
@@ -75,7 +75,7 @@ public class SpawnList : Spawn
         {
             if (m_time > 0) { m_time--; }
 
-            m_map.HoldSweet(18);
+            m_map.HoldSweet(Const.SWEET_DELAY);
         }
     }
 }

@@ -26,7 +26,7 @@ public class StarLevel : MonoBehaviour
 		bool canPlay = Level.CanPlayLevel( level );
 
 		// POSITION
-		transform.position = new Vector3( Mathf.Sin( level * Mathf.PI / 6 ) * 3.5f, level * 2.2f, 0 );
+		transform.position = new Vector3( Mathf.Sin( level * Mathf.PI / 6 ) * 3.5f, level * Const.LEVEL_SPAN, 0 );
 
 		// COLOR
 		GameSupport.SetColor( transform.GetChild( 7 ).gameObject, new Color( 1, 1, 1, canPlay ? 1.0f : 0.25f ) );

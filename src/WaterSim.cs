@@ -33,7 +33,7 @@ public class WaterSim : MonoBehaviour
 	public void SyncWaterGrid() {
 		m_now = m_exp;
 		m_cnt = 0;
-		transform.localPosition = new Vector3(displayX, displayY - (m_exp + 1) * 1.28f, 0);
+		transform.localPosition = new Vector3(displayX, displayY - (m_exp + 1) * Const.GRID_SIZE, 0);
 	}
 	public void SetDisplayOffset(float x, float y) {
 		displayX = x;
@@ -50,7 +50,7 @@ public class WaterSim : MonoBehaviour
 		// grid row.
 		if (m_cnt == 0) {
 			if (m_now != m_exp) {
-				m_cnt = 6;
+				m_cnt = Const.WATRE_SPEED;
 			}
 		}
 		else {
@@ -76,7 +76,7 @@ public class WaterSim : MonoBehaviour
 					}
 				}
 				else {
-					m_cnt = 6;
+					m_cnt = Const.WATRE_SPEED;
 				}
 			}
 		}
