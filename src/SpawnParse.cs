@@ -92,17 +92,17 @@ public class SpawnParse
 
         // SpawnList
         m_time = -1;
-        m_list = new string[36];
-        m_rate = new float[36];
+        m_list = new string[Const.MAX_SPAWN_LIST];
+        m_rate = new float[Const.MAX_SPAWN_LIST];
         m_listNum = 0;
         m_rateNum = 0;
         // -1 marks a rate that was never given; it is later treated as "share the rest".
-        for (int i = 0; i < 36; i++) { m_rate[i] = -1.0f; }
+        for (int i = 0; i < Const.MAX_SPAWN_LIST; i++) { m_rate[i] = -1.0f; }
 
         // SpawnCommon
-        m_pos = new GridPosView[36];
-        m_dir = new GridDir[36];
-        m_apos = new bool[36];
+        m_pos = new GridPosView[Const.MAX_SPAWN_POS];
+        m_dir = new GridDir[Const.MAX_SPAWN_POS];
+        m_apos = new bool[Const.MAX_SPAWN_POS];
         m_posNum = 0;
 
         m_water = false;
@@ -181,7 +181,7 @@ public class SpawnParse
         {
             temp = a.Trim();
 
-            if (m_listNum >= 36)
+            if (m_listNum >= Const.MAX_SPAWN_LIST)
             {
                 Debug.Log(ValvanixGlobal.debug_line + "TOO MANY SPAWN LIST DATA");
                 break;
@@ -209,7 +209,7 @@ public class SpawnParse
             rate = 0;
             int.TryParse(temp, out rate);
 
-            if (m_rateNum >= 36)
+            if (m_rateNum >= Const.MAX_SPAWN_LIST)
             {
                 Debug.Log(ValvanixGlobal.debug_line + "TOO MANY SPAWN LIST RATE DATA");
                 break;
@@ -268,8 +268,8 @@ public class SpawnParse
             return;
         }
 
-        string[] list_arr = new string[36];
-        float[] rate_arr = new float[36];
+        string[] list_arr = new string[Const.MAX_SPAWN_LIST];
+        float[] rate_arr = new float[Const.MAX_SPAWN_LIST];
 
         // 对list数组做过滤
         int valid_counter = 0;

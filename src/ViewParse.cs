@@ -39,9 +39,9 @@ public class ViewParse
 
     public void Init()
     {
-        m_pos = new GridPosView[16];
-        m_mov = new bool[16];
-        m_apos = new bool[16];
+        m_pos = new GridPosView[Const.MAX_VIEW_NUM];
+        m_mov = new bool[Const.MAX_VIEW_NUM];
+        m_apos = new bool[Const.MAX_VIEW_NUM];
         m_posNum = 0;
     }
 
