@@ -25,11 +25,11 @@ public class ItemPanel : MonoBehaviour
     {
         if (top)
         {
-            GameSupport.SetLayerTree(gameObject, 13);
+            GameSupport.SetLayerTree(gameObject, Const.UNITY_LAYER_POPUP);
         }
         else
         {
-            GameSupport.SetLayerTree(gameObject, 12);
+            GameSupport.SetLayerTree(gameObject, Const.UNITY_LAYER_GUI);
         }
     }
 
