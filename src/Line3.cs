@@ -28,12 +28,12 @@ public class Line3 : GuideLine {
 			break;
 		case 2:	// 消除
 			if (m_count++ > 30) {
-				m_chess[0,0].FadeOut(16, false);
-				m_chess[0,0].ZoomOut(16, true);
-				m_chess[1,1].FadeOut(16, false);
-				m_chess[1,1].ZoomOut(16, true);
-				m_chess[2,0].FadeOut(16, false);
-				m_chess[2,0].ZoomOut(16, true);
+				m_chess[0,0].FadeOut(Const.CHESS_FADEOUT, false);
+				m_chess[0,0].ZoomOut(Const.CHESS_ZOOMOUT, true);
+				m_chess[1,1].FadeOut(Const.CHESS_FADEOUT, false);
+				m_chess[1,1].ZoomOut(Const.CHESS_ZOOMOUT, true);
+				m_chess[2,0].FadeOut(Const.CHESS_FADEOUT, false);
+				m_chess[2,0].ZoomOut(Const.CHESS_ZOOMOUT, true);
 				m_state = 3;
 				m_count = 0;
 			}

@@ -39,18 +39,18 @@ public class Line4 : GuideLine {
                 if (m_count++ > 30) {
                     // The four pieces in the cleared row, including the swapped one, all fade and
                     // shrink together.
-                    m_chess[0, 0].FadeOut(16, false);
-                    m_chess[0, 0].ZoomOut(16, true);
-                    m_chess[1, 1].FadeOut(16, false);
-                    m_chess[1, 1].ZoomOut(16, true);
-                    m_chess[2, 0].FadeOut(16, false);
-                    m_chess[2, 0].ZoomOut(16, true);
-                    m_chess[3, 0].FadeOut(16, false);
-                    m_chess[3, 0].ZoomOut(16, true);
+                    m_chess[0, 0].FadeOut(Const.CHESS_FADEOUT, false);
+                    m_chess[0, 0].ZoomOut(Const.CHESS_ZOOMOUT, true);
+                    m_chess[1, 1].FadeOut(Const.CHESS_FADEOUT, false);
+                    m_chess[1, 1].ZoomOut(Const.CHESS_ZOOMOUT, true);
+                    m_chess[2, 0].FadeOut(Const.CHESS_FADEOUT, false);
+                    m_chess[2, 0].ZoomOut(Const.CHESS_ZOOMOUT, true);
+                    m_chess[3, 0].FadeOut(Const.CHESS_FADEOUT, false);
+                    m_chess[3, 0].ZoomOut(Const.CHESS_ZOOMOUT, true);
 
                     // The key piece appears while the others shrink.
-                    m_chessKey.FadeIn(6);
-                    m_chessKey.ZoomIn(8);
+                    m_chessKey.FadeIn(Const.CHESS_FADEIN);
+                    m_chessKey.ZoomIn(Const.CHESS_ZOOMIN);
 
                     m_state = 3;
                     m_count = 0;

@@ -35,20 +35,20 @@ public class Line5 : GuideLine {
                 if (m_count++ > 30) {
                     // All five pieces along the row are cleared, including the swapped piece at
                     // its new cell.
-                    m_chess[0, 0].FadeOut(16, false);
-                    m_chess[0, 0].ZoomOut(16, true);
-                    m_chess[1, 0].FadeOut(16, false);
-                    m_chess[1, 0].ZoomOut(16, true);
-                    m_chess[2, 1].FadeOut(16, false);
-                    m_chess[2, 1].ZoomOut(16, true);
-                    m_chess[3, 0].FadeOut(16, false);
-                    m_chess[3, 0].ZoomOut(16, true);
-                    m_chess[4, 0].FadeOut(16, false);
-                    m_chess[4, 0].ZoomOut(16, true);
+                    m_chess[0, 0].FadeOut(Const.CHESS_FADEOUT, false);
+                    m_chess[0, 0].ZoomOut(Const.CHESS_ZOOMOUT, true);
+                    m_chess[1, 0].FadeOut(Const.CHESS_FADEOUT, false);
+                    m_chess[1, 0].ZoomOut(Const.CHESS_ZOOMOUT, true);
+                    m_chess[2, 1].FadeOut(Const.CHESS_FADEOUT, false);
+                    m_chess[2, 1].ZoomOut(Const.CHESS_ZOOMOUT, true);
+                    m_chess[3, 0].FadeOut(Const.CHESS_FADEOUT, false);
+                    m_chess[3, 0].ZoomOut(Const.CHESS_ZOOMOUT, true);
+                    m_chess[4, 0].FadeOut(Const.CHESS_FADEOUT, false);
+                    m_chess[4, 0].ZoomOut(Const.CHESS_ZOOMOUT, true);
 
                     // The key piece grows in while the five shrink.
-                    m_chessKey.FadeIn(6);
-                    m_chessKey.ZoomIn(8);
+                    m_chessKey.FadeIn(Const.CHESS_FADEIN);
+                    m_chessKey.ZoomIn(Const.CHESS_ZOOMIN);
 
                     m_state = 3;
                     m_count = 0;

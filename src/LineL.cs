@@ -34,19 +34,19 @@ public class LineL : GuideLine {
             case 2:
                 if (m_count++ > 30) {
                     // Three cells along row zero and two below column one form the cleared L.
-                    m_chess[0, 0].FadeOut(16, false);
-                    m_chess[0, 0].ZoomOut(16, true);
-                    m_chess[2, 0].FadeOut(16, false);
-                    m_chess[2, 0].ZoomOut(16, true);
-                    m_chess[3, 0].FadeOut(16, false);
-                    m_chess[3, 0].ZoomOut(16, true);
-                    m_chess[1, 1].FadeOut(16, false);
-                    m_chess[1, 1].ZoomOut(16, true);
-                    m_chess[1, 2].FadeOut(16, false);
-                    m_chess[1, 2].ZoomOut(16, true);
+                    m_chess[0, 0].FadeOut(Const.CHESS_FADEOUT, false);
+                    m_chess[0, 0].ZoomOut(Const.CHESS_ZOOMOUT, true);
+                    m_chess[2, 0].FadeOut(Const.CHESS_FADEOUT, false);
+                    m_chess[2, 0].ZoomOut(Const.CHESS_ZOOMOUT, true);
+                    m_chess[3, 0].FadeOut(Const.CHESS_FADEOUT, false);
+                    m_chess[3, 0].ZoomOut(Const.CHESS_ZOOMOUT, true);
+                    m_chess[1, 1].FadeOut(Const.CHESS_FADEOUT, false);
+                    m_chess[1, 1].ZoomOut(Const.CHESS_ZOOMOUT, true);
+                    m_chess[1, 2].FadeOut(Const.CHESS_FADEOUT, false);
+                    m_chess[1, 2].ZoomOut(Const.CHESS_ZOOMOUT, true);
 
-                    m_chessKey.FadeIn(6);
-                    m_chessKey.ZoomIn(8);
+                    m_chessKey.FadeIn(Const.CHESS_FADEIN);
+                    m_chessKey.ZoomIn(Const.CHESS_ZOOMIN);
 
                     m_state = 3;
                     m_count = 0;
