@@ -45,28 +45,28 @@ public class Level
 		// There are two passes: the first counts non-blank lines so the array has exact size, the
 		// second fills it. Trimming also strips a trailing '\r' from "\r\n" line endings.
 		String[] buf = txt.text.Split('\n');
-		int num = 0;
+		int count = 0;
 		foreach (String str in buf) {
 			if (String.IsNullOrEmpty(str.Trim())) {
 				continue;
 			}
-			num++;
+			count++;
 		}
-		m_levelFile = new String[num];
-		num = 0;
+		m_levelFile = new String[count];
+		count = 0;
 		foreach (String str in buf) {
-			String str2 = str.Trim();
-			if (String.IsNullOrEmpty(str2)) {
+			String fileName = str.Trim();
+			if (String.IsNullOrEmpty(fileName)) {
 				continue;
 			}
-			m_levelFile[num++] = str2;
+			m_levelFile[count++] = fileName;
 		}
 		// Created on the first call only. Each call then reloads stars from the current account's
 		// keys, and missing keys give 0.
 		if (m_levelStar == null) {
-			m_levelStar = new int[num];
+			m_levelStar = new int[count];
 		}
-		for (int i = 0; i < num; i++) {
+		for (int i = 0; i < count; i++) {
 			String key = Const.GetMapStarDir() + m_levelFile[i];
 			if (PlayerPrefs.HasKey(key)) {
 				m_levelStar[i] = PlayerPrefs.GetInt(key);

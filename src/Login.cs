@@ -148,10 +148,10 @@ public static class Login
 	/// </summary>
 	public static void SaveFriends(List<object> friends)
 	{
-		int num = friends.Count;
+		int count = friends.Count;
 		String key = "LOGIN-FRIENDS";
-		PlayerPrefs.SetInt(key, num);
-		for (int i = 0; i < num; i++) {
+		PlayerPrefs.SetInt(key, count);
+		for (int i = 0; i < count; i++) {
 			Dictionary<String, object> dict = (Dictionary<String, object>)friends[i];
 			String index = (i + 1).ToString();
 			key = "FRIENDS_ID-" + index;
@@ -167,10 +167,10 @@ public static class Login
 	/// </summary>
 	public static void SaveFriends(UnityEngine.SocialPlatforms.IUserProfile[] friends)
 	{
-		int num = friends.Length;
+		int count = friends.Length;
 		String key = "LOGIN-FRIENDS";
-		PlayerPrefs.SetInt(key, num);
-		for (int i = 0; i < num; i++) {
+		PlayerPrefs.SetInt(key, count);
+		for (int i = 0; i < count; i++) {
 			String index = (i + 1).ToString();
 			key = "FRIENDS_ID-" + index;
 			PlayerPrefs.SetString(key, friends[i].id);
