@@ -17,8 +17,7 @@ public class LaserParse
 		GridPosMap gridpos;
 		gridpos.x = m_data[0];
 		gridpos.y = m_data[1];
-		Laser obj = map.CreateLaser(gridpos,(GridDir) m_data[2],m_data[3],m_data[4],m_data[5]);
-      return obj;
+		return map.CreateLaser(gridpos,(GridDir) m_data[2],m_data[3],m_data[4],m_data[5]);
 	}
 	public void Init()
 	{
