@@ -2825,8 +2825,8 @@ public class GridMap : GameScene
 							break;
 						}
 						if (name [3] == 'R') {
-							int num = UnityEngine.Random.Range (1, 7);
-							return CreateStuff ("OI" + name [2] + num, pos);
+							int color = UnityEngine.Random.Range (1, 7);
+							return CreateStuff ("OI" + name [2] + color, pos);
 						}
 					}
 					if (name.StartsWith ("PGN") && name [3] >= '0' && name [3] <= '9') {
@@ -2842,8 +2842,8 @@ public class GridMap : GameScene
 			case "CS06":
 				stuff = CreateChessBasic (pos, name [3] - 48);
 				if (m_chessBorned == null) {
-					m_chessBorned = new bool[6];
-					for (int j = 0; j < 6; j++) {
+					m_chessBorned = new bool[Const.BASIC_CHESS_NUM];
+					for (int j = 0; j < Const.BASIC_CHESS_NUM; j++) {
 						m_chessBorned [j] = false;
 					}
 				}
@@ -2899,8 +2899,8 @@ public class GridMap : GameScene
 			case "CS3R":
 			case "CS6R":
 			case "CSDR": {
-				int num = UnityEngine.Random.Range (1, 7);
-				return CreateStuff ("CS" + name [2] + num, pos);
+				int color = UnityEngine.Random.Range (1, 7);
+				return CreateStuff ("CS" + name [2] + color, pos);
 			}
 			case "TBX1":
 			case "TBX2":
@@ -2969,8 +2969,8 @@ public class GridMap : GameScene
 				stuff = CreateOctopus (pos, name [3] - 48);
 				break;
 			case "OCTR": {
-				int num = UnityEngine.Random.Range (1, 7);
-				return CreateStuff ("OCT" + num, pos);
+				int color = UnityEngine.Random.Range (1, 7);
+				return CreateStuff ("OCT" + color, pos);
 			}
 			case "ROCK":
 				stuff = CreateRock (pos);
@@ -3012,9 +3012,9 @@ public class GridMap : GameScene
 
 	public void FixObjectOffset (GameObject obj, GridPosMap pos)
 	{
-		float num = (float)pos.x * 1.28f;
-		float num2 = (float)(-pos.y) * 1.28f;
-		obj.transform.position = new Vector3 (num, num2, obj.transform.position.z);
+		float x = pos.x * Const.GRID_SIZE;
+		float y = -pos.y * Const.GRID_SIZE;
+		obj.transform.position = new Vector3 (x, y, obj.transform.position.z);
 	}
 
 	/// <summary>
@@ -3035,7 +3035,7 @@ public class GridMap : GameScene
 			PutSweetSnap (m_sweetAnalyzer);
 			CleanExchangeUndo ();
 			HoldUpDown (16);
-			m_sweetDelay = 18;
+			m_sweetDelay = Const.SWEET_DELAY;
 			return true;
 		}
 		// A ghost swap that formed no match still runs its per-step tick right away.
@@ -3125,7 +3125,7 @@ public class GridMap : GameScene
 		analyzer.Reset ();
 	}
 
-	public void HoldSweet (int value = 10)
+	public void HoldSweet (int value = Const.SWEET_HOLD)
 	{
 		if (m_sweetDelay < value) {
 			m_sweetDelay = value;
@@ -3160,10 +3160,10 @@ public class GridMap : GameScene
 	{
 		m_chessMoving = false;
 		if (m_fallFlag == null) {
-			m_fallFlag = new bool[9];
+			m_fallFlag = new bool[Const.MAX_GRID_VIEW_NUM];
 		}
 		if (m_floatFlag == null) {
-			m_floatFlag = new bool[9];
+			m_floatFlag = new bool[Const.MAX_GRID_VIEW_NUM];
 		}
 		for (int i = 0; i < m_boardRange; i++) {
 			m_fallFlag [i] = false;
@@ -3192,9 +3192,9 @@ public class GridMap : GameScene
 	/// </summary>
 	private void UpdateChessFall ()
 	{
-		GridPosMap pos = default(GridPosMap);
-		GridPosView pos2 = default(GridPosView);
-		GridPosView pos3 = default(GridPosView);
+		GridPosMap mapPos = default(GridPosMap);
+		GridPosView toPos = default(GridPosView);
+		GridPosView fromPos = default(GridPosView);
 		int waterGridView = GetWaterGridView ();
 		if (waterGridView > m_boardRange) {
 			waterGridView = m_boardRange;
@@ -3202,25 +3202,25 @@ public class GridMap : GameScene
 		// Starting at row 1 means row 0 is never a fall target from above.
 		for (int i = 1; i < waterGridView; i++) {
 			for (int j = 0; j < m_boardRange; j++) {
-				pos2.x = j;
-				pos2.y = i;
-				if (!IsGridEmpty (2, pos2) || IsGridInJail (pos2)) {
+				toPos.x = j;
+				toPos.y = i;
+				if (!IsGridEmpty (Const.LAYER_CHESS, toPos) || IsGridInJail (toPos)) {
 					continue;
 				}
-				pos3.x = j;
-				pos3.y = i - 1;
-				Chess posChess = GetPosChess (pos3);
-				if (!posChess || CanStopByFence (pos3, GridDir.down) || !posChess.IsReadyToFall ()) {
+				fromPos.x = j;
+				fromPos.y = i - 1;
+				Chess posChess = GetPosChess (fromPos);
+				if (!posChess || CanStopByFence (fromPos, GridDir.down) || !posChess.IsReadyToFall ()) {
 					continue;
 				}
 				if (!m_audioFall.isPlaying) {
 					m_audioFall.pitch = UnityEngine.Random.Range (0.8f, 1f);
 					m_audioFall.Play ();
 				}
-				pos = GridPosViewToMap (pos2);
-				m_grids [pos.x, pos.y - 1].SetStuff (2, null);
-				m_grids [pos.x, pos.y].SetStuff (2, posChess);
-				posChess.SetMove (GridDir.down, 3, 1f);
+				mapPos = GridPosViewToMap (toPos);
+				m_grids [mapPos.x, mapPos.y - 1].SetStuff (Const.LAYER_CHESS, null);
+				m_grids [mapPos.x, mapPos.y].SetStuff (Const.LAYER_CHESS, posChess);
+				posChess.SetMove (GridDir.down, Const.CHESS_SPEED, 1f);
 				m_fallFlag [j] = true;
 			}
 		}
@@ -3228,54 +3228,54 @@ public class GridMap : GameScene
 			m_LRFallDelay = false;
 			return;
 		}
-		for (int num = waterGridView - 1; num > 0; num--) {
+		for (int row = waterGridView - 1; row > 0; row--) {
 			for (int k = 0; k < m_boardRange; k++) {
 				if (m_fallFlag [k]) {
 					continue;
 				}
-				pos2.x = k;
-				pos2.y = num;
-				if (!IsGridEmpty (2, pos2) || IsGridInJail (pos2)) {
+				toPos.x = k;
+				toPos.y = row;
+				if (!IsGridEmpty (Const.LAYER_CHESS, toPos) || IsGridInJail (toPos)) {
 					continue;
 				}
-				pos3.x = k + 1;
-				pos3.y = num - 1;
-				Chess posChess = GetPosChess (pos3);
+				fromPos.x = k + 1;
+				fromPos.y = row - 1;
+				Chess posChess = GetPosChess (fromPos);
 				Chess posChess2;
-				if ((bool)posChess && !CanStopByFence (pos3, GridDir.down_left)) {
-					pos3.x = k;
-					posChess2 = GetPosChess (pos3);
+				if ((bool)posChess && !CanStopByFence (fromPos, GridDir.down_left)) {
+					fromPos.x = k;
+					posChess2 = GetPosChess (fromPos);
 					// Diagonal fall only when the cell straight above cannot fall in itself.
-					if ((!posChess2 || !posChess2.CanFall () || CanStopByFence (pos3, GridDir.down)) && posChess.IsReadyToFall ()) {
+					if ((!posChess2 || !posChess2.CanFall () || CanStopByFence (fromPos, GridDir.down)) && posChess.IsReadyToFall ()) {
 						if (!m_audioFall.isPlaying) {
 							m_audioFall.pitch = UnityEngine.Random.Range (0.8f, 1f);
 							m_audioFall.Play ();
 						}
-						pos = GridPosViewToMap (pos2);
-						m_grids [pos.x + 1, pos.y - 1].SetStuff (2, null);
-						m_grids [pos.x, pos.y].SetStuff (2, posChess);
-						posChess.SetMove (GridDir.down_left, 3, 1f);
+						mapPos = GridPosViewToMap (toPos);
+						m_grids [mapPos.x + 1, mapPos.y - 1].SetStuff (Const.LAYER_CHESS, null);
+						m_grids [mapPos.x, mapPos.y].SetStuff (Const.LAYER_CHESS, posChess);
+						posChess.SetMove (GridDir.down_left, Const.CHESS_SPEED, 1f);
 						m_fallFlag [k] = true;
 						continue;
 					}
 				}
-				pos3.x = k - 1;
-				pos3.y = num - 1;
-				posChess = GetPosChess (pos3);
-				if (!posChess || CanStopByFence (pos3, GridDir.down_right)) {
+				fromPos.x = k - 1;
+				fromPos.y = row - 1;
+				posChess = GetPosChess (fromPos);
+				if (!posChess || CanStopByFence (fromPos, GridDir.down_right)) {
 					continue;
 				}
-				pos3.x = k;
-				posChess2 = GetPosChess (pos3);
-				if ((!posChess2 || !posChess2.CanFall () || CanStopByFence (pos3, GridDir.down)) && posChess.IsReadyToFall ()) {
+				fromPos.x = k;
+				posChess2 = GetPosChess (fromPos);
+				if ((!posChess2 || !posChess2.CanFall () || CanStopByFence (fromPos, GridDir.down)) && posChess.IsReadyToFall ()) {
 					if (!m_audioFall.isPlaying) {
 						m_audioFall.pitch = UnityEngine.Random.Range (0.8f, 1f);
 						m_audioFall.Play ();
 					}
-					pos = GridPosViewToMap (pos2);
-					m_grids [pos.x - 1, pos.y - 1].SetStuff (2, null);
-					m_grids [pos.x, pos.y].SetStuff (2, posChess);
-					posChess.SetMove (GridDir.down_right, 3, 1f);
+					mapPos = GridPosViewToMap (toPos);
+					m_grids [mapPos.x - 1, mapPos.y - 1].SetStuff (Const.LAYER_CHESS, null);
+					m_grids [mapPos.x, mapPos.y].SetStuff (Const.LAYER_CHESS, posChess);
+					posChess.SetMove (GridDir.down_right, Const.CHESS_SPEED, 1f);
 					m_fallFlag [k] = true;
 				}
 			}
@@ -3288,9 +3288,9 @@ public class GridMap : GameScene
 	/// </summary>
 	private void UpdateChessFloat ()
 	{
-		GridPosMap pos = default(GridPosMap);
-		GridPosView pos2 = default(GridPosView);
-		GridPosView pos3 = default(GridPosView);
+		GridPosMap mapPos = default(GridPosMap);
+		GridPosView toPos = default(GridPosView);
+		GridPosView fromPos = default(GridPosView);
 		int waterGridView = GetWaterGridView ();
 		if (waterGridView >= m_boardRange - 1) {
 			return;
@@ -3298,27 +3298,27 @@ public class GridMap : GameScene
 		if (waterGridView < 0) {
 			waterGridView = 0;
 		}
-		for (int num = m_boardRange - 1; num >= waterGridView; num--) {
+		for (int row = m_boardRange - 1; row >= waterGridView; row--) {
 			for (int i = 0; i < m_boardRange; i++) {
-				pos2.x = i;
-				pos2.y = num;
-				if (!IsGridEmpty (2, pos2) || IsGridInJail (pos2)) {
+				toPos.x = i;
+				toPos.y = row;
+				if (!IsGridEmpty (Const.LAYER_CHESS, toPos) || IsGridInJail (toPos)) {
 					continue;
 				}
-				pos3.x = i;
-				pos3.y = num + 1;
-				Chess posChess = GetPosChess (pos3);
-				if (!posChess || CanStopByFence (pos3, GridDir.up) || !posChess.IsReadyToFloat ()) {
+				fromPos.x = i;
+				fromPos.y = row + 1;
+				Chess posChess = GetPosChess (fromPos);
+				if (!posChess || CanStopByFence (fromPos, GridDir.up) || !posChess.IsReadyToFloat ()) {
 					continue;
 				}
 				if (!m_audioFloat.isPlaying) {
 					m_audioFloat.pitch = UnityEngine.Random.Range (0.8f, 1.2f);
 					m_audioFloat.Play ();
 				}
-				pos = GridPosViewToMap (pos2);
-				m_grids [pos.x, pos.y + 1].SetStuff (2, null);
-				m_grids [pos.x, pos.y].SetStuff (2, posChess);
-				posChess.SetMove (GridDir.up, 5, 1f);
+				mapPos = GridPosViewToMap (toPos);
+				m_grids [mapPos.x, mapPos.y + 1].SetStuff (Const.LAYER_CHESS, null);
+				m_grids [mapPos.x, mapPos.y].SetStuff (Const.LAYER_CHESS, posChess);
+				posChess.SetMove (GridDir.up, Const.CHESS_SPEED_FLOAT, 1f);
 				m_floatFlag [i] = true;
 			}
 		}
@@ -3331,48 +3331,48 @@ public class GridMap : GameScene
 				if (m_floatFlag [k]) {
 					continue;
 				}
-				pos2.x = k;
-				pos2.y = j;
-				if (!IsGridEmpty (2, pos2) || IsGridInJail (pos2)) {
+				toPos.x = k;
+				toPos.y = j;
+				if (!IsGridEmpty (Const.LAYER_CHESS, toPos) || IsGridInJail (toPos)) {
 					continue;
 				}
-				pos3.x = k + 1;
-				pos3.y = j + 1;
-				Chess posChess = GetPosChess (pos3);
+				fromPos.x = k + 1;
+				fromPos.y = j + 1;
+				Chess posChess = GetPosChess (fromPos);
 				Chess posChess2;
-				if ((bool)posChess && !CanStopByFence (pos3, GridDir.up_left)) {
-					pos3.x = k;
-					posChess2 = GetPosChess (pos3);
-					if ((!posChess2 || !posChess2.CanFloat () || CanStopByFence (pos3, GridDir.up)) && posChess.IsReadyToFloat ()) {
+				if ((bool)posChess && !CanStopByFence (fromPos, GridDir.up_left)) {
+					fromPos.x = k;
+					posChess2 = GetPosChess (fromPos);
+					if ((!posChess2 || !posChess2.CanFloat () || CanStopByFence (fromPos, GridDir.up)) && posChess.IsReadyToFloat ()) {
 						if (!m_audioFloat.isPlaying) {
 							m_audioFloat.pitch = UnityEngine.Random.Range (0.8f, 1.2f);
 							m_audioFloat.Play ();
 						}
-						pos = GridPosViewToMap (pos2);
-						m_grids [pos.x + 1, pos.y + 1].SetStuff (2, null);
-						m_grids [pos.x, pos.y].SetStuff (2, posChess);
-						posChess.SetMove (GridDir.up_left, 5, 1f);
+						mapPos = GridPosViewToMap (toPos);
+						m_grids [mapPos.x + 1, mapPos.y + 1].SetStuff (Const.LAYER_CHESS, null);
+						m_grids [mapPos.x, mapPos.y].SetStuff (Const.LAYER_CHESS, posChess);
+						posChess.SetMove (GridDir.up_left, Const.CHESS_SPEED_FLOAT, 1f);
 						m_floatFlag [k] = true;
 						continue;
 					}
 				}
-				pos3.x = k - 1;
-				pos3.y = j + 1;
-				posChess = GetPosChess (pos3);
-				if (!posChess || CanStopByFence (pos3, GridDir.up_right)) {
+				fromPos.x = k - 1;
+				fromPos.y = j + 1;
+				posChess = GetPosChess (fromPos);
+				if (!posChess || CanStopByFence (fromPos, GridDir.up_right)) {
 					continue;
 				}
-				pos3.x = k;
-				posChess2 = GetPosChess (pos3);
-				if ((!posChess2 || !posChess2.CanFloat () || CanStopByFence (pos3, GridDir.up)) && posChess.IsReadyToFloat ()) {
+				fromPos.x = k;
+				posChess2 = GetPosChess (fromPos);
+				if ((!posChess2 || !posChess2.CanFloat () || CanStopByFence (fromPos, GridDir.up)) && posChess.IsReadyToFloat ()) {
 					if (!m_audioFloat.isPlaying) {
 						m_audioFloat.pitch = UnityEngine.Random.Range (0.8f, 1.2f);
 						m_audioFloat.Play ();
 					}
-					pos = GridPosViewToMap (pos2);
-					m_grids [pos.x - 1, pos.y + 1].SetStuff (2, null);
-					m_grids [pos.x, pos.y].SetStuff (2, posChess);
-					posChess.SetMove (GridDir.up_right, 5, 1f);
+					mapPos = GridPosViewToMap (toPos);
+					m_grids [mapPos.x - 1, mapPos.y + 1].SetStuff (Const.LAYER_CHESS, null);
+					m_grids [mapPos.x, mapPos.y].SetStuff (Const.LAYER_CHESS, posChess);
+					posChess.SetMove (GridDir.up_right, Const.CHESS_SPEED_FLOAT, 1f);
 					m_floatFlag [k] = true;
 				}
 			}
@@ -3467,7 +3467,7 @@ public class GridMap : GameScene
 		m_scrollX = 0f;
 		m_scrollY = 0f;
 		if (m_scrollCnt <= 0) {
-			m_scrollCnt = 15;
+			m_scrollCnt = Const.VIEW_SCROLL;
 			m_offsetOld.x = m_offsetPos.x;
 			m_offsetOld.y = m_offsetPos.y;
 			if (m_offsetPos.x < m_scrollPos.x) {
@@ -3485,18 +3485,18 @@ public class GridMap : GameScene
 		}
 		m_scrollCnt--;
 		// Offset shrinks from one cell to zero, e.g. count 14 gives 1.28 * 14 / 15, about 1.19.
-		float num = 1.28f * (float)m_scrollCnt / 15f;
+		float offset = Const.GRID_SIZE * m_scrollCnt / Const.VIEW_SCROLL;
 		if (m_offsetOld.x < m_scrollPos.x) {
-			m_scrollX = 0f - num;
+			m_scrollX = 0f - offset;
 		}
 		if (m_offsetOld.x > m_scrollPos.x) {
-			m_scrollX = num;
+			m_scrollX = offset;
 		}
 		if (m_offsetOld.y < m_scrollPos.y) {
-			m_scrollY = num;
+			m_scrollY = offset;
 		}
 		if (m_offsetOld.y > m_scrollPos.y) {
-			m_scrollY = 0f - num;
+			m_scrollY = 0f - offset;
 		}
 		FixeCameraPosition ();
 	}
@@ -3558,7 +3558,7 @@ public class GridMap : GameScene
 		else {
 			m_water.SetGridView (m_waterLevel - m_offsetPos.y);
 		}
-		m_water.SetDisplayOffset ((float)m_offsetPos.x * 1.28f + m_scrollX, (float)(-m_offsetPos.y) * 1.28f);
+		m_water.SetDisplayOffset (m_offsetPos.x * Const.GRID_SIZE + m_scrollX, -m_offsetPos.y * Const.GRID_SIZE);
 		m_water.SyncWaterGrid ();
 	}
 
@@ -3577,8 +3577,8 @@ public class GridMap : GameScene
 		pos.y = UnityEngine.Random.Range (0, m_boardRange);
 		Chess posChess = GetPosChess (pos);
 		if ((bool)posChess && posChess.InWater ()) {
-			int num = UnityEngine.Random.Range (1, 3);
-			for (int i = 0; i < num; i++) {
+			int bubbles = UnityEngine.Random.Range (1, 3);
+			for (int i = 0; i < bubbles; i++) {
 				CreateBubble (pos);
 			}
 		}
@@ -3588,8 +3588,8 @@ public class GridMap : GameScene
 	{
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabBubbleSmall, base.transform, false);
 		FixObjectOffset (gameObject, pos);
-		Bubble component = gameObject.GetComponent<Bubble> ();
-		component.m_waterSim = m_water;
+		Bubble bubble = gameObject.GetComponent<Bubble> ();
+		bubble.m_waterSim = m_water;
 	}
 
 	public void CreateBubble (GridPosView pos)
@@ -3603,12 +3603,12 @@ public class GridMap : GameScene
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabGhostBall, base.transform, true);
 		if ((bool)gameObject) {
 			gameObject.transform.localScale = new Vector3 (0.4f, 0.4f, 0.4f);
-			GhostBall component = gameObject.GetComponent<GhostBall> ();
+			GhostBall ghostBall = gameObject.GetComponent<GhostBall> ();
 			GridPosMap pos2 = GridPosViewToMap (pos);
 			GridPosMap target2 = GridPosViewToMap (target);
-			component.Init (this, pos2, target2, glasses);
+			ghostBall.Init (this, pos2, target2, glasses);
 			FixObjectOffset (gameObject, pos2);
-			return component;
+			return ghostBall;
 		}
 		return null;
 	}
@@ -3673,114 +3673,114 @@ public class GridMap : GameScene
 	/// </summary>
 	private Chess CreateChessSub (GridPosMap pos, int subType, int glasses)
 	{
-		if (!IsGridEmpty (2, pos)) {
+		if (!IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
-		if (subType < 1 || subType > 6) {
+		if (subType < 1 || subType > Const.BASIC_CHESS_NUM) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabChessBasic [subType - 1], base.transform, true);
 		if ((bool)gameObject) {
-			ChessBasic component = gameObject.GetComponent<ChessBasic> ();
-			m_grids [pos.x, pos.y].SetStuff (2, component);
-			component.FadeIn (6);
-			component.SetSubType (subType);
+			ChessBasic chess = gameObject.GetComponent<ChessBasic> ();
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, chess);
+			chess.FadeIn (Const.CHESS_FADEIN);
+			chess.SetSubType (subType);
 			switch (glasses) {
 			case 1:
-				component.CreateUnderArrow ();
-				component.CreateSunglasses (true);
+				chess.CreateUnderArrow ();
+				chess.CreateSunglasses (true);
 				break;
 			case 2:
-				component.CreateUnderArrow ();
-				component.CreateSunglasses (false);
+				chess.CreateUnderArrow ();
+				chess.CreateSunglasses (false);
 				break;
 			case 3:
-				component.CreateUnderGear ();
-				component.CreateWindglasses ();
+				chess.CreateUnderGear ();
+				chess.CreateWindglasses ();
 				break;
 			case 4:
-				component.CreateBubble ();
+				chess.CreateBubble ();
 				break;
 			case 5:
-				component.CreateHeadband ();
+				chess.CreateHeadband ();
 				break;
 			}
-			component.ZoomIn (8);
+			chess.ZoomIn (Const.CHESS_ZOOMIN);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return chess;
 		}
 		return null;
 	}
 
 	public ChessGhost CreateChessGhost (GridPosMap pos)
 	{
-		if (!IsGridEmpty (2, pos)) {
+		if (!IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabGhost, base.transform, true);
 		if ((bool)gameObject) {
-			ChessGhost component = gameObject.GetComponent<ChessGhost> ();
-			m_grids [pos.x, pos.y].SetStuff (2, component);
-			component.CreateEye ();
-			component.CreateMouse ();
-			component.FadeIn (6);
+			ChessGhost ghost = gameObject.GetComponent<ChessGhost> ();
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, ghost);
+			ghost.CreateEye ();
+			ghost.CreateMouse ();
+			ghost.FadeIn (Const.CHESS_FADEIN);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return ghost;
 		}
 		return null;
 	}
 
 	public StuffHP CreateGoldOre (GridPosMap pos, int hp)
 	{
-		return CreateStuffHP (m_prefabGoldOre, 2, pos, hp);
+		return CreateStuffHP (m_prefabGoldOre, Const.LAYER_CHESS, pos, hp);
 	}
 
 	public Stuff CreateOctopus (GridPosMap pos, int subType)
 	{
-		if (subType < 1 || subType > 6 || !IsGridEmpty (2, pos)) {
+		if (subType < 1 || subType > Const.BASIC_CHESS_NUM || !IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabOctopus, base.transform, true);
 		if ((bool)gameObject) {
-			Octopus component = gameObject.GetComponent<Octopus> ();
-			component.FadeIn (6);
-			component.InitData (subType);
-			m_grids [pos.x, pos.y].SetStuff (2, component);
+			Octopus octopus = gameObject.GetComponent<Octopus> ();
+			octopus.FadeIn (Const.CHESS_FADEIN);
+			octopus.InitData (subType);
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, octopus);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return octopus;
 		}
 		return null;
 	}
 
 	public Stuff CreateOiler (GridPosMap pos, int subType, int addStep)
 	{
-		if (subType < 1 || subType > 6 || !IsGridEmpty (2, pos)) {
+		if (subType < 1 || subType > Const.BASIC_CHESS_NUM || !IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabOiler, base.transform, true);
 		if ((bool)gameObject) {
-			Oiler component = gameObject.GetComponent<Oiler> ();
-			component.FadeIn (6);
-			component.InitData (subType, addStep);
-			m_grids [pos.x, pos.y].SetStuff (2, component);
+			Oiler oiler = gameObject.GetComponent<Oiler> ();
+			oiler.FadeIn (Const.CHESS_FADEIN);
+			oiler.InitData (subType, addStep);
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, oiler);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return oiler;
 		}
 		return null;
 	}
 
 	public Soccer CreateSoccer (GridPosMap pos)
 	{
-		if (!IsGridEmpty (2, pos)) {
+		if (!IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabSoccer, base.transform, true);
 		if ((bool)gameObject) {
-			Soccer component = gameObject.GetComponent<Soccer> ();
-			component.FadeIn (6);
-			m_grids [pos.x, pos.y].SetStuff (2, component);
+			Soccer soccer = gameObject.GetComponent<Soccer> ();
+			soccer.FadeIn (Const.CHESS_FADEIN);
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, soccer);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return soccer;
 		}
 		return null;
 	}
@@ -3805,58 +3805,58 @@ public class GridMap : GameScene
 
 	public Chess CreateTreasureBox (GridPosMap pos, int subType)
 	{
-		if (subType < 1 || subType > 6 || !IsGridEmpty (2, pos)) {
+		if (subType < 1 || subType > Const.BASIC_CHESS_NUM || !IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabTreasureBox [subType - 1], base.transform, true);
 		if ((bool)gameObject) {
-			Chess component = gameObject.GetComponent<Chess> ();
-			m_grids [pos.x, pos.y].SetStuff (2, component);
-			component.FadeIn (6);
-			component.ZoomIn (8);
-			component.SetSubType (subType);
+			Chess treasureBox = gameObject.GetComponent<Chess> ();
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, treasureBox);
+			treasureBox.FadeIn (Const.CHESS_FADEIN);
+			treasureBox.ZoomIn (Const.CHESS_ZOOMIN);
+			treasureBox.SetSubType (subType);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return treasureBox;
 		}
 		return null;
 	}
 
 	public StuffHP CreateBox (GridPosMap pos, int hp)
 	{
-		return CreateStuffHP (m_prefabBox, 2, pos, hp);
+		return CreateStuffHP (m_prefabBox, Const.LAYER_CHESS, pos, hp);
 	}
 
 	public StuffHP CreateCage (GridPosMap pos, int hp)
 	{
-		return CreateStuffHP (m_prefabCage, 3, pos, hp);
+		return CreateStuffHP (m_prefabCage, Const.LAYER_CAGE, pos, hp);
 	}
 
 	public ConveyorBelt CreateConveyorBelt (GridPosMap pos, GridDir dir)
 	{
-		if (!IsGridEmpty (0, pos)) {
+		if (!IsGridEmpty (Const.LAYER_CBLET, pos)) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabConveyorBelt, base.transform, true);
 		if ((bool)gameObject) {
-			ConveyorBelt component = gameObject.GetComponent<ConveyorBelt> ();
-			component.m_beltDir = dir;
-			m_grids [pos.x, pos.y].SetConveyorBelt (component);
+			ConveyorBelt belt = gameObject.GetComponent<ConveyorBelt> ();
+			belt.m_beltDir = dir;
+			m_grids [pos.x, pos.y].SetConveyorBelt (belt);
 			// Each direction step turns the belt 45 degrees clockwise.
 			gameObject.transform.Rotate (0f, 0f, -(int)dir * 45);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return belt;
 		}
 		return null;
 	}
 
 	public StuffHP CreateDirt (GridPosMap pos, int hp)
 	{
-		return CreateStuffHP (m_prefabDirt, 2, pos, hp);
+		return CreateStuffHP (m_prefabDirt, Const.LAYER_CHESS, pos, hp);
 	}
 
 	public Stuff CreateEggs (GridPosMap pos, char ctype, int num)
 	{
-		if (!IsGridEmpty (2, pos)) {
+		if (!IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
 		if (num < 1) {
@@ -3867,31 +3867,31 @@ public class GridMap : GameScene
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabEggs, base.transform, true);
 		if ((bool)gameObject) {
-			Eggs component = gameObject.GetComponent<Eggs> ();
-			component.SetEggType (ctype);
-			component.SetEggNum (num);
-			m_grids [pos.x, pos.y].SetStuff (2, component);
+			Eggs eggs = gameObject.GetComponent<Eggs> ();
+			eggs.SetEggType (ctype);
+			eggs.SetEggNum (num);
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, eggs);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return eggs;
 		}
 		return null;
 	}
 
 	public Fence CreateFence (GridPosMap pos, int dir, int hp)
 	{
-		if (dir < 0 || dir > 1 || hp < 1 || hp > 5) {
+		if (dir < 0 || dir > 1 || hp < 1 || hp > Const.MAX_HP_FENCE) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabFence, base.transform, true);
 		if ((bool)gameObject) {
 			FixObjectOffset (gameObject, pos);
-			Fence component = gameObject.GetComponent<Fence> ();
+			Fence fence = gameObject.GetComponent<Fence> ();
 			GridData gridData = m_grids [pos.x, pos.y];
-			component.FadeIn (6);
-			component.SetSubType (-1);
-			component.Init (gridData, dir, hp);
-			gridData.SetFence (component, dir);
-			return component;
+			fence.FadeIn (6);
+			fence.SetSubType (-1);
+			fence.Init (gridData, dir, hp);
+			gridData.SetFence (fence, dir);
+			return fence;
 		}
 		return null;
 	}
@@ -3899,23 +3899,23 @@ public class GridMap : GameScene
 	public Goal CreateGoal (GridPosMap pos, bool up)
 	{
 		// Goals sit on layer 4, moved nearly a cell up or down and turned for the down case.
-		if (!IsGridEmpty (4, pos)) {
+		if (!IsGridEmpty (Const.LAYER_GOAL, pos)) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabGoal, base.transform, true);
 		if ((bool)gameObject) {
-			Goal component = gameObject.GetComponent<Goal> ();
-			component.FadeIn (6);
-			m_grids [pos.x, pos.y].SetStuff (4, component);
+			Goal goal = gameObject.GetComponent<Goal> ();
+			goal.FadeIn (6);
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_GOAL, goal);
 			FixObjectOffset (gameObject, pos);
 			if (up) {
-				component.transform.position = new Vector3 (component.transform.position.x, component.transform.position.y + 0.97279996f, component.transform.position.z);
+				goal.transform.position = new Vector3 (goal.transform.position.x, goal.transform.position.y + 0.97279996f, goal.transform.position.z);
 			}
 			else {
-				component.transform.position = new Vector3 (component.transform.position.x, component.transform.position.y - 0.97279996f, component.transform.position.z);
-				component.SetDegree (180f);
+				goal.transform.position = new Vector3 (goal.transform.position.x, goal.transform.position.y - 0.97279996f, goal.transform.position.z);
+				goal.SetDegree (180f);
 			}
-			return component;
+			return goal;
 		}
 		return null;
 	}
@@ -3932,11 +3932,11 @@ public class GridMap : GameScene
 		if (posData != null && posData.CanGrassFall ()) {
 			GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabGrass, base.transform, true);
 			if ((bool)gameObject) {
-				Grass component = gameObject.GetComponent<Grass> ();
-				component.FadeIn (6);
-				m_grids [pos.x, pos.y].SetStuff (1, component);
+				Grass grass = gameObject.GetComponent<Grass> ();
+				grass.FadeIn (6);
+				m_grids [pos.x, pos.y].SetStuff (Const.LAYER_GRASS, grass);
 				FixObjectOffset (gameObject, pos);
-				return component;
+				return grass;
 			}
 		}
 		return null;
@@ -3948,12 +3948,12 @@ public class GridMap : GameScene
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabGrid, base.transform, true);
-		Renderer component = gameObject.GetComponent<Renderer> ();
+		Renderer gridRenderer = gameObject.GetComponent<Renderer> ();
 		if (IsGridEven (pos)) {
-			component.material.color = new Color (0.35f, 0.35f, 0.35f, 0.4f);
+			gridRenderer.material.color = new Color (0.35f, 0.35f, 0.35f, 0.4f);
 		}
 		else {
-			component.material.color = new Color (0.45f, 0.45f, 0.45f, 0.5f);
+			gridRenderer.material.color = new Color (0.45f, 0.45f, 0.45f, 0.5f);
 		}
 		FixObjectOffset (gameObject, pos);
 		return gameObject;
@@ -3961,28 +3961,28 @@ public class GridMap : GameScene
 
 	public StuffHP CreateIce (GridPosMap pos, int hp)
 	{
-		return CreateStuffHP (m_prefabIce, 1, pos, hp);
+		return CreateStuffHP (m_prefabIce, Const.LAYER_ICE, pos, hp);
 	}
 
 	public Iron CreateIron (GridPosMap pos)
 	{
-		if (!IsGridEmpty (2, pos)) {
+		if (!IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabIron, base.transform, true);
 		if ((bool)gameObject) {
-			Iron component = gameObject.GetComponent<Iron> ();
-			component.FadeIn (6);
-			m_grids [pos.x, pos.y].SetStuff (2, component);
+			Iron iron = gameObject.GetComponent<Iron> ();
+			iron.FadeIn (6);
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, iron);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return iron;
 		}
 		return null;
 	}
 
 	public StuffHP CreateJelly (GridPosMap pos, int hp)
 	{
-		return CreateStuffHP (m_prefabJelly, 3, pos, hp);
+		return CreateStuffHP (m_prefabJelly, Const.LAYER_JELLY, pos, hp);
 	}
 
 	public Kitty CreateKitty (GridPosMap pos, string name, int dir, int w, int h)
@@ -3993,25 +3993,25 @@ public class GridMap : GameScene
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabKitty, base.transform, true);
 		if ((bool)gameObject) {
 			FixObjectOffset (gameObject, pos);
-			Kitty component = gameObject.GetComponent<Kitty> ();
-			component.InitData (name, dir, w, h);
-			component.FadeIn (30);
-			component.m_map = this;
-			return component;
+			Kitty kitty = gameObject.GetComponent<Kitty> ();
+			kitty.InitData (name, dir, w, h);
+			kitty.FadeIn (30);
+			kitty.m_map = this;
+			return kitty;
 		}
 		return null;
 	}
 
 	public Laser CreateLaser (GridPosMap pos, GridDir dir, int EP, int maxEP, int rotate)
 	{
-		if (!IsGridEmpty (2, pos)) {
+		if (!IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
 		if (maxEP < 1) {
 			maxEP = 1;
 		}
-		if (maxEP > 4) {
-			maxEP = 4;
+		if (maxEP > Const.MAX_EP_LASER) {
+			maxEP = Const.MAX_EP_LASER;
 		}
 		if (EP < 0) {
 			EP = 0;
@@ -4021,28 +4021,28 @@ public class GridMap : GameScene
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabLaser, base.transform, true);
 		if ((bool)gameObject) {
-			Laser component = gameObject.GetComponent<Laser> ();
-			component.InitLaser (dir, rotate, EP, maxEP);
-			m_grids [pos.x, pos.y].SetStuff (2, component);
+			Laser laser = gameObject.GetComponent<Laser> ();
+			laser.InitLaser (dir, rotate, EP, maxEP);
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, laser);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return laser;
 		}
 		return null;
 	}
 
 	public Stuff CreatePenguin (GridPosMap pos, int hp)
 	{
-		if (hp < 0 || hp > 9 || !IsGridEmpty (2, pos)) {
+		if (hp < 0 || hp > 9 || !IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabPenguin, base.transform, true);
 		if ((bool)gameObject) {
-			Penguin component = gameObject.GetComponent<Penguin> ();
-			component.FadeIn (6);
-			component.InitData (hp);
-			m_grids [pos.x, pos.y].SetStuff (2, component);
+			Penguin penguin = gameObject.GetComponent<Penguin> ();
+			penguin.FadeIn (6);
+			penguin.InitData (hp);
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, penguin);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return penguin;
 		}
 		return null;
 	}
@@ -4052,10 +4052,10 @@ public class GridMap : GameScene
 		if (IsGridEnable (pos)) {
 			GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabPortalIN, base.transform, true);
 			if ((bool)gameObject) {
-				PortalFloorIN component = gameObject.GetComponent<PortalFloorIN> ();
-				if (m_grids [pos.x, pos.y].SetPortal (component)) {
+				PortalFloorIN portal = gameObject.GetComponent<PortalFloorIN> ();
+				if (m_grids [pos.x, pos.y].SetPortal (portal)) {
 					FixObjectOffset (gameObject, pos);
-					return component;
+					return portal;
 				}
 			}
 		}
@@ -4067,10 +4067,10 @@ public class GridMap : GameScene
 		if (IsGridEnable (pos)) {
 			GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabPortalOUT, base.transform, true);
 			if ((bool)gameObject) {
-				PortalFloorOUT component = gameObject.GetComponent<PortalFloorOUT> ();
-				if (m_grids [pos.x, pos.y].SetPortal (component)) {
+				PortalFloorOUT portal = gameObject.GetComponent<PortalFloorOUT> ();
+				if (m_grids [pos.x, pos.y].SetPortal (portal)) {
 					FixObjectOffset (gameObject, pos);
-					return component;
+					return portal;
 				}
 			}
 		}
@@ -4146,32 +4146,32 @@ public class GridMap : GameScene
 
 	public Stuff CreateRedPenguin (GridPosMap pos)
 	{
-		if (!IsGridEmpty (2, pos)) {
+		if (!IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabRedPenguin, base.transform, true);
 		if ((bool)gameObject) {
-			RedPenguin component = gameObject.GetComponent<RedPenguin> ();
-			component.FadeIn (6);
-			m_grids [pos.x, pos.y].SetStuff (2, component);
+			RedPenguin redPenguin = gameObject.GetComponent<RedPenguin> ();
+			redPenguin.FadeIn (6);
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, redPenguin);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return redPenguin;
 		}
 		return null;
 	}
 
 	public Rock CreateRock (GridPosMap pos)
 	{
-		if (!IsGridEmpty (2, pos)) {
+		if (!IsGridEmpty (Const.LAYER_CHESS, pos)) {
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabRock, base.transform, true);
 		if ((bool)gameObject) {
-			Rock component = gameObject.GetComponent<Rock> ();
-			component.FadeIn (6);
-			m_grids [pos.x, pos.y].SetStuff (2, component);
+			Rock rock = gameObject.GetComponent<Rock> ();
+			rock.FadeIn (6);
+			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, rock);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return rock;
 		}
 		return null;
 	}
@@ -4186,14 +4186,14 @@ public class GridMap : GameScene
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (prefabs [hp - 1], base.transform, true);
 		if ((bool)gameObject) {
-			StuffHP component = gameObject.GetComponent<StuffHP> ();
-			component.FadeIn (6);
-			component.SetSubType (-1);
-			component.SetHP (hp);
-			component.SetMaxHP (prefabs.Length);
-			m_grids [pos.x, pos.y].SetStuff (layer, component);
+			StuffHP stuff = gameObject.GetComponent<StuffHP> ();
+			stuff.FadeIn (6);
+			stuff.SetSubType (-1);
+			stuff.SetHP (hp);
+			stuff.SetMaxHP (prefabs.Length);
+			m_grids [pos.x, pos.y].SetStuff (layer, stuff);
 			FixObjectOffset (gameObject, pos);
-			return component;
+			return stuff;
 		}
 		return null;
 	}
@@ -4202,11 +4202,11 @@ public class GridMap : GameScene
 	{
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabUFO, base.transform, true);
 		if ((bool)gameObject) {
-			ItemUFO component = gameObject.GetComponent<ItemUFO> ();
-			if ((bool)component) {
-				component.InitUFO (this, pos);
+			ItemUFO ufo = gameObject.GetComponent<ItemUFO> ();
+			if ((bool)ufo) {
+				ufo.InitUFO (this, pos);
 			}
-			return component;
+			return ufo;
 		}
 		return null;
 	}
