@@ -1515,7 +1515,7 @@ public class GridMap : GameScene
 				m_touchPos.x = x;
 				m_touchPos.y = y;
 				m_focusChess = GetPosChess (m_touchGrid);
-				if ((bool)m_focusChess) {
+				if (m_focusChess) {
 					if (m_focusChess.CanDrag ()) {
 						switch (m_focusChess.m_type) {
 						case StuffType.chess:
@@ -1580,7 +1580,7 @@ public class GridMap : GameScene
 
 	public void CancelFocusChess ()
 	{
-		if ((bool)m_focusChess) {
+		if (m_focusChess) {
 			m_focusChess.SetFocus (false);
 			m_focusChess = null;
 		}
@@ -1634,7 +1634,7 @@ public class GridMap : GameScene
 	{
 		InitParse ();
 		TextAsset textAsset = Resources.Load (file) as TextAsset;
-		if ((bool)textAsset) {
+		if (textAsset) {
 			UnityEngine.Debug.Log ("LoadResourceFile('" + file + "')");
 			Parse (textAsset.text);
 			return true;
@@ -2212,7 +2212,7 @@ public class GridMap : GameScene
 	{
 		if (IsGridPosValid (pos) && m_grids != null) {
 			Stuff stuff = m_grids [pos.x, pos.y].GetStuff (Const.LAYER_CHESS);
-			if ((bool)stuff) {
+			if (stuff) {
 				return stuff.GetComponent<Chess> ();
 			}
 		}
@@ -2298,7 +2298,7 @@ public class GridMap : GameScene
 		GridPosMap mapPos = GridPosViewToMap (pos);
 		if (IsGridPosValid (mapPos)) {
 			ConveyorBelt conveyorBelt = m_grids [mapPos.x, mapPos.y].GetConveyorBelt ();
-			if ((bool)conveyorBelt) {
+			if (conveyorBelt) {
 				conveyorBelt.Go ();
 				GridPosMap nextPos = GetNextPos (mapPos, conveyorBelt.m_beltDir);
 				// A belt moves its cell only onto another belt cell.
@@ -2328,7 +2328,7 @@ public class GridMap : GameScene
 		for (int i = 0; i < m_portalNum; i++) {
 			if (m_portals [i].m_type == PortalType.WALL && IsGridEmpty (Const.LAYER_CHESS, m_portals [i].GetPosOUT ())) {
 				Chess posChess = GetPosChess (m_portals [i].GetPosIN ());
-				if ((bool)posChess && !posChess.IsMoving ()) {
+				if (posChess && !posChess.IsMoving ()) {
 					PortalChess (posChess, m_portals [i]);
 				}
 			}
@@ -2558,7 +2558,7 @@ public class GridMap : GameScene
 		}
 		GridPosMap mapPos = GridPosViewToMap (pos);
 		Chess posChess = GetPosChess (mapPos);
-		if ((bool)posChess) {
+		if (posChess) {
 			if (posChess.m_type != StuffType.chess || !posChess.CanWash ()) {
 				return;
 			}
@@ -2983,7 +2983,7 @@ public class GridMap : GameScene
 				break;
 			}
 		}
-		if ((bool)stuff) {
+		if (stuff) {
 			stuff.SetName (name);
 			// Grass made during play counts toward goals; grass placed by the map at load does
 			// not.
@@ -3065,7 +3065,7 @@ public class GridMap : GameScene
 					analyzer.m_data [j, i].grass = posData.InGRASS ();
 				}
 				Chess chess = GetPosChess (pos);
-				if ((bool)chess) {
+				if (chess) {
 					if (chess.IsMoving ()) {
 						chess = null;
 					}
@@ -3089,7 +3089,7 @@ public class GridMap : GameScene
 				pos.x = j;
 				pos.y = i;
 				Chess posChess = GetPosChess (pos);
-				if ((bool)posChess) {
+				if (posChess) {
 					GridData posData = GetPosData (pos);
 					// Grass spreads to every matched cell when the match involved grass.
 					if (analyzer.m_data [j, i].grass && !posData.InGRASS ()) {
@@ -3173,7 +3173,7 @@ public class GridMap : GameScene
 				pos.x = i;
 				pos.y = j;
 				Chess posChess = GetPosChess (pos);
-				if ((bool)posChess && posChess.IsMoving ()) {
+				if (posChess && posChess.IsMoving ()) {
 					m_chessMoving = true;
 					if (posChess.IsFalling ()) {
 						m_fallFlag [i] = true;
@@ -3242,7 +3242,7 @@ public class GridMap : GameScene
 				fromPos.y = row - 1;
 				Chess posChess = GetPosChess (fromPos);
 				Chess posChess2;
-				if ((bool)posChess && !CanStopByFence (fromPos, GridDir.down_left)) {
+				if (posChess && !CanStopByFence (fromPos, GridDir.down_left)) {
 					fromPos.x = k;
 					posChess2 = GetPosChess (fromPos);
 					// Diagonal fall only when the cell straight above cannot fall in itself.
@@ -3340,7 +3340,7 @@ public class GridMap : GameScene
 				fromPos.y = j + 1;
 				Chess posChess = GetPosChess (fromPos);
 				Chess posChess2;
-				if ((bool)posChess && !CanStopByFence (fromPos, GridDir.up_left)) {
+				if (posChess && !CanStopByFence (fromPos, GridDir.up_left)) {
 					fromPos.x = k;
 					posChess2 = GetPosChess (fromPos);
 					if ((!posChess2 || !posChess2.CanFloat () || CanStopByFence (fromPos, GridDir.up)) && posChess.IsReadyToFloat ()) {
@@ -3576,7 +3576,7 @@ public class GridMap : GameScene
 		pos.x = UnityEngine.Random.Range (0, m_boardRange);
 		pos.y = UnityEngine.Random.Range (0, m_boardRange);
 		Chess posChess = GetPosChess (pos);
-		if ((bool)posChess && posChess.InWater ()) {
+		if (posChess && posChess.InWater ()) {
 			int bubbles = UnityEngine.Random.Range (1, 3);
 			for (int i = 0; i < bubbles; i++) {
 				CreateBubble (pos);
@@ -3601,7 +3601,7 @@ public class GridMap : GameScene
 	public GhostBall CreateGhostBall (GridPosView pos, GridPosView target, int glasses)
 	{
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabGhostBall, base.transform, true);
-		if ((bool)gameObject) {
+		if (gameObject) {
 			gameObject.transform.localScale = new Vector3 (0.4f, 0.4f, 0.4f);
 			GhostBall ghostBall = gameObject.GetComponent<GhostBall> ();
 			GridPosMap pos2 = GridPosViewToMap (pos);
@@ -3680,7 +3680,7 @@ public class GridMap : GameScene
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabChessBasic [subType - 1], base.transform, true);
-		if ((bool)gameObject) {
+		if (gameObject) {
 			ChessBasic chess = gameObject.GetComponent<ChessBasic> ();
 			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, chess);
 			chess.FadeIn (Const.CHESS_FADEIN);
@@ -3718,7 +3718,7 @@ public class GridMap : GameScene
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabGhost, base.transform, true);
-		if ((bool)gameObject) {
+		if (gameObject) {
 			ChessGhost ghost = gameObject.GetComponent<ChessGhost> ();
 			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, ghost);
 			ghost.CreateEye ();
@@ -3741,7 +3741,7 @@ public class GridMap : GameScene
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabOctopus, base.transform, true);
-		if ((bool)gameObject) {
+		if (gameObject) {
 			Octopus octopus = gameObject.GetComponent<Octopus> ();
 			octopus.FadeIn (Const.CHESS_FADEIN);
 			octopus.InitData (subType);
@@ -3758,7 +3758,7 @@ public class GridMap : GameScene
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabOiler, base.transform, true);
-		if ((bool)gameObject) {
+		if (gameObject) {
 			Oiler oiler = gameObject.GetComponent<Oiler> ();
 			oiler.FadeIn (Const.CHESS_FADEIN);
 			oiler.InitData (subType, addStep);
@@ -3775,7 +3775,7 @@ public class GridMap : GameScene
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabSoccer, base.transform, true);
-		if ((bool)gameObject) {
+		if (gameObject) {
 			Soccer soccer = gameObject.GetComponent<Soccer> ();
 			soccer.FadeIn (Const.CHESS_FADEIN);
 			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, soccer);
@@ -3796,7 +3796,7 @@ public class GridMap : GameScene
 				pos.x = j;
 				pos.y = i;
 				Chess posChess = GetPosChess (pos);
-				if ((bool)posChess && posChess.m_type == StuffType.soccer) {
+				if (posChess && posChess.m_type == StuffType.soccer) {
 					((Soccer)posChess).CheckGoal ();
 				}
 			}
@@ -3809,7 +3809,7 @@ public class GridMap : GameScene
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabTreasureBox [subType - 1], base.transform, true);
-		if ((bool)gameObject) {
+		if (gameObject) {
 			Chess treasureBox = gameObject.GetComponent<Chess> ();
 			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, treasureBox);
 			treasureBox.FadeIn (Const.CHESS_FADEIN);
@@ -3837,7 +3837,7 @@ public class GridMap : GameScene
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabConveyorBelt, base.transform, true);
-		if ((bool)gameObject) {
+		if (gameObject) {
 			ConveyorBelt belt = gameObject.GetComponent<ConveyorBelt> ();
 			belt.m_beltDir = dir;
 			m_grids [pos.x, pos.y].SetConveyorBelt (belt);
@@ -3866,7 +3866,7 @@ public class GridMap : GameScene
 			num = 9;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabEggs, base.transform, true);
-		if ((bool)gameObject) {
+		if (gameObject) {
 			Eggs eggs = gameObject.GetComponent<Eggs> ();
 			eggs.SetEggType (ctype);
 			eggs.SetEggNum (num);
@@ -3883,7 +3883,7 @@ public class GridMap : GameScene
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabFence, base.transform, true);
-		if ((bool)gameObject) {
+		if (gameObject) {
 			FixObjectOffset (gameObject, pos);
 			Fence fence = gameObject.GetComponent<Fence> ();
 			GridData gridData = m_grids [pos.x, pos.y];
@@ -3903,7 +3903,7 @@ public class GridMap : GameScene
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabGoal, base.transform, true);
-		if ((bool)gameObject) {
+		if (gameObject) {
 			Goal goal = gameObject.GetComponent<Goal> ();
 			goal.FadeIn (6);
 			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_GOAL, goal);
@@ -3931,7 +3931,7 @@ public class GridMap : GameScene
 		GridData posData = GetPosData (pos);
 		if (posData != null && posData.CanGrassFall ()) {
 			GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabGrass, base.transform, true);
-			if ((bool)gameObject) {
+			if (gameObject) {
 				Grass grass = gameObject.GetComponent<Grass> ();
 				grass.FadeIn (6);
 				m_grids [pos.x, pos.y].SetStuff (Const.LAYER_GRASS, grass);
@@ -3970,7 +3970,7 @@ public class GridMap : GameScene
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabIron, base.transform, true);
-		if ((bool)gameObject) {
+		if (gameObject) {
 			Iron iron = gameObject.GetComponent<Iron> ();
 			iron.FadeIn (6);
 			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, iron);
@@ -3991,7 +3991,7 @@ public class GridMap : GameScene
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabKitty, base.transform, true);
-		if ((bool)gameObject) {
+		if (gameObject) {
 			FixObjectOffset (gameObject, pos);
 			Kitty kitty = gameObject.GetComponent<Kitty> ();
 			kitty.InitData (name, dir, w, h);
@@ -4020,7 +4020,7 @@ public class GridMap : GameScene
 			EP = maxEP;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabLaser, base.transform, true);
-		if ((bool)gameObject) {
+		if (gameObject) {
 			Laser laser = gameObject.GetComponent<Laser> ();
 			laser.InitLaser (dir, rotate, EP, maxEP);
 			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, laser);
@@ -4036,7 +4036,7 @@ public class GridMap : GameScene
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabPenguin, base.transform, true);
-		if ((bool)gameObject) {
+		if (gameObject) {
 			Penguin penguin = gameObject.GetComponent<Penguin> ();
 			penguin.FadeIn (6);
 			penguin.InitData (hp);
@@ -4051,7 +4051,7 @@ public class GridMap : GameScene
 	{
 		if (IsGridEnable (pos)) {
 			GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabPortalIN, base.transform, true);
-			if ((bool)gameObject) {
+			if (gameObject) {
 				PortalFloorIN portal = gameObject.GetComponent<PortalFloorIN> ();
 				if (m_grids [pos.x, pos.y].SetPortal (portal)) {
 					FixObjectOffset (gameObject, pos);
@@ -4066,7 +4066,7 @@ public class GridMap : GameScene
 	{
 		if (IsGridEnable (pos)) {
 			GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabPortalOUT, base.transform, true);
-			if ((bool)gameObject) {
+			if (gameObject) {
 				PortalFloorOUT portal = gameObject.GetComponent<PortalFloorOUT> ();
 				if (m_grids [pos.x, pos.y].SetPortal (portal)) {
 					FixObjectOffset (gameObject, pos);
@@ -4095,7 +4095,7 @@ public class GridMap : GameScene
 	{
 		if (IsGridEnable (pos)) {
 			GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabRingIN, base.transform, true);
-			if ((bool)gameObject) {
+			if (gameObject) {
 				PortalFloorIN portal = gameObject.GetComponent<PortalFloorIN> ();
 				if (m_grids [pos.x, pos.y].SetPortal (portal)) {
 					FixObjectOffset (gameObject, pos);
@@ -4111,7 +4111,7 @@ public class GridMap : GameScene
 			return;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabRingOUT, base.transform, true);
-		if ((bool)gameObject) {
+		if (gameObject) {
 			PortalFloorOUT portal = gameObject.GetComponent<PortalFloorOUT> ();
 			if (m_grids [pos.x, pos.y].SetPortal (portal)) {
 				FixObjectOffset (gameObject, pos);
@@ -4122,7 +4122,7 @@ public class GridMap : GameScene
 
 	private void FixDir (PortalBase portal, GridDir dir)
 	{
-		if ((bool)portal) {
+		if (portal) {
 			switch (dir) {
 			case GridDir.up:
 				portal.transform.Rotate (-75f, 0f, 0f);
@@ -4150,7 +4150,7 @@ public class GridMap : GameScene
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabRedPenguin, base.transform, true);
-		if ((bool)gameObject) {
+		if (gameObject) {
 			RedPenguin redPenguin = gameObject.GetComponent<RedPenguin> ();
 			redPenguin.FadeIn (6);
 			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, redPenguin);
@@ -4166,7 +4166,7 @@ public class GridMap : GameScene
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabRock, base.transform, true);
-		if ((bool)gameObject) {
+		if (gameObject) {
 			Rock rock = gameObject.GetComponent<Rock> ();
 			rock.FadeIn (6);
 			m_grids [pos.x, pos.y].SetStuff (Const.LAYER_CHESS, rock);
@@ -4185,7 +4185,7 @@ public class GridMap : GameScene
 			return null;
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate (prefabs [hp - 1], base.transform, true);
-		if ((bool)gameObject) {
+		if (gameObject) {
 			StuffHP stuff = gameObject.GetComponent<StuffHP> ();
 			stuff.FadeIn (6);
 			stuff.SetSubType (-1);
@@ -4201,9 +4201,9 @@ public class GridMap : GameScene
 	public ItemUFO CreateUFO (GridPosMap pos)
 	{
 		GameObject gameObject = UnityEngine.Object.Instantiate (m_prefabUFO, base.transform, true);
-		if ((bool)gameObject) {
+		if (gameObject) {
 			ItemUFO ufo = gameObject.GetComponent<ItemUFO> ();
-			if ((bool)ufo) {
+			if (ufo) {
 				ufo.InitUFO (this, pos);
 			}
 			return ufo;
