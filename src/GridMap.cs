@@ -705,9 +705,9 @@ public class GridMap : GameScene
 		return IsGridPosValid (pos);
 	}
 
-	public Vector3 GameWorldToScreen (Vector3 vector)
+	public Vector3 GameWorldToScreen (Vector3 worldPos)
 	{
-		return m_cameraGame.WorldToScreenPoint (vector);
+		return m_cameraGame.WorldToScreenPoint (worldPos);
 	}
 
 	public bool ScreenToGridView (float x, float y, out GridPosView pos)
@@ -3004,8 +3004,8 @@ public class GridMap : GameScene
 	public Stuff CreateStuff (string name, GridPosView pos)
 	{
 		if (IsGridPosValid (pos)) {
-			GridPosMap pos2 = GridPosViewToMap (pos);
-			return CreateStuff (name, pos2);
+			GridPosMap mapPos = GridPosViewToMap (pos);
+			return CreateStuff (name, mapPos);
 		}
 		return null;
 	}
@@ -3241,12 +3241,12 @@ public class GridMap : GameScene
 				fromPos.x = k + 1;
 				fromPos.y = row - 1;
 				Chess posChess = GetPosChess (fromPos);
-				Chess posChess2;
+				Chess aboveChess;
 				if (posChess && !CanStopByFence (fromPos, GridDir.down_left)) {
 					fromPos.x = k;
-					posChess2 = GetPosChess (fromPos);
+					aboveChess = GetPosChess (fromPos);
 					// Diagonal fall only when the cell straight above cannot fall in itself.
-					if ((!posChess2 || !posChess2.CanFall () || CanStopByFence (fromPos, GridDir.down)) && posChess.IsReadyToFall ()) {
+					if ((!aboveChess || !aboveChess.CanFall () || CanStopByFence (fromPos, GridDir.down)) && posChess.IsReadyToFall ()) {
 						if (!m_audioFall.isPlaying) {
 							m_audioFall.pitch = UnityEngine.Random.Range (0.8f, 1f);
 							m_audioFall.Play ();
@@ -3266,8 +3266,8 @@ public class GridMap : GameScene
 					continue;
 				}
 				fromPos.x = k;
-				posChess2 = GetPosChess (fromPos);
-				if ((!posChess2 || !posChess2.CanFall () || CanStopByFence (fromPos, GridDir.down)) && posChess.IsReadyToFall ()) {
+				aboveChess = GetPosChess (fromPos);
+				if ((!aboveChess || !aboveChess.CanFall () || CanStopByFence (fromPos, GridDir.down)) && posChess.IsReadyToFall ()) {
 					if (!m_audioFall.isPlaying) {
 						m_audioFall.pitch = UnityEngine.Random.Range (0.8f, 1f);
 						m_audioFall.Play ();
@@ -3339,11 +3339,11 @@ public class GridMap : GameScene
 				fromPos.x = k + 1;
 				fromPos.y = j + 1;
 				Chess posChess = GetPosChess (fromPos);
-				Chess posChess2;
+				Chess belowChess;
 				if (posChess && !CanStopByFence (fromPos, GridDir.up_left)) {
 					fromPos.x = k;
-					posChess2 = GetPosChess (fromPos);
-					if ((!posChess2 || !posChess2.CanFloat () || CanStopByFence (fromPos, GridDir.up)) && posChess.IsReadyToFloat ()) {
+					belowChess = GetPosChess (fromPos);
+					if ((!belowChess || !belowChess.CanFloat () || CanStopByFence (fromPos, GridDir.up)) && posChess.IsReadyToFloat ()) {
 						if (!m_audioFloat.isPlaying) {
 							m_audioFloat.pitch = UnityEngine.Random.Range (0.8f, 1.2f);
 							m_audioFloat.Play ();
@@ -3363,8 +3363,8 @@ public class GridMap : GameScene
 					continue;
 				}
 				fromPos.x = k;
-				posChess2 = GetPosChess (fromPos);
-				if ((!posChess2 || !posChess2.CanFloat () || CanStopByFence (fromPos, GridDir.up)) && posChess.IsReadyToFloat ()) {
+				belowChess = GetPosChess (fromPos);
+				if ((!belowChess || !belowChess.CanFloat () || CanStopByFence (fromPos, GridDir.up)) && posChess.IsReadyToFloat ()) {
 					if (!m_audioFloat.isPlaying) {
 						m_audioFloat.pitch = UnityEngine.Random.Range (0.8f, 1.2f);
 						m_audioFloat.Play ();
@@ -3594,8 +3594,8 @@ public class GridMap : GameScene
 
 	public void CreateBubble (GridPosView pos)
 	{
-		GridPosMap pos2 = GridPosViewToMap (pos);
-		CreateBubble (pos2);
+		GridPosMap mapPos = GridPosViewToMap (pos);
+		CreateBubble (mapPos);
 	}
 
 	public GhostBall CreateGhostBall (GridPosView pos, GridPosView target, int glasses)
@@ -3604,10 +3604,10 @@ public class GridMap : GameScene
 		if (gameObject) {
 			gameObject.transform.localScale = new Vector3 (0.4f, 0.4f, 0.4f);
 			GhostBall ghostBall = gameObject.GetComponent<GhostBall> ();
-			GridPosMap pos2 = GridPosViewToMap (pos);
-			GridPosMap target2 = GridPosViewToMap (target);
-			ghostBall.Init (this, pos2, target2, glasses);
-			FixObjectOffset (gameObject, pos2);
+			GridPosMap mapPos = GridPosViewToMap (pos);
+			GridPosMap mapTarget = GridPosViewToMap (target);
+			ghostBall.Init (this, mapPos, mapTarget, glasses);
+			FixObjectOffset (gameObject, mapPos);
 			return ghostBall;
 		}
 		return null;
@@ -3620,8 +3620,8 @@ public class GridMap : GameScene
 
 	public Chess CreateChessBasic (GridPosView pos, int subType)
 	{
-		GridPosMap pos2 = GridPosViewToMap (pos);
-		return CreateChessBasic (pos2, subType);
+		GridPosMap mapPos = GridPosViewToMap (pos);
+		return CreateChessBasic (mapPos, subType);
 	}
 
 	public Chess CreateChessBasicSunglasses (GridPosMap pos, int subType, bool arrowDir)
@@ -3631,8 +3631,8 @@ public class GridMap : GameScene
 
 	public Chess CreateChessBasicSunglasses (GridPosView pos, int subType, bool arrowDir)
 	{
-		GridPosMap pos2 = GridPosViewToMap (pos);
-		return CreateChessBasicSunglasses (pos2, subType, arrowDir);
+		GridPosMap mapPos = GridPosViewToMap (pos);
+		return CreateChessBasicSunglasses (mapPos, subType, arrowDir);
 	}
 
 	public Chess CreateChessBasicWindglasses (GridPosMap pos, int subType)
@@ -3642,8 +3642,8 @@ public class GridMap : GameScene
 
 	public Chess CreateChessBasicWindglasses (GridPosView pos, int subType)
 	{
-		GridPosMap pos2 = GridPosViewToMap (pos);
-		return CreateChessBasicWindglasses (pos2, subType);
+		GridPosMap mapPos = GridPosViewToMap (pos);
+		return CreateChessBasicWindglasses (mapPos, subType);
 	}
 
 	public Chess CreateChessBasicBubble (GridPosMap pos, int subType)
@@ -3653,8 +3653,8 @@ public class GridMap : GameScene
 
 	public Chess CreateChessBasicBubble (GridPosView pos, int subType)
 	{
-		GridPosMap pos2 = GridPosViewToMap (pos);
-		return CreateChessBasicBubble (pos2, subType);
+		GridPosMap mapPos = GridPosViewToMap (pos);
+		return CreateChessBasicBubble (mapPos, subType);
 	}
 
 	public Chess CreateChessBasicHeadband (GridPosMap pos, int subType)
@@ -3664,8 +3664,8 @@ public class GridMap : GameScene
 
 	public Chess CreateChessBasicHeadband (GridPosView pos, int subType)
 	{
-		GridPosMap pos2 = GridPosViewToMap (pos);
-		return CreateChessBasicHeadband (pos2, subType);
+		GridPosMap mapPos = GridPosViewToMap (pos);
+		return CreateChessBasicHeadband (mapPos, subType);
 	}
 
 	/// <summary>
@@ -3922,8 +3922,8 @@ public class GridMap : GameScene
 
 	public Goal CreateGoal (GridPosView pos, bool up)
 	{
-		GridPosMap pos2 = GridPosViewToMap (pos);
-		return CreateGoal (pos2, up);
+		GridPosMap mapPos = GridPosViewToMap (pos);
+		return CreateGoal (mapPos, up);
 	}
 
 	public Grass CreateGrass (GridPosMap pos)
